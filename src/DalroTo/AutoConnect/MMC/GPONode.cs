@@ -11,7 +11,6 @@ using DalroTo.AutoConnect.MMC.Data.Types;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
 using DalroTo.MMC.CoreUI.Tools;
-using DalroTo.MMC.CoreUI.Tools.Logging.Layout;
 
 namespace DalroTo.AutoConnect.MMC
 {

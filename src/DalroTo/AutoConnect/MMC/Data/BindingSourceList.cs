@@ -9,7 +9,6 @@ using DalroTo.AutoConnect.MMC.Data.Filters;
 using DalroTo.AutoConnect.MMC.Data.Metadata;
 using DalroTo.AutoConnect.MMC.Data.SearchFilters;
 using DalroTo.AutoConnect.MMC.Data.Types;
-using DalroTo.MMC.Data.Types;
 using DalroTo.MMC.CoreUI.UserControls;
 using DalroTo.AutoConnect.MMC.Types;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Linq;
 using DalroTo.AutoConnect.MMC.Types;
-using DalroTo.AutoConnect.MMC.Data.XmlItems;
-using DalroTo.MMC.AutoConnect.Data.Encryption;
 using DalroTo.MMC.AutoConnect.Data.Tools;
 
 namespace DalroTo.AutoConnect.MMC.Data

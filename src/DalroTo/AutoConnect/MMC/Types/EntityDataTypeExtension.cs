@@ -37,12 +37,12 @@ namespace DalroTo.AutoConnect.MMC.Types
 	public static class Helpers
 	{
 
-		public static string GetDisplayName(object o)
+		public static string GetDisplayName(this object o)
 		{
 			return GetName<LocalizedDisplayNameAttribute>(o, nameof(DisplayNameAttribute.DisplayName));
 		}
 
-		public static string GetName<T>(object o, string propertyName = "Name")
+		public static string GetName<T>(this object o, string propertyName = "Name")
 		{
 			// The member is found by ToString, which suits enum values. A value with no member, or
 			// several members of that name, returns an empty string.
@@ -60,7 +60,7 @@ namespace DalroTo.AutoConnect.MMC.Types
 		}
 
 
-		public static IEnumerable<T> AllOfType<T>(object instance)
+		public static IEnumerable<T> AllOfType<T>(this object instance)
 		{
 			MemberInfo[] memInfo = instance.GetType().GetMember(instance.ToString());
 			if(memInfo.Length == 1)

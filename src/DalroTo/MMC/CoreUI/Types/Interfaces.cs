@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing.Design;
-using DalroTo.MMC.CoreUI.UIValueConverter;
 using System.Collections.Generic;
 using System.Windows.Forms.ComponentModel;
 

@@ -220,7 +220,10 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			}
 
 			DoubleBuffered = true;
-			EditingPanel.Paint += EditingPanel_Paint;
+			// Mono's DataGridView has no EditingPanel (it throws NotImplementedException); the
+			// panel's border is only painted where it exists.
+			if (Type.GetType("Mono.Runtime") == null)
+				EditingPanel.Paint += EditingPanel_Paint;
 			ColumnWidthChanged += GridView__ColumnWidthChanged;
 			ColumnDisplayIndexChanged += GridView__ColumnDisplayIndexChanged;
 			ColumnStateChanged += GridView__ColumnStateChanged;

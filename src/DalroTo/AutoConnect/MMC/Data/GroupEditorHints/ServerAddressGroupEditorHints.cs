@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
 using DalroTo.AutoConnect.MMC.Types;
-using DalroTo.AutoConnect.MMC.Types.Validation;
 using DalroTo.MMC.CoreUI.ThirdParty.ActiveDirectoryObjectPicker;
 using DalroTo.MMC.CoreUI.Tools;
 

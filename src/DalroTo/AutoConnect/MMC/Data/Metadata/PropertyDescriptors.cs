@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using DalroTo.AutoConnect.MMC.Data.Filters;
 using DalroTo.MMC.CoreUI.Types;
-using SeaSideBehaviour.SplittableProperties;
 using DalroTo.AutoConnect.MMC.Data.Converters;
-using DalroTo.MMC.AutoConnect.UI.MevObject.Data.Metadata;
 using System.Collections;
 
 namespace DalroTo.AutoConnect.MMC.Data.Metadata

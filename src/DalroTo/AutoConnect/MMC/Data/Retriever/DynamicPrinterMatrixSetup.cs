@@ -1,15 +1,10 @@
 using System;
 using DalroTo.MMC;
-using DalroTo.MMC.SnapIn;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.AutoConnect.MMC.Data.Binding;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.MMC.CoreUI;
 using DalroTo.AutoConnect.MMC.Data.Retriever;
-using DalroTo.MMC.Global;
-using DalroTo.AutoConnect.MMC.Imp;
-using DalroTo.MMC.Data;
-using DalroTo.AutoConnect.MMC.GUI;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
 
 namespace DalroTo.AutoConnect.MMC.Data.Retriever

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DalroTo.MMC.AutoConnect.UI.MevObject.Data.SearchFilters;
-using DalroTo.MMC.AutoConnect.Data.Validators;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.AutoConnect.MMC.Data.Filters;
 

@@ -1,5 +1,4 @@
 using System;
-using DalroTo.MMC.AutoConnect.UI.MevObject.Data.SearchFilters;
 using DalroTo.MMC.AutoConnect.Data.Validators;
 using System.Net;
 using DalroTo.MMC.CoreUI.Tools;

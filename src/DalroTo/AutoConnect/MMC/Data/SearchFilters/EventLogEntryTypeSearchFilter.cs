@@ -1,8 +1,6 @@
 using System;
-using DalroTo.MMC.AutoConnect.UI.MevObject.Data.SearchFilters;
 using DalroTo.MMC.CoreUI.Tools;
 using System.ServiceProcess;
-using DalroTo.MMC.AutoConnect.Comicola;
 using System.Diagnostics;
 
 namespace DalroTo.AutoConnect.MMC.Data.SearchFilters

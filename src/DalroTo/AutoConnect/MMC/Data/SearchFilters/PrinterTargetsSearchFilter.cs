@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DalroTo.MMC.AutoConnect.UI.MevObject.Data.SearchFilters;
 using DalroTo.AutoConnect.MMC.Data.Filters;
 
 namespace DalroTo.AutoConnect.MMC.Data.SearchFilters

@@ -2,7 +2,6 @@ using System.Linq;
 using System;
 using System.Text.RegularExpressions;
 using DalroTo.AutoConnect.MMC.Data.Filters;
-using DalroTo.MMC.AutoConnect.UI.MevObject.Data.SearchFilters;
 using System.Reflection;
 using DalroTo.MMC.CoreUI.Types;
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using DalroTo.MMC.AutoConnect.UI.MevObject.Data.SearchFilters;
 
 namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
 {

@@ -6,7 +6,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
-using DalroTo.MMC.AutoConnect.Data.Display;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.AutoConnect.MMC.Data.SearchFilters.Native;
 

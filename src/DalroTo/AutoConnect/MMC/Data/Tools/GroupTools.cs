@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DalroTo.AutoConnect.MMC.Config;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.Tools.ContainerExtensions;
-using DalroTo.MMC.Data;
 using DalroTo.AutoConnect.MMC.Types;
 using DalroTo.AutoConnect.MMC.Data.Retriever;
 

@@ -45,14 +45,14 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
         }
 
         /// <summary>
-        /// Database write access comes from the WMI base class, while table write access comes from
+        /// Settings write access comes from the WMI base class, while table write access comes from
         /// the XML file. Any other access type throws.
         /// </summary>
         public override bool IsWritable(AccessType accessType)
         {
             switch (accessType)
             {
-                case AccessType.Database:
+                case AccessType.Settings:
                     return base.IsWritable(accessType);
 
                 case AccessType.Tables:

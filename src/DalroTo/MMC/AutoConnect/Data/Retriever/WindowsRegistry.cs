@@ -3,7 +3,6 @@ using System.DirectoryServices;
 using System.Management;
 using Microsoft.Win32;
 using DalroTo.MMC.AutoConnect.Data.Tools;
-using DalroTo.MMC.Tools;
 
 namespace DalroTo.MMC.AutoConnect.Data.Retriever
 {

@@ -2,12 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.AutoConnect.MMC.Types;
-using DalroTo.MMC.Data;
 using DalroTo.AutoConnect.MMC.Data.Binding;
-using DalroTo.AutoConnect.MMC.GUI;
-using DalroTo.AutoConnect.MMC.Imp;
 using Microsoft.Win32;
-using DalroTo.MMC.Global;
 using System.Runtime.Serialization.Json;
 
 namespace DalroTo.AutoConnect.MMC.Data.Retriever.Native

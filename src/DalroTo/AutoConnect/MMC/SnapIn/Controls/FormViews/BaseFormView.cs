@@ -1,8 +1,6 @@
 using Microsoft.ManagementConsole;
 using System.Windows.Forms;
 using DalroTo.MMC.AutoConnect.Data.Tools;
-using DalroTo.MMC.Common.Controls.FormViews;
-using DalroTo.MMC.ListView;
 
 namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.FormViews
 {

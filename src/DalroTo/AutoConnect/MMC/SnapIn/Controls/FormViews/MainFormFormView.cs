@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Microsoft.ManagementConsole;
+using Action = Microsoft.ManagementConsole.Action;
 using System.Reflection;
 
 using DalroTo.AutoConnect.MMC.Data;

@@ -1,4 +1,5 @@
 using Microsoft.ManagementConsole;
+using Action = Microsoft.ManagementConsole.Action;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls;
 using System;
 

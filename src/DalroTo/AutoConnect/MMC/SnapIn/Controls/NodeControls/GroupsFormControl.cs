@@ -21,11 +21,10 @@ using DalroTo.MMC.CoreUI.UserControls.Constants;
 using DalroTo.MMC.CoreUI.Tools;
 using CheckBox = System.Windows.Forms.CheckBox;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
-using DalroTo.MMC.CoreUI.UserControls.Types;
 
 namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 {
-    public class GroupsFormControl : BaseFormControl, Microsoft.ManagementConsole.IFormViewControl, IStateChangeNotifyable
+    public partial class GroupsFormControl : BaseFormControl, Microsoft.ManagementConsole.IFormViewControl, IStateChangeNotifyable
     {
         private GroupsFormFormView parentView_;
         private GroupsNode parentNode_;

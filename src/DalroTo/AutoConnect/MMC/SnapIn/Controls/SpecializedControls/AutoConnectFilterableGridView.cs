@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.Data.SearchFilters;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
-using DalroTo.AutoConnect.MMC.SnapIn.Utility;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.Types;

@@ -16,7 +16,6 @@ using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.Types;
 using DalroTo.MMC.AutoConnect.Data.Tools;
 using DalroTo.MMC.CoreUI.Tools.ContainerExtensions;
-using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls.DataEntityGridView;
 
 namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 {

@@ -20,8 +20,6 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
     using DalroTo.MMC.CoreUI.Types;
     using DalroTo.MMC.CoreUI.UserControls;
     using DalroTo.MMC.CoreUI.UserControls.Constants;
-    using DalroTo.MMC.CoreUI.UserControls.Filter;
-    using DalroTo.MMC.CoreUI.UserControls.Prototypes;
     using DalroTo.MMC.CoreUI.Tools;
     using DalroTo.MMC.CoreUI.Tools.ContainerExtensions;
 

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace DalroTo.MMC.CoreUI.Tools
+{
+	/// <summary>
+	/// Waits for futures: calls onTaskFinished with each one when it is ready, and onAllFinished
+	/// whenever none is left pending.
+	/// </summary>
+	public class TaskWaiter<T> where T : IFuture
+	{
+		private readonly Action<T, object> onTaskFinished_;
+		private readonly System.Action onAllFinished_;
+		private readonly object sync_ = new object();
+		private int pending_;
+		private bool bStopped_;
+
+		public TaskWaiter(Action<T, object> onTaskFinished, System.Action onAllFinished)
+		{
+			onTaskFinished_ = onTaskFinished;
+			onAllFinished_ = onAllFinished;
+		}
+
+		public bool IsAllDone
+		{
+			get { lock (sync_) return pending_ == 0; }
+		}
+
+		public void Add(T task, object param)
+		{
+			lock (sync_)
+			{
+				if (bStopped_)
+					return;
+				pending_++;
+			}
+			Task.Run(() =>
+			{
+				while (!task.IsReady)
+					System.Threading.Thread.Sleep(10);
+				lock (sync_) pending_--;
+				try
+				{
+					onTaskFinished_?.Invoke(task, param);
+				}
+				finally
+				{
+					if (IsAllDone)
+						onAllFinished_?.Invoke();
+				}
+			});
+		}
+
+		/// <summary>No further tasks are taken; those already added still finish.</summary>
+		public void StopWaiting()
+		{
+			lock (sync_) bStopped_ = true;
+		}
+	}
+}
