@@ -1,4 +1,4 @@
-using Microsoft.ManagementConsole.Advanced;
+using Microsoft.ManagementConsole;
 using Microsoft.Win32;
 using DalroTo.MMC.CoreUI.Localization;
 using System.Collections;

@@ -89,7 +89,7 @@ namespace DalroTo.AutoConnect.MMC
                 LocationType locationType = xmlDataSource.LocationType;
                 SnapInGlobals.IsDatabaseWriteable = !locationType.HasFlag(LocationType.NotConfigured, LocationType.NotAccessible, LocationType.NotWriteable);
                 // When no database is configured, no child nodes are shown at all.
-                VisibleChildren = HasFlagExtention.HasFlag(locationType, LocationType.NotConfigured) ? ChildViewType.Nothing : (ChildViewType.Groups | ChildViewType.DynamicPrinterMatrix | ChildViewType.MapAdditionalPrinters | ChildViewType.HighAvailabilityMapping);
+                VisibleChildren = HasFlagExtention.HasFlag(locationType, LocationType.NotConfigured) ? ChildViewType.None : (ChildViewType.Groups | ChildViewType.DynamicPrinterMatrix | ChildViewType.MapAdditionalPrinters | ChildViewType.HighAvailabilityMapping);
 
                 Log.Info($"DatabaseLocation={xmlDataSource.DatabaseLocation} DatabaseLocationType={xmlDataSource.LocationType} Writeable={SnapInGlobals.IsDatabaseWriteable} VisibleChildren={VisibleChildren}", nameof(InitializeDataSource));
                 // Rebuilds the child nodes, because the children created in the base constructor

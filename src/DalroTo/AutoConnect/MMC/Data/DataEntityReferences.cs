@@ -31,7 +31,7 @@ namespace DalroTo.AutoConnect.MMC.Data
             }
         }
 
-        public static void GenerateIdentifier(IIdentityEntity source)
+        public static void GenerateIdentifier(this IIdentityEntity source)
         {
             source.Id = GenerateIdentifier();
         }
@@ -93,7 +93,7 @@ namespace DalroTo.AutoConnect.MMC.Data
         /// <summary>
         /// Every item must implement IIdentityEntity; the hard cast throws otherwise.
         /// </summary>
-        public static void GenerateIdentifiers(IGroup group)
+        public static void GenerateIdentifiers(this IGroup group)
         {
             if (group == null)
                 return;
@@ -277,7 +277,7 @@ namespace DalroTo.AutoConnect.MMC.Data
         /// Returns the instance inside root that Equals item, which may be a different object from
         /// item.
         /// </summary>
-        public static T Find<T>(T item, RootEntity root) where T : DataEntity
+        public static T Find<T>(this T item, RootEntity root) where T : DataEntity
         {
             IList<object> lst = new List<object>();
             AllOfType(item.GetType(), root, ref lst);

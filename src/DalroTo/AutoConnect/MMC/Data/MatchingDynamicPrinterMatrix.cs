@@ -6,6 +6,7 @@ using DalroTo.AutoConnect.MMC.Data.Converters;
 using DalroTo.AutoConnect.MMC.Data.Validators;
 using DalroTo.AutoConnect.MMC.Data.EditorSelectionHelpers;
 using DalroTo.AutoConnect.MMC.Data.Retriever;
+using DalroTo.MMC.AutoConnect.Data.Retriever;
 using DalroTo.AutoConnect.MMC.Data.Filters;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.GridViewExtensions;
 using System.Xml.Serialization;

@@ -44,7 +44,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn
                 ((MainNode) Parent).DataGetter.Instance.DeepOverwriteWith(RootEntity.FromSubset(data), false, false);
                 ((MainNode) Parent).DataGetter.Dirty = true;
             }
-            DalroTo.MMC.CoreUI.Tools.Log.Trace($"!!! > ApplyDataChangesToInternalDataSource > {stopwatch.ElapsedMilliseconds} ms");
+            Log.Trace($"!!! > ApplyDataChangesToInternalDataSource > {stopwatch.ElapsedMilliseconds} ms");
             return true;
         }
 

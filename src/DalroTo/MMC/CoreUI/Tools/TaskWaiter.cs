@@ -29,12 +29,7 @@ namespace DalroTo.MMC.CoreUI.Tools
 
 		public void Add(T task, object param)
 		{
-			lock (sync_)
-			{
-				if (bStopped_)
-					return;
-				pending_++;
-			}
+			lock (sync_) pending_++;
 			Task.Run(() =>
 			{
 				while (!task.IsReady)
@@ -46,13 +41,16 @@ namespace DalroTo.MMC.CoreUI.Tools
 				}
 				finally
 				{
-					if (IsAllDone)
+					if (IsAllDone && !bStopped_)
 						onAllFinished_?.Invoke();
 				}
 			});
 		}
 
-		/// <summary>No further tasks are taken; those already added still finish.</summary>
+		/// <summary>
+		/// Nobody waits for the end any more: tasks still run and report, but onAllFinished is
+		/// no longer called.
+		/// </summary>
 		public void StopWaiting()
 		{
 			lock (sync_) bStopped_ = true;

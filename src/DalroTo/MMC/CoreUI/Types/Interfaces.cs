@@ -28,7 +28,8 @@ namespace DalroTo.MMC.CoreUI.Types
       Ok = 0x0,
       FieldInvalid = 0x1,
       EntityNeedsValidation = 0x2,
-      GroupNeedsValidation = 0x4
+      GroupNeedsValidation = 0x4,
+      ValueNotUnique = 0x8
    }
 
    // Validates a property of a data entity object.

@@ -318,6 +318,10 @@ namespace DalroTo.MMC.CoreUI.UserControls
             return AddButton(null, buttonText, font, buttonImage);
         }
 
+        public virtual Button AddButton(string buttonText, Font font) => AddButton(null, buttonText, font, null);
+
+        public virtual Button AddButton(string uniqueControlName, string buttonText, Font font) => AddButton(uniqueControlName, buttonText, font, null);
+
         public virtual Button AddButton(string uniqueControlName, string buttonText, Font font, Image buttonImage)
         {
             // Name falls back to the text when no unique name is given, so two buttons with the

@@ -28,7 +28,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Filters {
                     state = (PrinterColorState)Enum.ToObject(typeof(PrinterColorState), source);
                 }
                 catch (Exception e) {
-                    DalroTo.MMC.CoreUI.Tools.Log.Err(e,
+                    Log.Err(e,
                         "Could not convert PrinterColorState to internal structure.",
                         "GetDisplayableValue");
                 }
@@ -72,7 +72,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Filters {
                         ((MappingGridViewImage)source).Hint);
                 }
                 catch (Exception e) {
-                    DalroTo.MMC.CoreUI.Tools.Log.Err(e,
+                    Log.Err(e,
                         "Could not convert data to PrinterColorState.",
                         "GetHintValue");
                 }

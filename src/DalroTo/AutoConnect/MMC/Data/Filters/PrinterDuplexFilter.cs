@@ -26,7 +26,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Filters {
                     state = (PrinterDuplexState)Enum.ToObject(typeof(PrinterDuplexState), source);
                 }
                 catch (Exception e) {
-                    DalroTo.MMC.CoreUI.Tools.Log.Err(e,
+                    Log.Err(e,
                         "Could not convert PrinterDuplexState to internal structure.",
                         "GetDisplayableValue");
                 }
@@ -69,7 +69,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Filters {
                         ((MappingGridViewImage)source).Hint);
                 }
                 catch (Exception e) {
-                    DalroTo.MMC.CoreUI.Tools.Log.Err(e,
+                    Log.Err(e,
                         "Could not convert data to PrinterDuplexState.",
                         "GetHintValue");
                 }

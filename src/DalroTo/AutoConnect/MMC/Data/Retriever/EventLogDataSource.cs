@@ -10,6 +10,9 @@ using DalroTo.MMC.AutoConnect.Data.Retriever;
 
 namespace DalroTo.AutoConnect.MMC.Data.Retriever
 {
+    // The bare name means the system event log; the event entity is Data.EventLog.
+    using EventLog = System.Diagnostics.EventLog;
+
     public class EventLogDataSource
     {
         public static EventLogList GetEventLogs(string serverName)
@@ -47,7 +50,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                 }
 
                 EventLogList result = new EventLogList();
-                result.EventLogs = new List<Types.EventLog>();
+                result.EventLogs = new List<Data.EventLog>();
                 foreach (EventLogEntry entry in el.Entries)
                 {
                     // Only entries from the AutoConnect source are parsed; others are ignored.
@@ -107,7 +110,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                                 }
                             }
 
-                            Types.EventLog log = new Types.EventLog()
+                            Data.EventLog log = new Data.EventLog()
                             {
                                 EventId = entry.InstanceId,
                                 Level = entry.EntryType,
@@ -240,7 +243,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                     }
                 }
                 // Entries are returned newest first.
-                result.EventLogs = new List<Types.EventLog>(result.EventLogs.OrderByDescending(e => e.DateAndTime).ToList());
+                result.EventLogs = new List<Data.EventLog>(result.EventLogs.OrderByDescending(e => e.DateAndTime).ToList());
                 return result;
             }
             catch (Exception ex)

@@ -165,7 +165,7 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
                 Log.Info("Found local user '{0}'.", strSIDName);
                 Groups.Add(strSIDName);
                 // A group whose SID cannot be resolved is skipped rather than failing the lookup.
-                foreach (object groupObject in user.Invoke("Groups")) {
+                foreach (object groupObject in (System.Collections.IEnumerable)user.Invoke("Groups")) {
                     DirectoryEntry localGroup = new DirectoryEntry(groupObject);
                     if (LookupName((byte[])localGroup.Properties[AD_SID][0], ref strSIDName)) {
                         Groups.Add(strSIDName);

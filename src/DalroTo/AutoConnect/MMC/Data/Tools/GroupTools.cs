@@ -132,7 +132,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
         /// name, compared case-sensitively. This is the shape that the create helpers below
         /// produce.
         /// </summary>
-        public static bool IsAutomaticallyCreatedGroup(TargetGroup group)
+        public static bool IsAutomaticallyCreatedGroup(this TargetGroup group)
         {
             return group?.Items.Count == 1 && group.Items.Single().TargetString == group.Name;
         }
@@ -252,7 +252,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
         #endregion
 
         #region delete groups
-        public static void RemoveGroupFromRoot<T>(RootEntity rootData, IGroup<T> data)
+        public static void RemoveGroupFromRoot<T>(this RootEntity rootData, IGroup<T> data)
         {
             if (data is ServerAddressGroup)
             {
@@ -318,7 +318,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
             return true;
         }
 
-        public static bool RenameServerAddressGroup(RootEntity rootData, string oldName, string newName)
+        public static bool RenameServerAddressGroup(this RootEntity rootData, string oldName, string newName)
         {
             if (oldName == newName || oldName == null || newName == null)
                 return false;
@@ -375,7 +375,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
 
         #region find usages of groups in the data model
 
-        public static IEnumerable<DataEntity> GetReferencesToServerAddressGroup(RootEntity rootData, ServerAddressGroup grp, bool bIgnoreSingleElementGroups)
+        public static IEnumerable<DataEntity> GetReferencesToServerAddressGroup(this RootEntity rootData, ServerAddressGroup grp, bool bIgnoreSingleElementGroups)
         {
             return GetReferencesToServerAddressGroup(rootData, grp.Name, bIgnoreSingleElementGroups);
         }
@@ -484,7 +484,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
         #endregion
 
         #region sync target groups with real printers
-        public static string ResyncCommentAndLocationForTargetGroups(RootEntity rootData, IEnumerable<TargetGroup> targetGroups, Func<bool> isCanceled)
+        public static string ResyncCommentAndLocationForTargetGroups(this RootEntity rootData, IEnumerable<TargetGroup> targetGroups, Func<bool> isCanceled)
         {
             // The returned value is the path of the protocol log file, whether the run finishes or
             // is canceled.

@@ -171,7 +171,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Tools
 
             // Copies the items first, so changes made to the group during the run do not affect
             // this loop.
-            var tsList = ServerAddressGroup.Items.Select(e => e.Clone()).ToList();
+            var tsList = ServerAddressGroup.Items.Select(e => e.Clone<ServerAddress>()).ToList();
 
             supervisor_.OnCurrentTaskChanged(ServerAddressGroup);
             foreach (var ts in tsList)

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using DalroTo.MMC.AutoConnect.Data.Models;
-using DalroTo.MMC.AutoConnect.Data.Retriever.Native;
+using DalroTo.AutoConnect.MMC.Data.Retriever.Native;
 using DalroTo.MMC.AutoConnect.Data.Tools;
-using static DalroTo.MMC.AutoConnect.Data.Retriever.Native.WinSpool;
+using static DalroTo.AutoConnect.MMC.Data.Retriever.Native.WinSpool;
 
 namespace DalroTo.MMC.AutoConnect.Data.Retriever
 {

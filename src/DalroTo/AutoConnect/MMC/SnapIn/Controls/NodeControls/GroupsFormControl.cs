@@ -545,7 +545,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                         }
                         catch (Exception ex)
                         {
-                            DalroTo.MMC.AutoConnect.Data.Tools.Log.Err(ex);
+                            Log.Err(ex);
                         }
                     },
                     () =>

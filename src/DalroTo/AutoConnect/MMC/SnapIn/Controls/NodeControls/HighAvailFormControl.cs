@@ -89,7 +89,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			btnAddGroup.Text = $" {Resources.CONTEXT_Group_Add}";
 
 			Dock = DockStyle.Fill;
-			Font = Constants.MappingGridViewConstants.DefaultFont;
+			Font = DalroTo.MMC.CoreUI.UserControls.Constants.MappingGridViewConstants.DefaultFont;
 			ReadOnly = false;
 
 			dirtyWarningPanel.DiscardButtonHandler = () => { UserInput_DiscardConfig(null); };
@@ -332,7 +332,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 				foreach (var s in g.Items)
 				{
-					if (s.Status == (int) ServerStatus.failed)
+					if (s.Status == (int) ServerStatus.Failed)
 					{
 						if (!_failedassigned)
 						{
@@ -343,7 +343,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 						failedServers++;
 					}
 
-					if (s.Status == (int) ServerStatus.suspicious)
+					if (s.Status == (int) ServerStatus.Suspicious)
 					{
 						if (!_suspassigned)
 						{
@@ -412,7 +412,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 		{
 			if (g != null)
 				foreach (var e in g.Items)
-					e.Status = (int) ServerStatus.uninitialized;
+					e.Status = (int) ServerStatus.Pending;
 		}
 
 		/// <summary>
@@ -748,7 +748,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 					group = new BindingSourceList(EntityDataType.ServerGroups, root).CreateNew() as DataEntity;
 				}
 
-				m_CurrentEditor = new GroupEditor(m_ParentNode.SnapInGlobals, EntityDataType.ServerGroups, root, bIsNewGroup? EditMode.Add : EditMode.Edit, group, PersistToDataSource);
+				m_CurrentEditor = new GroupEditor(m_ParentNode.SnapInGlobals, EntityDataType.ServerGroups, root, bIsNewGroup? EditMode.New : EditMode.Edit, group, PersistToDataSource);
 				// Grids created inside the editor get live status too.
 				m_CurrentEditor.GridControlCreated += (s, e) =>
 				{
@@ -973,7 +973,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 				
 				// If any server in the group still has an uninitialized status, the start is
 				// delayed and a marquee is shown until statuses arrive.
-				if (group?.Items?.Any(e => e.Status == (int)ServerStatus.uninitialized) == true)
+				if (group?.Items?.Any(e => e.Status == (int)ServerStatus.Pending) == true)
 				{
 					bDelay = true;
 					m_waitForm.TaskDescription = Resources.MESSAGE_WaitingForPrintServerStatus;
@@ -1078,7 +1078,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 		public bool ShouldStopAction(ServerAddress failingServer)
 		{
 			// True for a null server or any status other than failed or suspicious.
-			return failingServer == null || (failingServer.Status != (int)ServerStatus.failed && failingServer.Status != (int)ServerStatus.suspicious);
+			return failingServer == null || (failingServer.Status != (int)ServerStatus.Failed && failingServer.Status != (int)ServerStatus.Suspicious);
 		}
 		#endregion
 
@@ -1109,14 +1109,12 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			foreach (MenuItem mi in sender.MenuItems)
 			{
 				// Every sub-item Tag must be a ServerStatus, or this cast throws.
-				if (((ServerStatus) mi.Tag) == ServerStatus.primary)
+				if (((ServerStatus) mi.Tag) == ServerStatus.Ok)
 				{
-					// Primary stays available unless the server failed because of a malformed
-					// hostname, an unknown hostname or no shared box. Other failure reasons still
-					// allow it.
-					mi.Enabled = (item.Status != (int) ServerStatus.failed) || (item.FailedStatusReason != (int) ServerAddress.ServerFailedReason.malformed_hostname &&
-																				 item.FailedStatusReason != (int)ServerAddress.ServerFailedReason.unknown_hostname &&
-																				 item.FailedStatusReason != (int) ServerAddress.ServerFailedReason.no_shared_box);
+					// Ok stays available unless the server failed because it could not be reached
+					// by its name or its spooler check failed. Other failure reasons still allow it.
+					mi.Enabled = (item.Status != (int) ServerStatus.Failed) || (item.FailedStatusReason != (int) FailResaon.ConnectionFailed &&
+																				 item.FailedStatusReason != (int) FailResaon.SpoolerCheck);
 				}
 			}
 		}

@@ -606,7 +606,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                 // sections.
                 if (item is FilterKeyAttribute fkItem && fkItem.Key != "FullAccessDetails")
                 {
-                    if (fkItem.FilterType != typeof(SearchFilters.BooleanSearchFilter))
+                    if (fkItem.FilterType != typeof(Data.SearchFilters.BooleanSearchFilter))
                     {
                         retVal = $"{retVal}\t{fkItem.Key}{Environment.NewLine}";
                     }
@@ -618,7 +618,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			foreach (var item in props)
 			{
                 // Second section: bitmask keys and boolean filter keys only.
-                if (!(item is BitmaskFilterKeyAttribute) && !(item is FilterKeyAttribute boolItem && boolItem.FilterType == typeof(SearchFilters.BooleanSearchFilter)))
+                if (!(item is BitmaskFilterKeyAttribute) && !(item is FilterKeyAttribute boolItem && boolItem.FilterType == typeof(Data.SearchFilters.BooleanSearchFilter)))
                     continue;
 
                 if (item is FilterKeyAttribute) {

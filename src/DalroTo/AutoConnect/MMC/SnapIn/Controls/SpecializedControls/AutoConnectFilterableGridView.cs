@@ -18,6 +18,7 @@ using DalroTo.MMC.CoreUI.Types;
 using DalroTo.MMC.CoreUI.UserControls;
 using DalroTo.MMC.CoreUI.UserControls.Constants;
 using ButtonState = System.Windows.Forms.ButtonState;
+using ContainerExtensions = DalroTo.MMC.CoreUI.Tools.ContainerExtensions;
 
 namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
 {

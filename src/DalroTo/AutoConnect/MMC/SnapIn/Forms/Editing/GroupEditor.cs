@@ -829,7 +829,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         var hti = (target as AutoConnectMappingGridView)?.HitTest(args.X, args.Y);
         // Clicks outside a cell or on the header row never open the menu. For grids other than
         // AutoConnectMappingGridView, hti is null and every click passes.
-        bool invalidClick = (hti != null && hti.Type != DataGridView.HitTestType.Cell) || hti?.RowIndex == -1;
+        bool invalidClick = (hti != null && hti.Type != DataGridViewHitTestType.Cell) || hti?.RowIndex == -1;
         if (invalidClick)
           return;
 

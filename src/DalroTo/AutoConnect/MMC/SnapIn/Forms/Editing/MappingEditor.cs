@@ -749,7 +749,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
             if ((filter != null) && (root != null))
             {
-                foreach (var entity in (filter.GetFiltersBackingData(root) ?? new DataEntity[] {}))
+                foreach (DataEntity entity in (filter.GetFiltersBackingData(root) ?? new DataEntity[] {}))
                 {
                     if ((DataEntity.GetPropertyValue(entity, entity.GetReferencePropertyName()) as string) != null)
                     {

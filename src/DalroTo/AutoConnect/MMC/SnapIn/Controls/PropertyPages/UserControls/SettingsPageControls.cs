@@ -1,0 +1,104 @@
+using System.Windows.Forms;
+using DalroTo.MMC.CoreUI.UserControls.Constants;
+
+namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
+{
+    /// <summary>
+    /// A page of plain settings controls, one below the other; each control's name (after its
+    /// lower-case prefix) is the one the settings' WmiControlMapping names, and its text the
+    /// display name of the setting.
+    /// </summary>
+    public abstract class SettingsPageControl : DataBindablePageControl
+    {
+        private readonly FlowLayoutPanel panel_ = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
+
+        protected SettingsPageControl(IPropertyPageDataSource dataSource)
+            : base(dataSource)
+        {
+            Font = MappingGridViewConstants.DefaultFont;
+            Controls.Add(panel_);
+        }
+
+        protected void AddCaption(string text) => panel_.Controls.Add(new Label { Text = text, AutoSize = true, Font = new System.Drawing.Font(Font, System.Drawing.FontStyle.Bold), Margin = new Padding(3, 10, 3, 3) });
+
+        /// <summary>Radio buttons that belong together, in a group of their own.</summary>
+        protected void AddChoices(params RadioButton[] choices)
+        {
+            var group = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, WrapContents = false };
+            foreach (RadioButton choice in choices)
+            {
+                choice.AutoSize = true;
+                group.Controls.Add(choice);
+            }
+            panel_.Controls.Add(group);
+        }
+
+        protected void AddControl(Control control, string label = null)
+        {
+            if (label != null)
+                panel_.Controls.Add(new Label { Text = label, AutoSize = true });
+            if (control is CheckBox)
+                control.AutoSize = true;
+            panel_.Controls.Add(control);
+        }
+
+        protected static string DisplayName(Data.Binding.AutoConnectWmiPropertyType setting) => Types.Helpers.GetDisplayName(setting);
+    }
+
+    /// <summary>Whether AutoConnect sets the default printer, and by which rule.</summary>
+    public class DefaultPrinterPageControl : SettingsPageControl
+    {
+        public override PropertyPageType PropertyPageType => PropertyPageType.DefaultPrinter;
+
+        public DefaultPrinterPageControl(IPropertyPageDataSource dataSource)
+            : base(dataSource)
+        {
+            AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.AutoConnectDefaultPrinter));
+            AddChoices(new RadioButton { Name = "rbDefaultYes", Text = Data.Resources.ResourceManager.GetString("VALUE_Yes") },
+                new RadioButton { Name = "rbDefaultNo", Text = Data.Resources.ResourceManager.GetString("VALUE_No") });
+            AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.DefaultPrinter));
+            AddChoices(new RadioButton { Name = "rbRuleAdmin", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_UserDbPreference") },
+                new RadioButton { Name = "rbRuleAdminMap", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_MAPPreference") });
+            AddControl(new CheckBox { Name = "cbRuleUserDb", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_ClientPreference") });
+            AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.AutoSaveUserBasedSettings));
+            AddControl(new CheckBox { Name = "cbAutoSaveUserSettings", Text = DisplayName(Data.Binding.AutoConnectWmiPropertyType.AutoSaveUserBasedSettings) });
+            AddControl(new CheckBox { Name = "cbRestoreSettingsFromDb", Text = DisplayName(Data.Binding.AutoConnectWmiPropertyType.RestoreUserDevmode) });
+        }
+    }
+
+    /// <summary>How created printers are named, who may manage them and what they take from the client.</summary>
+    public class PrinterNamingPageControl : SettingsPageControl
+    {
+        public override PropertyPageType PropertyPageType => PropertyPageType.Printers;
+
+        public PrinterNamingPageControl(IPropertyPageDataSource dataSource)
+            : base(dataSource)
+        {
+            AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.PrinterNameContains));
+            AddChoices(new RadioButton { Name = "rbNameClient", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientName") },
+                new RadioButton { Name = "rbNameIP", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientIPAddress") },
+                new RadioButton { Name = "rbNameIpOrName", Text = $"{Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientIPAddress")} / {Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientName")}" },
+                new RadioButton { Name = "rbNameSessionId", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_SessionId") });
+            AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.UserAccessRights));
+            AddChoices(new RadioButton { Name = "rbRightsDoc", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterAccessRigths_Document") },
+                new RadioButton { Name = "rbRightsDocAndPrn", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterAccessRigths_PrinterAndDocument") });
+            AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.InheritClientPrinterSettings));
+            AddControl(new CheckBox { Name = "cbInherit", Text = DisplayName(Data.Binding.AutoConnectWmiPropertyType.InheritClientPrinterSettings) });
+            AddControl(new CheckBox { Name = "cbCommentsAndLoc", Text = DisplayName(Data.Binding.AutoConnectWmiPropertyType.ShowClientPrnComment) });
+        }
+    }
+
+    /// <summary>When a print server counts as failed, and whether printers are then remapped.</summary>
+    public class HighAvailabilityPageControl : SettingsPageControl
+    {
+        public override PropertyPageType PropertyPageType => PropertyPageType.HighAvailability;
+
+        public HighAvailabilityPageControl(IPropertyPageDataSource dataSource)
+            : base(dataSource)
+        {
+            AddControl(new NumericUpDown { Name = "numMaxAllowedFailedMappings", Maximum = 1000 }, DisplayName(Data.Binding.AutoConnectWmiPropertyType.HighAvailFailThreshold));
+            AddControl(new NumericUpDown { Name = "numFailDetectTimeOut", Maximum = 3600 }, DisplayName(Data.Binding.AutoConnectWmiPropertyType.HighAvailFailDetectTimeOut));
+            AddControl(new CheckBox { Name = "cbAutoReconnPrnSrv", Text = DisplayName(Data.Binding.AutoConnectWmiPropertyType.HighAvailAutoRemapOnFailure) });
+        }
+    }
+}
