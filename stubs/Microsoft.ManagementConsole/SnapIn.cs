@@ -29,7 +29,8 @@ namespace Microsoft.ManagementConsole
 
 		public bool InvokeRequired => Window != null && Window.InvokeRequired;
 
-		public object Invoke(Delegate method) => Window != null ? Window.Invoke(method) : method.DynamicInvoke();
+		/// <summary>Runs on the console's thread; before the window exists, on the caller's.</summary>
+		public object Invoke(Delegate method) => Window != null && Window.IsHandleCreated ? Window.Invoke(method) : method.DynamicInvoke();
 
 		protected virtual void OnInitialize() { }
 

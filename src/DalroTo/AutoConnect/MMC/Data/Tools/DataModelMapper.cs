@@ -127,6 +127,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
                     // The nested target list maps through the Target binding above.
                     o.Bind(src => src.Targets, dst => dst.Targets);
                 });
+            // The way back, for ToModel; the members map by name and through the converters above.
+            TinyMapper.Bind<RootEntity, DalroTo.MMC.AutoConnect.Data.Models.RootEntity>();
         }
 
         /// <summary>
