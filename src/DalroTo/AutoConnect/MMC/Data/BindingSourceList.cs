@@ -683,11 +683,22 @@ namespace DalroTo.AutoConnect.MMC.Data
         }
 
 
+        private PropertyDescriptorCollection itemProperties_;
+
+        /// <summary>
+        /// Built once a list: Mono's grid cells ask for the item properties on every value they
+        /// read.
+        /// </summary>
+        public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+        {
+            return itemProperties_ ?? (itemProperties_ = BuildItemProperties(listAccessors));
+        }
+
         /// <summary>
         /// Column descriptors come from a type descriptor built on the source root, so columns can
         /// depend on the parent entity as well as on the row type.
         /// </summary>
-        public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+        private PropertyDescriptorCollection BuildItemProperties(PropertyDescriptor[] listAccessors)
         {
 
 

@@ -628,7 +628,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                         AutoConnectSettingsTools.GetAutoConnectConfigurationFilePath(parentNode_.SnapInGlobals.DataSource);
 
                         // Check if self service is enabled
-                        var isPrintMarketEnabled = (bool)(parentNode_.SnapInGlobals.DataSource.GetValue("PrinterSelfService", ClassType.Default) ?? false);
+                        var isPrintMarketEnabled = Convert.ToBoolean(parentNode_.SnapInGlobals.DataSource.GetValue("PrinterSelfService", ClassType.Default) ?? false);
 
                         var newCheckbox = new CheckBox();
                         if (isPrintMarketEnabled)

@@ -895,9 +895,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 		private void AddServerGroup(RootEntity root, ServerAddressGroup serverGroup)
 		{
 			// variables
+			// A DataGridView that sizes itself lays out and repaints without end on Mono; the grid
+			// fills its panel anyway.
 			var grid = new AutoConnectMappingGridView(m_ParentNode.SnapInGlobals)
 			{
-				AutoSize = true, SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = false, Editable = false, Name = serverGroup.Name
+				AutoSize = Type.GetType("Mono.Runtime") == null, SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = false, Editable = false, Name = serverGroup.Name
 			};
 
 			// edit grid
