@@ -45,7 +45,7 @@ namespace MmcConsole
 		{
 			SnapIn = snapIn;
 			Text = "Console Root - " + snapIn.GetType().Name;
-			ClientSize = new Size(1000, 700);
+			ClientSize = new Size(1200, 760);
 			snapIn.Window = this;
 			snapIn.Console.Owner = this;
 			tree_.ImageList = snapIn.ImageList;
@@ -122,6 +122,7 @@ namespace MmcConsole
 		{
 			actionsPanel_.Controls.Clear();
 			properties_.Enabled = SelectedNode != null && SelectedNode.EnabledStandardVerbs.HasFlag(StandardVerbs.Properties);
+			actionsPanel_.Visible = View?.ActionsPaneItems.Count > 0;
 			if (View == null)
 				return;
 			foreach (var item in View.ActionsPaneItems)

@@ -712,7 +712,9 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			foreach (var column in Columns.OfType<DataGridViewColumn>())
 			{
 				// Naming columns after their bound property lets them be found by property name
-				// once bound.
+				// once bound. Mono shows a column's name as its header until a header is set, so the
+				// header (the display name) is set first.
+				column.HeaderText = column.HeaderText;
 				column.Name = column.DataPropertyName;
 			}
 		}
