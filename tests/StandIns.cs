@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC;
+using DalroTo.AutoConnect.MMC.Data;
+using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
+using DalroTo.MMC.CoreUI.Tools;
 using Microsoft.ManagementConsole;
 using MmcConsole;
 using Xunit;
@@ -23,6 +26,8 @@ namespace QUAVINIX.Tests
 			Root = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
 			Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample"), Root);
 			Environment.SetEnvironmentVariable("STANDIN_ROOT", Root);
+			// Layouts kept per user from earlier tests would change what a view shows.
+			Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\DalroTo", false);
 		}
 
 		protected string Root { get; }
@@ -45,6 +50,26 @@ namespace QUAVINIX.Tests
 
 		protected static T Node<T>(ConsoleHost host) where T : ScopeNode => host.Nodes.OfType<T>().First();
 
+		/// <summary>
+		/// Shows the host and selects the node of that name; returns the view's control once its
+		/// grids have their data.
+		/// </summary>
+		protected static Control Select(ConsoleHost host, string nodeName)
+		{
+			if (!host.Visible)
+				host.Show();
+			host.SelectNode(host.Nodes.First(n => n.DisplayName == nodeName));
+			Control view = host.View.Control;
+			WaitFor(() => Grids(view).Any() && Grids(view).All(g => g.Initialized && g.DataSource != null));
+			return view;
+		}
+
+		protected static IEnumerable<AutoConnectMappingGridView> Grids(Control view) =>
+			view.ControlsRecursive().OfType<AutoConnectMappingGridView>();
+
+		protected static IEnumerable<DataEntity> Rows(DataGridView grid) =>
+			grid.Rows.Cast<DataGridViewRow>().Select(r => r.DataBoundItem).OfType<DataEntity>();
+
 		/// <summary>Lets the window's queued work (DoAsync's UI half) run until the condition holds.</summary>
 		protected static void WaitFor(Func<bool> condition, int seconds = 20)
 		{
@@ -56,6 +81,25 @@ namespace QUAVINIX.Tests
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(20);
 			}
+		}
+
+		/// <summary>Runs the window's messages and timers for a while.</summary>
+		protected static void Pump(int milliseconds)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			while (DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+
+		/// <summary>A click of the mouse on a control, as its MouseClick and Click events see it.</summary>
+		protected static void Click(Control control)
+		{
+			var args = new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0);
+			typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
+			typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
 		}
 
 		public virtual void Dispose()

@@ -65,6 +65,44 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
         {
             base.OnColumnAdded(e);
             e.Column.SortMode = bSortable_ ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
+            visible_[e.Column] = e.Column.Visible;
+        }
+
+        private readonly Dictionary<DataGridViewColumn, bool> visible_ = new Dictionary<DataGridViewColumn, bool>();
+
+        protected override void OnColumnRemoved(DataGridViewColumnEventArgs e)
+        {
+            base.OnColumnRemoved(e);
+            visible_.Remove(e.Column);
+        }
+
+        /// <summary>
+        /// Mono's grid reports no column shown or hidden: a column only invalidates the grid then,
+        /// and its own state events name other columns. There the columns whose visibility changed
+        /// are found on each invalidation and reported as on Windows.
+        /// </summary>
+        protected override void OnColumnStateChanged(DataGridViewColumnStateChangedEventArgs e)
+        {
+            if (Type.GetType("Mono.Runtime") != null && (e.StateChanged & DataGridViewElementStates.Visible) != 0)
+                ReportVisibilityChanges();
+            else
+                base.OnColumnStateChanged(e);
+        }
+
+        protected override void OnInvalidated(InvalidateEventArgs e)
+        {
+            base.OnInvalidated(e);
+            if (Type.GetType("Mono.Runtime") != null)
+                ReportVisibilityChanges();
+        }
+
+        private void ReportVisibilityChanges()
+        {
+            foreach (DataGridViewColumn column in Columns.Cast<DataGridViewColumn>().Where(c => !visible_.TryGetValue(c, out bool bVisible) || bVisible != c.Visible).ToList())
+            {
+                visible_[column] = column.Visible;
+                base.OnColumnStateChanged(new DataGridViewColumnStateChangedEventArgs(column, DataGridViewElementStates.Visible));
+            }
         }
 
         protected override void OnColumnVisibilityChange(object sender, DataGridViewColumnStateChangedEventArgs args)
