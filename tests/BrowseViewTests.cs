@@ -35,6 +35,9 @@ namespace QUAVINIX.Tests
 				Control view = Select(host, "Dynamic printer matrix");
 				AutoConnectMappingGridView grid = Grids(view).Single();
 				Assert.Single(Rows(grid));
+				string help = view.ControlsRecursive().OfType<AutoConnectFilterableGridView>().Single().HelpText;
+				Assert.Contains("Client", help);
+				Assert.Contains("Win", help);
 				Assert.Contains(view.ControlsRecursive().OfType<Label>(), l => l.Text == "1 rows");
 				Pump(300);
 				Assert.False(Node<MainNode>(host).DataGetter.Dirty);
@@ -90,6 +93,23 @@ namespace QUAVINIX.Tests
 				Assert.Equal(333, GridOf(view, "collapseIp").Columns["Comment"].Width);
 				Assert.True(view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == "collapseTargets").Collapsed);
 			}
+		}
+
+		[Fact]
+		public void SavesTheTablesAsAnExportFileFromTheDirtyPanel()
+		{
+			string export = System.IO.Path.Combine(Root, "tables.2");
+			using (var dialogs = new Dialogs { FilePath = export })
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Map additional printers");
+				Grids(view).Single().Columns["MacAddress"].Visible = true;
+				view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnSaveAs").PerformClick();
+			}
+			string xml = DalroTo.MMC.AutoConnect.Data.Retriever.Compressed.FromCompressed(System.IO.File.ReadAllBytes(export), DalroTo.MMC.AutoConnect.Data.Retriever.Compressed.DecompressType.Zlib).ToString();
+			var tables = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(xml);
+			Assert.Equal("OfficePrinters", tables.MapList.Single().TargetGroupReference);
+			Assert.Equal(1, tables.FilterMapList.Single().MacAddress);
 		}
 
 		[Fact]

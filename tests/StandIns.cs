@@ -102,6 +102,45 @@ namespace QUAVINIX.Tests
 			typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
 		}
 
+		/// <summary>
+		/// Answers the modal dialogs the code opens while it is alive, as a user would: a file
+		/// dialog gets FilePath and its Save/Open button; a message box is recorded and answered
+		/// with the button of Answer (OK by default).
+		/// </summary>
+		protected sealed class Dialogs : IDisposable
+		{
+			private readonly Timer timer_ = new Timer { Interval = 200 };
+
+			public Dialogs()
+			{
+				timer_.Tick += (s, e) => Answer();
+				timer_.Start();
+			}
+
+			public string FilePath { get; set; }
+			public DialogResult Reply { get; set; } = DialogResult.OK;
+			public List<string> Messages { get; } = new List<string>();
+
+			private void Answer()
+			{
+				foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+				{
+					if (form.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && FilePath != null)
+					{
+						form.ControlsRecursive().OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).Last().Text = FilePath;
+						form.ControlsRecursive().OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+					}
+					else if (form.GetType().Name == "MessageBoxForm")
+					{
+						Messages.Add(form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form) as string);
+						form.ControlsRecursive().OfType<Button>().First(b => b.DialogResult == Reply).PerformClick();
+					}
+				}
+			}
+
+			public void Dispose() => timer_.Dispose();
+		}
+
 		public virtual void Dispose()
 		{
 			try { Directory.Delete(Root, true); } catch (IOException) { }
