@@ -83,6 +83,15 @@ namespace QUAVINIX.Tests
 			}
 		}
 
+		/// <summary>Types a value into a grid's cell: begins the edit, enters the text, ends the edit.</summary>
+		protected static void Type(DataGridView grid, int row, string column, string value)
+		{
+			grid.CurrentCell = grid.Rows[row].Cells[column];
+			grid.BeginEdit(true);
+			grid.EditingControl.Text = value;
+			grid.EndEdit();
+		}
+
 		/// <summary>Runs the window's messages and timers for a while.</summary>
 		protected static void Pump(int milliseconds)
 		{
@@ -117,8 +126,13 @@ namespace QUAVINIX.Tests
 				timer_.Start();
 			}
 
+			private readonly HashSet<Form> handled_ = new HashSet<Form>();
+
 			public string FilePath { get; set; }
 			public DialogResult Reply { get; set; } = DialogResult.OK;
+
+			/// <summary>Called once for each other modal form that opens, e.g. an editor.</summary>
+			public Action<Form> OnForm { get; set; }
 			public List<string> Messages { get; } = new List<string>();
 
 			private void Answer()
@@ -133,7 +147,26 @@ namespace QUAVINIX.Tests
 					else if (form.GetType().Name == "MessageBoxForm")
 					{
 						Messages.Add(form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form) as string);
-						form.ControlsRecursive().OfType<Button>().First(b => b.DialogResult == Reply).PerformClick();
+						// Mono's message box buttons carry no DialogResult; they are known by their text.
+						var buttons = form.ControlsRecursive().OfType<Button>().ToDictionary(b => b.Text.Replace("&", ""));
+						buttons[buttons.ContainsKey(Reply.ToString()) ? Reply.ToString() : "Yes"].PerformClick();
+					}
+					else if (form.Modal && OnForm != null && handled_.Add(form))
+					{
+						// Run from the form's own message loop, so that dialogs it opens in turn
+						// are answered by later ticks.
+						form.BeginInvoke(new MethodInvoker(() =>
+						{
+							try
+							{
+								OnForm(form);
+							}
+							catch (Exception e)
+							{
+								Messages.Add(e.ToString());
+								form.Close();
+							}
+						}));
 					}
 				}
 			}

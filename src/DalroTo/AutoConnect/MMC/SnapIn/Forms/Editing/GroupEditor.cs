@@ -275,6 +275,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
       var complexControl = hints?.GetComplexControl(type, RootEntity as RootEntity, dataSet, this);
       if (complexControl != null)
       {
+        // Mono reads no row styles from the form's resources, so the rows up to this one get
+        // default ones there.
+        while (tableLayoutPanel.RowStyles.Count < 2)
+          tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
         tableLayoutPanel.RowStyles[1].Height = 85;
         tableLayoutPanel.RowStyles[1].SizeType = SizeType.Absolute;
         tableLayoutPanel.Controls.Add(complexControl, 0, 1);
