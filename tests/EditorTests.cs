@@ -76,5 +76,105 @@ namespace QUAVINIX.Tests
 				Assert.False(Node<MainNode>(host).DataGetter.Dirty);
 			}
 		}
+
+		private static void SelectRow(DataGridView grid, System.Func<object, bool> match)
+		{
+			DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().First(r => match(r.DataBoundItem));
+			grid.ClearSelection();
+			grid.CurrentCell = row.Cells.Cast<DataGridViewCell>().First(c => c.Visible);
+			row.Selected = true;
+		}
+
+		[Fact]
+		public void CreatesAPrinterGroupWithPrintersPickedFromTheServer()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				dialogs.OnForm = form =>
+				{
+					if (form is GroupEditor)
+					{
+						form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Name").Text = "Floor1";
+						form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "{AF50C405-C6EC-40DD-BB32-3CAA8F445DBF}").Text = "PRINTSRV01";
+						form.ControlsRecursive().OfType<Button>().First(b => b.Name == "{3B7A585B-B852-4356-9B21-C95B91CCFDC2}").PerformClick();
+						form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+					}
+					else
+					{
+						WaitFor(() => form.ControlsRecursive().OfType<AutoConnectMappingGridView>().Single().RowCount == 5);
+						foreach (Printer printer in Rows(form.ControlsRecursive().OfType<AutoConnectMappingGridView>().Single()).Cast<Printer>().Where(p => p.Name == "HP-Office" || p.Name == "Kyocera-Lab"))
+							printer.Selected = true;
+						form.ControlsRecursive().OfType<Button>().First(b => b.Text == "OK").PerformClick();
+					}
+				};
+				ClickGroupButton(view, "collapseTargets", "Add group");
+				Publish(view);
+			}
+			var floor = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).TargetList.Single(g => g.Name == "Floor1");
+			Assert.Equal(new[] { "HP-Office", "Kyocera-Lab" }, floor.Targets.Select(t => t.SessionPrinterName));
+			Assert.Equal(new[] { 1, 0 }, floor.Targets.Select(t => t.Color));
+			Assert.Equal("Room 101", floor.Targets[0].PrinterLocation);
+		}
+
+		[Fact]
+		public void RemovesOnlyGroupsNothingRefersTo()
+		{
+			File.WriteAllText(DatabaseFile, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(DatabaseFile), "<MapList>.*</MapList>", "<MapList />", System.Text.RegularExpressions.RegexOptions.Singleline));
+			using (var dialogs = new Dialogs { Reply = DialogResult.Yes })
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				var grid = view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == "collapseIp").ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
+				SelectRow(grid, g => ((AddressRangeGroup)g).Name == "Office");
+				ClickGroupButton(view, "collapseIp", "Remove group");
+				Assert.Contains("Dynamic printer matrix", dialogs.Messages.Single());
+				Assert.False(Node<MainNode>(host).DataGetter.Dirty);
+
+				SelectRow(grid, g => ((AddressRangeGroup)g).Name == "Lab");
+				ClickGroupButton(view, "collapseIp", "Remove group");
+				Assert.Equal("Remove \"Lab\"?", dialogs.Messages.Last());
+				Assert.True(Node<MainNode>(host).DataGetter.Dirty);
+				Assert.DoesNotContain(Node<MainNode>(host).DataGetter.Instance.AddressRangeList, g => g.Name == "Lab");
+			}
+		}
+
+		[Fact]
+		public void SyncsCommentsAndLocationsFromThePrintServer()
+		{
+			string printers = Path.Combine(Root, "PRINTSRV01", "printers");
+			File.WriteAllText(printers, File.ReadAllText(printers).Replace("Colour\tRoom 101", "Colour A4\tRoom 102"));
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				var grid = view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == "collapseTargets").ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
+				SelectRow(grid, g => true);
+				ClickGroupButton(view, "collapseTargets", "Sync comments and locations");
+				WaitFor(() => dialogs.Messages.Any());
+				Target target = Node<MainNode>(host).DataGetter.Instance.TargetList.Single().Targets.First();
+				Assert.Equal("Colour A4", target.PrinterComment);
+				Assert.Equal("Room 102", target.PrinterLocation);
+				string log = dialogs.Messages.Single().Substring("Synchronisation completed. The log is in ".Length).TrimEnd('.');
+				Assert.Contains("Found printer for target: 'HP-Office'", File.ReadAllText(log));
+			}
+		}
+
+		[Fact]
+		public void WritesTheSelfServiceGroupingFlagToTheServersRegistry()
+		{
+			string settings = Path.Combine(Root, "PRINTSRV01", "wmi", "root", "DalroTo", "TPAutoConnSvc.xml");
+			File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"PrinterSelfService\" type=\"System.UInt32\">0<", "\"PrinterSelfService\" type=\"System.UInt32\">1<"));
+			Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\DalroTo\TPSelfService", false);
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				Assert.Equal(1, Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\DalroTo\TPSelfService", "IsGroupingEnabled", null));
+				var box = view.ControlsRecursive().OfType<CheckBox>().Single(c => c.Text == "Show in printer self-service");
+				Click(box);
+				Assert.Equal(0, Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\DalroTo\TPSelfService", "IsGroupingEnabled", null));
+			}
+		}
 	}
 }

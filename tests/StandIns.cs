@@ -149,7 +149,7 @@ namespace QUAVINIX.Tests
 						Messages.Add(form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(form) as string);
 						// Mono's message box buttons carry no DialogResult; they are known by their text.
 						var buttons = form.ControlsRecursive().OfType<Button>().ToDictionary(b => b.Text.Replace("&", ""));
-						buttons[buttons.ContainsKey(Reply.ToString()) ? Reply.ToString() : "Yes"].PerformClick();
+						buttons[new[] { Reply.ToString(), "OK", "Yes" }.First(buttons.ContainsKey)].PerformClick();
 					}
 					else if (form.Modal && OnForm != null && handled_.Add(form))
 					{

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using DalroTo.MMC.AutoConnect.Data.Models;
+using DalroTo.AutoConnect.MMC.Data.EditorSelectionHelpers;
 using DalroTo.AutoConnect.MMC.Data.Retriever.Native;
 using DalroTo.MMC.AutoConnect.Data.Tools;
 using static DalroTo.AutoConnect.MMC.Data.Retriever.Native.WinSpool;
 
 namespace DalroTo.MMC.AutoConnect.Data.Retriever
 {
-    public class TemplateDataSource
+    public class TemplateDataSource : ISelectionHelperDataSource
     {
         /// <summary>
         /// Printers whose names contain this marker are templates. The template name is the text
@@ -110,7 +111,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
                     // ByRef to a structure. We know what we want to process here and we make sure that everything works.
                     // The editor complains otherwise.
                     T element = (T)Marshal.PtrToStructure(new IntPtr(parseElement), typeof(T));
-                    parseElement += Marshal.SizeOf(typeof(PrinterInfo2));
+                    parseElement += Marshal.SizeOf(typeof(T));
                     if (element is PrinterInfo2)
                     {
                         var info2 = element as PrinterInfo2;
@@ -121,8 +122,8 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
                             if (index >= 0)
                                 info2.pPrinterName = info2.pPrinterName.Substring(index + 1);
                         }
-                        printers.Add(element);
                     }
+                    printers.Add(element);
                 }
                 return printers.ToArray();
             }
@@ -191,6 +192,12 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
 
             return null;
         }
+
+        /// <summary>
+        /// The templates as the editors offer them for selection.
+        /// </summary>
+        public IEnumerable<DalroTo.AutoConnect.MMC.Data.DataEntity> GetSelectionHelperData() =>
+            GetTemplates()?.Select(t => new DalroTo.AutoConnect.MMC.Data.PrinterTemplate { Name = t.Name, Driver = t.Driver, Ports = t.Ports, Comment = t.Comment, SupportedPortType = t.ThinPort });
 
         /// <summary>
         /// Returns true only when every non-null template port is in thinPorts. An empty template
