@@ -230,6 +230,13 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                                                     Image = Resources.dpm_import.ToBitmap(),
                                                     Margin = new Padding(0, 13, 0, 3), Height=30,Width=30  };
 
+            // The CSV export beside the import it mirrors.
+            Button btnExportDpm =   new Button() {  Name = "{5E6D2A41-3C7B-4F09-8A12-9B0C4D7E6F31}",
+                                                    FlatAppearance = { BorderSize = 0 },
+                                                    FlatStyle = FlatStyle.Flat,
+                                                    Image = Resources.dpm_import.ToBitmap(),
+                                                    Margin = new Padding(0, 13, 0, 3), Height=30,Width=30  };
+
             // add a "Special" button, maybe even call it "Special" only if the type is dpm
             Button btnAddSpecial = null;
 
@@ -260,6 +267,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
             this.SetupToolTip(btnMoveUp, string.Format("{0} {1}", Resources.TOOLTIP_Button_MoveRowUp, this.GenerateUserReadableMnemonicString(btnMoveUp)));
             this.SetupToolTip(btnMoveDown, string.Format("{0} {1}", Resources.TOOLTIP_Button_MoveRowDown, this.GenerateUserReadableMnemonicString(btnMoveDown)));
             this.SetupToolTip(btnImportDpm, string.Format("{0} {1}", Resources.TOOLTIP_Button_ImportDPM, this.GenerateUserReadableMnemonicString(btnImportDpm)));
+            this.SetupToolTip(btnExportDpm, Resources.FILEDIALOG_ExportFile);
 
             // assign button actions
             btnInsertAbove.Click += ((object sender, EventArgs args) =>
@@ -292,6 +300,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                 this.UserInteraction_ImportSettings();
             });
 
+            btnExportDpm.Click += ((object sender, EventArgs args) =>
+            {
+                this.UserInteraction_ExportSettings();
+            });
+
             if (btnAddSpecial != null)
             {
                 hotkeyButtons_[Keys.T | Keys.Alt] = btnAddSpecial;
@@ -309,11 +322,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
             // add controls and overall properties
             if (btnAddSpecial == null)
             {
-                flow.Controls.AddRange(new Control[] { btnInsertBelow, btnInsertAbove, btnDeleteRow, btnMoveUp, btnMoveDown, btnImportDpm });
+                flow.Controls.AddRange(new Control[] { btnInsertBelow, btnInsertAbove, btnDeleteRow, btnMoveUp, btnMoveDown, btnImportDpm, btnExportDpm });
             }
             else
             {
-                flow.Controls.AddRange(new Control[] { btnInsertBelow, btnInsertAbove, btnDeleteRow, btnMoveUp, btnMoveDown, btnAddSpecial, btnImportDpm });
+                flow.Controls.AddRange(new Control[] { btnInsertBelow, btnInsertAbove, btnDeleteRow, btnMoveUp, btnMoveDown, btnAddSpecial, btnImportDpm, btnExportDpm });
             }
 
             parent.AddCustomPanel(flow);
@@ -335,6 +348,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         {
             base.OnCreateControl();
             this.gridView.GridControl.ApplyDataSource(this.DataType, this.DataSource, true);
+            // rows added, removed or moved and edited cells make the editor dirty, so Apply persists them
+            ((BindingSourceList)this.gridView.GridControl.DataSource).BackingDataListChanged += (sender, args) => this.Dirty = true;
+            this.gridView.GridControl.CellValueChanged += (sender, args) => this.Dirty = true;
             this.SelectRowAndColumn(this.SelectedRow, this.SelectedColumn);
         }
 
@@ -1372,7 +1388,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                 return;
             }
 
-            // delete all rows
+            // delete all rows; Mono's grid leaves the current cell of a cleared list and fails, so none is current
+            this.gridView.GridControl.CurrentCell = null;
             (this.gridView.GridControl.DataSource as BindingSourceList)?.Clear();
 
             using (System.IO.StreamReader stream = System.IO.File.OpenText(ofd.FileName))

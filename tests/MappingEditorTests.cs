@@ -1,0 +1,53 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DalroTo.AutoConnect.MMC;
+using DalroTo.AutoConnect.MMC.Data;
+using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
+using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
+using DalroTo.MMC.CoreUI.Tools;
+using Xunit;
+
+namespace QUAVINIX.Tests
+{
+	/// <summary>J20, J21: editing a mapping table, and its rows as CSV.</summary>
+	public class MappingEditorTests : StandInTest
+	{
+		private static Button EditorButton(Form editor, string name) => editor.ControlsRecursive().OfType<Button>().First(b => b.Name == name);
+
+		[Fact]
+		public void EditsTheMatrixAndExportsAndImportsItsRowsAsCsv()
+		{
+			string csv = Path.Combine(Root, "dpm.csv");
+			using (var dialogs = new Dialogs { FilePath = csv })
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Dynamic printer matrix");
+				dialogs.OnForm = editor =>
+				{
+					var grid = editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(g => g.Name.StartsWith("gridView"));
+					EditorButton(editor, "{5E6D2A41-3C7B-4F09-8A12-9B0C4D7E6F31}").PerformClick();
+					Assert.Contains(@"'\\PRINTSRV01\HP-Office'", File.ReadAllText(csv));
+					File.WriteAllText(csv, "IPRange,TypeWin,Destination\nOffice,true,\\\\PRINTSRV01\\HP-Office\n");
+					EditorButton(editor, "{DE291358-FD49-40B8-AF87-69C9FC279BB7}").PerformClick();
+					Assert.Equal(new[] { @"\\PRINTSRV01\HP-Office" }, Rows(grid).Cast<MatchingDynamicPrinterMatrix>().Select(r => r.TargetString));
+
+					EditorButton(editor, "{03495FE2-A446-4F47-98D2-D6D07447F91D}").PerformClick();
+					int added = Rows(grid).Cast<MatchingDynamicPrinterMatrix>().ToList().FindIndex(r => string.IsNullOrEmpty(r.TargetString));
+					Type(grid, added, "AddressRangeGroupReference", "Lab");
+					Type(grid, added, "TargetString", @"\\PRINTSRV01\Canon-Floor2");
+					grid.ClearSelection();
+					grid.Rows[added].Selected = true;
+					EditorButton(editor, "{9D5A1912-93CD-4FED-BAF4-EF31220B4B96}").PerformClick();
+					editor.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+				};
+				host.RunAction("CONTEXT_Edit_Edit");
+				view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnPublish").PerformClick();
+				Assert.Equal("", string.Join("\n", dialogs.Messages));
+			}
+			var rules = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).DpmList.OrderBy(r => r.Order).ToList();
+			Assert.Equal(new[] { "Lab", "Office" }, rules.Select(r => r.AddressRangeGroupReference));
+			Assert.Equal(@"\\PRINTSRV01\Canon-Floor2", rules[0].TargetString);
+		}
+	}
+}
