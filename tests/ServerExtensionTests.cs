@@ -16,7 +16,7 @@ namespace QUAVINIX.Tests
 		{
 			using (var host = StartServerExtension(@"\\PRINTSRV01"))
 			{
-				Assert.Equal(new[] { "AutoConnect", "Groups", "Dynamic printer matrix", "Map additional printers", "High availability" },
+				Assert.Equal(new[] { "AutoConnect", "Groups", "Dynamic printer matrix", "Map additional printers", "High availability", "Debug" },
 					host.Nodes.Select(n => n.DisplayName));
 				Assert.Equal("PRINTSRV01", Node<MainNode>(host).SnapInGlobals.ServerName);
 			}

@@ -57,6 +57,9 @@ namespace Microsoft.ManagementConsole
 			else Changed?.Invoke(this, EventArgs.Empty);
 		}
 
+		/// <summary>Opens the node's property sheet, as the Properties verb does.</summary>
+		public void ShowPropertySheet(string title) => SnapIn.Console.PropertySheetShower?.Invoke(this);
+
 		protected virtual void OnAction(Action action, AsyncStatus status) { }
 		protected virtual void OnRefresh(AsyncStatus status) { }
 		protected virtual void OnAddPropertyPages(PropertyPageCollection propertyPageCollection) { }

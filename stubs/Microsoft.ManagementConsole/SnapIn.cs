@@ -46,6 +46,9 @@ namespace Microsoft.ManagementConsole
 	{
 		internal IWin32Window Owner { get; set; }
 
+		/// <summary>Shows a node's property sheet; the console program sets it.</summary>
+		internal System.Action<ScopeNode> PropertySheetShower { get; set; }
+
 		public DialogResult ShowDialog(Form form) => form.ShowDialog(Owner);
 
 		public DialogResult ShowDialog(MessageBoxParameters parameters) =>

@@ -48,6 +48,7 @@ namespace MmcConsole
 			ClientSize = new Size(1200, 760);
 			snapIn.Window = this;
 			snapIn.Console.Owner = this;
+			snapIn.Console.PropertySheetShower = node => ShowProperties(node);
 			tree_.ImageList = snapIn.ImageList;
 
 			var toolStrip = new ToolStrip { Dock = DockStyle.Top };
@@ -153,11 +154,12 @@ namespace MmcConsole
 		}
 
 		/// <summary>The Properties verb: a property sheet with the pages the node adds.</summary>
-		public PropertySheet ShowProperties()
+		public PropertySheet ShowProperties(ScopeNode node = null)
 		{
+			node = node ?? SelectedNode;
 			var pages = new PropertyPageCollection();
-			SelectedNode.AddPropertyPages(pages);
-			var sheet = new PropertySheet(pages) { Text = SelectedNode.DisplayName + " Properties" };
+			node.AddPropertyPages(pages);
+			var sheet = new PropertySheet(pages) { Text = node.DisplayName + " Properties" };
 			sheet.Show(this);
 			return sheet;
 		}

@@ -193,6 +193,9 @@ namespace DalroTo.AutoConnect.MMC
                 Children.Add(new HighAvailNode(dataGetter_) { ImageIndex = 3, SelectedImageIndex = 3 });
 
             }
+#if DEBUG
+            Children.Add(new DebugNode(SnapInGlobals.ServerName) { MmcMode = MmcMode });
+#endif
             Log.Trace("End", nameof(InitializeChildren));
         }
         public void ReinitializeChildren()

@@ -38,6 +38,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn
 		internal static string LINKTEXT_MAP => ResourceManager.GetString("LINKTEXT_MAP", Culture);
 		internal static string LOGLEVEL_Information => ResourceManager.GetString("LOGLEVEL_Information", Culture);
 		internal static string NONCOLLAPSECAP_GroupPolicies => ResourceManager.GetString("NONCOLLAPSECAP_GroupPolicies", Culture);
+		internal static string NONCOLLAPSECAP_Events => ResourceManager.GetString("NONCOLLAPSECAP_Events", Culture);
+		internal static string NONCOLLAPSECAP_Templates => ResourceManager.GetString("NONCOLLAPSECAP_Templates", Culture);
+		internal static string NONCOLLAPSECAP_SettingsPreview => ResourceManager.GetString("NONCOLLAPSECAP_SettingsPreview", Culture);
+		internal static string MESSAGE_ServiceRestarted => ResourceManager.GetString("MESSAGE_ServiceRestarted", Culture);
+		internal static string MESSAGE_ServiceRestartFailed => ResourceManager.GetString("MESSAGE_ServiceRestartFailed", Culture);
 		internal static string CONTEXT_Events_RefreshEvents => ResourceManager.GetString("CONTEXT_Events_RefreshEvents", Culture);
 		internal static string CONTEXT_Edit_Add => ResourceManager.GetString("CONTEXT_Edit_Add", Culture);
 		internal static string CONTEXT_Edit_Delete => ResourceManager.GetString("CONTEXT_Edit_Delete", Culture);

@@ -478,6 +478,18 @@ namespace DalroTo.MMC.CoreUI.UserControls
 		{
 		}
 
+		// An image value has no text form in its column's type, and Mono formats every cell it
+		// paints, so the image's own text stands for it.
+		protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+		{
+			if (e.Value is MappingGridViewImage img)
+			{
+				e.Value = img.Text;
+				e.FormattingApplied = true;
+			}
+			base.OnCellFormatting(e);
+		}
+
 		private void MappingGridView_CellPainting(object? sender, DataGridViewCellPaintingEventArgs e)
 		{
 			// Cell borders are never painted by the base; the look comes from the fills and lines

@@ -1,5 +1,19 @@
+using System;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using DalroTo.AutoConnect.MMC.Data;
+using DalroTo.AutoConnect.MMC.Data.Binding;
+using DalroTo.AutoConnect.MMC.Data.Remote;
+using DalroTo.AutoConnect.MMC.Data.Retriever;
+using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
+using DalroTo.AutoConnect.MMC.SnapIn.Tools;
+using DalroTo.AutoConnect.MMC.Types;
+using DalroTo.MMC.AutoConnect.Data.Retriever;
+using DalroTo.MMC.CoreUI.ThirdParty.ActiveDirectoryObjectPicker;
+using DalroTo.MMC.CoreUI.Tools;
+using DalroTo.MMC.CoreUI.UserControls;
 using DalroTo.MMC.CoreUI.UserControls.Constants;
 using Microsoft.ManagementConsole;
 
@@ -13,6 +27,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
     {
         protected TableLayoutPanel tableLayoutPanel;
         protected Label bDescription;
+        private AutoConnectMappingGridView eventsGridView_;
+        private AutoConnectMappingGridView templatesGridView_;
+        private ListView settingsPreview_;
+
+        private MainNode Node => ParentNode as MainNode;
 
         public MainFormControl()
         {
@@ -25,20 +44,101 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
         public virtual void Initialize(FormView view)
         {
+            Log.Trace("Start", nameof(Initialize));
             ParentNode = view.ScopeNode;
             bDescription.Text = ParentNode?.DisplayName;
+            if (Node != null)
+            {
+                Node.RefreshEvent += (sender, args) => RefreshComponents(MainFormComponentType.All);
+                eventsGridView_ = AddGrid("Events", Resources.NONCOLLAPSECAP_Events);
+                templatesGridView_ = AddGrid("Templates", Resources.NONCOLLAPSECAP_Templates);
+                settingsPreview_ = new ListView { View = View.Details, FullRowSelect = true, Dock = DockStyle.Fill, Name = "SettingsPreview" };
+                settingsPreview_.Columns.Add(Data.Resources.ResourceManager.GetString("COLCAP_Setting") ?? "Setting", 250);
+                settingsPreview_.Columns.Add(Data.Resources.ResourceManager.GetString("COLCAP_Value") ?? "Value", 400);
+                AddView(settingsPreview_, Resources.NONCOLLAPSECAP_SettingsPreview);
+                RefreshComponents(MainFormComponentType.All);
+            }
+            Log.Trace("End", nameof(Initialize));
+        }
+
+        private AutoConnectMappingGridView AddGrid(string name, string caption)
+        {
+            var grid = new AutoConnectMappingGridView(Node.SnapInGlobals) { Dock = DockStyle.Fill, Name = name, ReadOnly = true, AutoFillLastColumn = true };
+            AddView(grid, caption);
+            return grid;
+        }
+
+        private void AddView(Control child, string caption)
+        {
+            var view = new CollapsibleDataView { UseFullWidth = true, Name = child.Name, Collapsible = false, Size = new Size(700, 250), Dock = DockStyle.Fill, Padding = new Padding(0, 10, 0, 0) };
+            view.SetMainControl(child, true);
+            view.AddCaptionControl(CollapsibleDataView.CreateDefaultCaptionControl(Font, new string[] { caption }), true);
+            tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            tableLayoutPanel.Controls.Add(view, 0, tableLayoutPanel.Controls.Count);
         }
 
         public virtual void RefreshComponents(MainFormComponentType type)
         {
+            Log.Trace("Start", nameof(RefreshComponents));
+            string server = Node.SnapInGlobals.ServerName;
+            IDataSource dataSource = Node.SnapInGlobals.DataSource;
+            if (type == MainFormComponentType.All || type == MainFormComponentType.Events)
+            {
+                EventLogList events = null;
+                this.DoAsync(() => { events = EventLogDataSource.GetEventLogs(server); },
+                             () => { eventsGridView_.ApplyDataSource(EntityDataType.Events, events, false); });
+            }
+            if (type == MainFormComponentType.All || type == MainFormComponentType.Templates)
+            {
+                PrinterTemplateList templates = null;
+                this.DoAsync(() => { templates = new PrinterTemplateList { Templates = new TemplateDataSource(server, dataSource).GetSelectionHelperData()?.Cast<PrinterTemplate>().ToList() }; },
+                             () => { templatesGridView_.ApplyDataSource(EntityDataType.Templates, templates, false); });
+            }
+            if (type == MainFormComponentType.All || type == MainFormComponentType.SettingsPreview)
+            {
+                ListViewItem[] rows = null;
+                var settings = new AutoConnectSettingsDataSource(Node.SnapInGlobals);
+                // each setting with a readable form, by its display name and its translated value
+                this.DoAsync(() =>
+                    {
+                        rows = Enum.GetValues(typeof(AutoConnectWmiPropertyType)).Cast<AutoConnectWmiPropertyType>()
+                            .Where(prop => prop.AllOfType<WmiStringMappingAttribute>().Any())
+                            .Select(prop => new ListViewItem(new[] { prop.GetName<LocalizedDisplayNameAttribute>("DisplayName") ?? prop.ToString(),
+                                WmiValueTranslator.TranslateToHumanReadable(prop.AllOfType<WmiStringMappingAttribute>(), settings.GetValue(prop)) ?? string.Empty }))
+                            .ToArray();
+                    },
+                    () =>
+                    {
+                        settingsPreview_.Items.Clear();
+                        settingsPreview_.Items.AddRange(rows);
+                    });
+            }
+            Log.Trace("End", nameof(RefreshComponents));
+        }
+
+        public override void UserInput_Refresh(object o)
+        {
+            RefreshComponents(MainFormComponentType.All);
         }
 
         public void UserInput_EditSettings(object o)
         {
+            ParentNode.ShowPropertySheet(ParentNode.DisplayName);
         }
 
+        /// <summary>The reverse of Save tables as: the file's tables replace the ones in memory, which stay dirty until published.</summary>
         public void UserInput_ImportConfig(object o)
         {
+            var openConfigDialog = new OpenFileDialog { DefaultExt = ".2", Filter = "GardeRel Settings|*", Title = Resources.CONTEXT_Settings_OpenTablesFrom };
+            if (openConfigDialog.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            var model = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(
+                Compressed.FromCompressed(File.ReadAllBytes(openConfigDialog.FileName), Compressed.DecompressType.Zlib).ToString());
+            Node.OverrideCurrentDataInDataGetter(Data.Tools.DataModelMapper.ToEntity<RootEntity>(model));
+            UpdateDirtyState();
+            UserInput_Refresh(null);
         }
 
         public void UserInput_RefreshEvents(object o)
@@ -48,10 +148,27 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
         public void UserInput_RestartService(object o)
         {
+            string server = Node.SnapInGlobals.ServerName;
+            bool bRestarted = new AutoConnectService(server).Restart();
+            MessageBox.Show(string.Format(bRestarted ? Resources.MESSAGE_ServiceRestarted : Resources.MESSAGE_ServiceRestartFailed, server),
+                bRestarted ? Resources.MESSAGE_Caption_Info : Resources.MESSAGE_Caption_Error, MessageBoxButtons.OK, bRestarted ? MessageBoxIcon.Information : MessageBoxIcon.Error);
         }
 
+        /// <summary>Copies the copyable settings to each computer picked.</summary>
         public void UserInput_SendConfig(object o)
         {
+            var dialog = new DirectoryObjectPickerDialog { AllowedObjectTypes = ObjectTypes.Computers, MultiSelect = true, DefaultLocations = Locations.UserEntered, AllowedLocations = Locations.UserEntered };
+            if (dialog.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            foreach (DirectoryObject target in dialog.SelectedObjects)
+            {
+                if (!new RemoteComputer(target.Name, Node.SnapInGlobals.DataSource).ApplyLocalAutoConnectConfiguration())
+                {
+                    MessageBox.Show(string.Format(Resources.MESSAGE_SentConfigFailed, target.Name), Resources.MESSAGE_Caption_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
         }
     }
 }

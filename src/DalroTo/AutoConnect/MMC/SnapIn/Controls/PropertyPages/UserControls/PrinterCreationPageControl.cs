@@ -90,7 +90,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
         /// flags}.
         /// </summary>
         private object[] BuildInstallOrderValueFrom(bool disableDpm, bool ruleDpm, bool ruleMap, uint selfServiceFlags) =>
-            new object[] { disableDpm ? 4 : (ruleDpm ? 1 : (ruleMap ? 2 : 2)), selfServiceFlags };
+            new object[] { disableDpm ? 4u : (ruleDpm ? 1u : (ruleMap ? 2u : 2u)), selfServiceFlags };
 
         private void ApplyInstallOrderValues(DataSource model)
         {
