@@ -197,6 +197,16 @@ namespace MmcConsole
 			Controls.Add(buttons);
 		}
 
+		/// <summary>MMC creates every page when the sheet opens; Mono's tab control only the shown one, so each is shown once.</summary>
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			var tabs = Controls.OfType<TabControl>().Single();
+			foreach (TabPage tab in tabs.TabPages)
+				tabs.SelectedTab = tab;
+			tabs.SelectedIndex = 0;
+		}
+
 		public bool Apply() => pages_.All(p => p.Apply());
 
 		public bool OK()

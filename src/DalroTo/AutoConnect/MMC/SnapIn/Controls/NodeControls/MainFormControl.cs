@@ -85,13 +85,13 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (type == MainFormComponentType.All || type == MainFormComponentType.Events)
             {
                 EventLogList events = null;
-                this.DoAsync(() => { events = EventLogDataSource.GetEventLogs(server); },
+                this.DoAsync(() => { events = EventLogDataSource.GetEventLogs(server) ?? new EventLogList { EventLogs = new System.Collections.Generic.List<EventLog>() }; },
                              () => { eventsGridView_.ApplyDataSource(EntityDataType.Events, events, false); });
             }
             if (type == MainFormComponentType.All || type == MainFormComponentType.Templates)
             {
                 PrinterTemplateList templates = null;
-                this.DoAsync(() => { templates = new PrinterTemplateList { Templates = new TemplateDataSource(server, dataSource).GetSelectionHelperData()?.Cast<PrinterTemplate>().ToList() }; },
+                this.DoAsync(() => { templates = new PrinterTemplateList { Templates = new TemplateDataSource(server, dataSource).GetSelectionHelperData()?.Cast<PrinterTemplate>().ToList() ?? new System.Collections.Generic.List<PrinterTemplate>() }; },
                              () => { templatesGridView_.ApplyDataSource(EntityDataType.Templates, templates, false); });
             }
             if (type == MainFormComponentType.All || type == MainFormComponentType.SettingsPreview)
