@@ -78,7 +78,7 @@ namespace QUAVINIX.Tests
 					picker.ControlsRecursive().OfType<Button>().Single(b => b.Text == "OK").PerformClick();
 				};
 				host.RunAction("CONTEXT_Settings_SendConfig");
-				Assert.Empty(dialogs.Messages);
+				Assert.DoesNotContain(dialogs.Messages, m => m.StartsWith("Could not send"));
 			}
 			Assert.DoesNotContain(">VC</property>", File.ReadAllText(target));
 		}

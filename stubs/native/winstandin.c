@@ -3,8 +3,11 @@
  * spooler (winspool.drv: EnumPrinters, DeviceCapabilities) over the printers of a machine kept in
  * $STANDIN_ROOT/<machine>/printers, one printer a line:
  *   name<TAB>share<TAB>port(s)<TAB>driver<TAB>comment<TAB>location<TAB>colour 0/1<TAB>duplex 0/1
+ * The group-policy helper (TPACGPExt.dll: GetRegistryPolicy, SetRegistryPolicy) keeps the policies
+ * of the object with handle N in $STANDIN_ROOT/policies/N, one a line:
+ *   subkey<TAB>value name<TAB>type<TAB>status<TAB>value   (%STANDIN_ROOT% in a value is expanded)
  * Mono maps the library names to this file with the dllmap lines of QUAVINIX.dll.config. Strings
- * of CharSet.Auto imports are UTF-8 here; SetLastError reads errno.
+ * of CharSet.Auto imports are UTF-8 here, of CharSet.Unicode ones UTF-16; SetLastError reads errno.
  */
 #include <ctype.h>
 #include <dirent.h>
@@ -198,4 +201,120 @@ int DeviceCapabilities(const char *device, const char *port, short capability, v
 	if (count >= 0)
 		free_printers(printers, count);
 	return result;
+}
+
+#define ERROR_FILE_NOT_FOUND 2
+#define POLICY_NOT_CONFIGURED 2
+
+static void from_utf16(const uint16_t *in, char *out, size_t size)
+{
+	size_t n = 0;
+	for (; in && *in && n + 4 < size; in++) {
+		if (*in < 0x80)
+			out[n++] = (char)*in;
+		else if (*in < 0x800) {
+			out[n++] = (char)(0xC0 | (*in >> 6));
+			out[n++] = (char)(0x80 | (*in & 0x3F));
+		} else {
+			out[n++] = (char)(0xE0 | (*in >> 12));
+			out[n++] = (char)(0x80 | ((*in >> 6) & 0x3F));
+			out[n++] = (char)(0x80 | (*in & 0x3F));
+		}
+	}
+	out[n] = 0;
+}
+
+/* The UTF-16 length of a UTF-8 text, writing it to out when out is given. */
+static int to_utf16(const char *in, uint16_t *out)
+{
+	int n = 0;
+	for (const unsigned char *c = (const unsigned char *)in; *c; n++) {
+		uint16_t ch;
+		if (*c < 0x80)
+			ch = *c++;
+		else if (*c < 0xE0 && c[1]) {
+			ch = (uint16_t)(((*c & 0x1F) << 6) | (c[1] & 0x3F));
+			c += 2;
+		} else if (c[1] && c[2]) {
+			ch = (uint16_t)(((*c & 0x0F) << 12) | ((c[1] & 0x3F) << 6) | (c[2] & 0x3F));
+			c += 3;
+		} else
+			break;
+		if (out)
+			out[n] = ch;
+	}
+	if (out)
+		out[n] = 0;
+	return n;
+}
+
+static void policy_file(int64_t gpo, char *out, size_t size)
+{
+	const char *root = getenv("STANDIN_ROOT");
+	snprintf(out, size, "%s/policies/%lld", root ? root : ".", (long long)gpo);
+}
+
+int GetRegistryPolicy(int64_t gpo, const uint16_t *subkey16, const uint16_t *name16, int32_t *type, int32_t *status, int32_t *needed, uint16_t *value)
+{
+	char path[1024], subkey[512], name[256], line[4096], expanded[4096];
+	policy_file(gpo, path, sizeof path);
+	from_utf16(subkey16, subkey, sizeof subkey);
+	from_utf16(name16, name, sizeof name);
+	*type = 0;
+	*status = POLICY_NOT_CONFIGURED;
+	FILE *file = fopen(path, "r");
+	while (file && fgets(line, sizeof line, file)) {
+		line[strcspn(line, "\r\n")] = 0;
+		char *rest = line, *key = field(&rest), *value_name = field(&rest), *kind = field(&rest), *state = field(&rest);
+		if (strcasecmp(key, subkey) || strcasecmp(value_name, name))
+			continue;
+		fclose(file);
+		const char *root = getenv("STANDIN_ROOT");
+		if (!strncmp(rest, "%STANDIN_ROOT%", 14))
+			snprintf(expanded, sizeof expanded, "%s%s", root ? root : "", rest + 14);
+		else
+			snprintf(expanded, sizeof expanded, "%s", rest);
+		*type = atoi(kind);
+		*status = atoi(state);
+		int length = to_utf16(expanded, NULL) + 1;
+		if (!value || *needed < length) {
+			*needed = length;
+			return ERROR_INSUFFICIENT_BUFFER;
+		}
+		to_utf16(expanded, value);
+		return 0;
+	}
+	if (file)
+		fclose(file);
+	return ERROR_FILE_NOT_FOUND;
+}
+
+/* Replaces the line of subkey and value name, or adds one; the change event is not raised here. */
+int SetRegistryPolicy(int64_t gpo, const uint16_t *subkey16, const uint16_t *name16, const uint16_t *value16, int32_t type, int32_t status, int raise)
+{
+	char path[1024], subkey[512], name[256], value[2048], line[4096], *kept = calloc(1, 1);
+	size_t size = 1;
+	policy_file(gpo, path, sizeof path);
+	from_utf16(subkey16, subkey, sizeof subkey);
+	from_utf16(name16, name, sizeof name);
+	from_utf16(value16, value, sizeof value);
+	FILE *file = fopen(path, "r");
+	while (file && fgets(line, sizeof line, file)) {
+		char copy[4096], *rest = copy;
+		snprintf(copy, sizeof copy, "%s", line);
+		char *key = field(&rest), *value_name = field(&rest);
+		if (!strcasecmp(key, subkey) && !strcasecmp(value_name, name))
+			continue;
+		kept = realloc(kept, size += strlen(line));
+		strcat(kept, line);
+	}
+	if (file)
+		fclose(file);
+	file = fopen(path, "w");
+	if (file) {
+		fprintf(file, "%s%s\t%s\t%d\t%d\t%s\n", kept, subkey, name, type, status, value);
+		fclose(file);
+	}
+	free(kept);
+	return file ? 0 : ERROR_FILE_NOT_FOUND;
 }

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DalroTo.AutoConnect.MMC;
+using DalroTo.AutoConnect.MMC.Data;
+using DalroTo.AutoConnect.MMC.Data.Types;
+using MmcConsole;
+using Xunit;
+
+namespace QUAVINIX.Tests
+{
+	/// <summary>J03: the group-policy extension on a policy object.</summary>
+	public class GroupPolicyTests : StandInTest
+	{
+		private static ConsoleHost StartPolicyExtension(long policyObject) =>
+			new ConsoleHost(ConsoleHost.CreateSnapIn(typeof(MainNode).Assembly.Location, "FENNOLIOGPSnapIn", new Dictionary<string, byte[]>
+			{
+				{ "QUAVINIX_GPO_GUID", ConsoleHost.SharedText("{31B2F340-016D-11D2-945F-00C04FB984F9}") },
+				{ "QUAVINIX_GPO_DSPATH", ConsoleHost.SharedText("LDAP://CN=Default Domain Policy,DC=corp,DC=example") },
+				{ "QUAVINIX_GPO_IGPEINFORMATION", BitConverter.GetBytes(policyObject) },
+			}));
+
+		[Fact]
+		public void ShowsThePolicyAndEditsTheDatabaseItNames()
+		{
+			using (var host = StartPolicyExtension(1))
+			{
+				var view = Select(host, host.Nodes.First().DisplayName);
+				var row = Rows(Grids(view).Single()).Cast<GroupPolicyEntity>().Single();
+				Assert.Equal(GroupPolicyEntity.Status.Enabled, row.State);
+				Assert.Equal(new[] { "Groups", "Dynamic printer matrix", "Map additional printers", "High availability" }, host.Nodes.Skip(1).Select(n => n.DisplayName).Take(4));
+
+				var gpo = Node<GPONode>(host);
+				gpo.DataGetter.Instance.AddressRangeList[1].Name = "Laboratory";
+				gpo.DataGetter.Instance.AddressRangeList[1].Dirty = true;
+				gpo.DataGetter.Publish();
+			}
+			Assert.Contains("<Name>Laboratory</Name>", File.ReadAllText(DatabaseFile));
+		}
+
+		[Fact]
+		public void ShowsNoTablesWithoutThePolicy()
+		{
+			using (var host = StartPolicyExtension(2))
+			{
+				var view = Select(host, host.Nodes.First().DisplayName);
+				Assert.Equal(GroupPolicyEntity.Status.NotConfigured, Rows(Grids(view).Single()).Cast<GroupPolicyEntity>().Single().State);
+				Assert.Single(host.Nodes.OfType<GPONode>());
+				Assert.DoesNotContain(host.Nodes, n => n.DisplayName == "Groups");
+			}
+		}
+	}
+}
