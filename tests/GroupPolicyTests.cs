@@ -5,6 +5,10 @@ using System.Linq;
 using DalroTo.AutoConnect.MMC;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.Data.Types;
+using System.Windows.Forms;
+using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
+using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
+using DalroTo.MMC.CoreUI.Tools;
 using MmcConsole;
 using Xunit;
 
@@ -49,6 +53,32 @@ namespace QUAVINIX.Tests
 				Assert.Single(host.Nodes.OfType<GPONode>());
 				Assert.DoesNotContain(host.Nodes, n => n.DisplayName == "Groups");
 			}
+		}
+
+		/// <summary>J24 where the licence allows it: a new HA server group, published to the policy's database.</summary>
+		[Fact]
+		public void CreatesAServerGroupThatSurvivesPublish()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartPolicyExtension(1))
+			{
+				var view = Select(host, "High availability");
+				dialogs.OnForm = form =>
+				{
+					form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Name").Text = "Cluster2";
+					foreach (string server in new[] { "PRINTSRV02", "PRINTSRV01" })
+					{
+						form.ControlsRecursive().OfType<Button>().First(b => b.Name == "{C30ADD11-12AF-4FF4-8AC0-7E3DBA1332BE}").PerformClick();
+						var grid = form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
+						Type(grid, grid.RowCount - 1, "ServerName", server);
+					}
+					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+				};
+				view.ControlsRecursive().OfType<Button>().Single(b => b.Name == "btnAddGroup").PerformClick();
+				view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnPublish").PerformClick();
+			}
+			var group = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).ServerAddressList.Single(g => g.Name == "Cluster2");
+			Assert.Equal(new[] { "PRINTSRV02", "PRINTSRV01" }, group.Addresses.OrderBy(a => a.Order).Select(a => a.ServerName));
 		}
 	}
 }
