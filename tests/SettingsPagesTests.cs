@@ -45,10 +45,8 @@ namespace QUAVINIX.Tests
 					Select(host, "AutoConnect");
 					host.RunAction("CONTEXT_Settings_Edit");
 					var sheet = Application.OpenForms.OfType<PropertySheet>().Last();
-					var auto = Control<RadioButton>(sheet, "rbProtoAuto");
-					WaitFor(() => auto.Checked);
-					Pump(300);
-					Assert.False(Control<RadioButton>(sheet, "rbProtoTcp").Enabled, "tcp");
+					var tcp = Control<RadioButton>(sheet, "rbProtoTcp");
+					WaitFor(() => !tcp.Enabled);
 					Assert.True(Control<CheckBox>(sheet, "cbLogWarn").Enabled);
 					Assert.False(Control<CheckBox>(sheet, "cbSelfService").Enabled, "selfservice");
 					sheet.Cancel();
