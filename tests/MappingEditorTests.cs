@@ -10,7 +10,7 @@ using Xunit;
 
 namespace QUAVINIX.Tests
 {
-	/// <summary>J20, J21: editing a mapping table, and its rows as CSV.</summary>
+	/// <summary>J20, J21, J22: editing a mapping table, and its rows as CSV.</summary>
 	public class MappingEditorTests : StandInTest
 	{
 		private static Button EditorButton(Form editor, string name) => editor.ControlsRecursive().OfType<Button>().First(b => b.Name == name);
@@ -48,6 +48,32 @@ namespace QUAVINIX.Tests
 			var rules = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).DpmList.OrderBy(r => r.Order).ToList();
 			Assert.Equal(new[] { "Lab", "Office" }, rules.Select(r => r.AddressRangeGroupReference));
 			Assert.Equal(@"\\PRINTSRV01\Canon-Floor2", rules[0].TargetString);
+		}
+
+		/// <summary>J22: the target cell of a matrix row offers the print server's templates.</summary>
+		[Fact]
+		public void OffersThePrintServersTemplatesAsTargets()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Dynamic printer matrix");
+				string[] offered = null;
+				dialogs.OnForm = editor =>
+				{
+					var grid = editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(g => g.Name.StartsWith("gridView"));
+					grid.CurrentCell = grid.Rows[0].Cells["TargetString"];
+					grid.BeginEdit(true);
+					var preview = editor.ControlsRecursive().OfType<AutoConnectGroupPreview>().Single().GridView;
+					WaitFor(() => Rows(preview).OfType<PrinterTemplate>().Any());
+					offered = Rows(preview).Cast<PrinterTemplate>().Select(t => t.Name).OrderBy(n => n).ToArray();
+					grid.CancelEdit();
+					editor.Close();
+				};
+				host.RunAction("CONTEXT_Edit_Edit");
+				Assert.True(offered != null, string.Join("\n", dialogs.Messages));
+				Assert.Equal(new[] { "Color", "Plain" }, offered);
+			}
 		}
 	}
 }
