@@ -6,6 +6,8 @@
  * The group-policy helper (TPACGPExt.dll: GetRegistryPolicy, SetRegistryPolicy) keeps the policies
  * of the object with handle N in $STANDIN_ROOT/policies/N, one a line:
  *   subkey<TAB>value name<TAB>type<TAB>status<TAB>value   (%STANDIN_ROOT% in a value is expanded)
+ * advapi32's LookupAccountSid names the accounts of $STANDIN_ROOT/accounts, one a line:
+ *   SID (S-1-...)<TAB>domain<TAB>name<TAB>SID_NAME_USE
  * Mono maps the library names to this file with the dllmap lines of QUAVINIX.dll.config. Strings
  * of CharSet.Auto imports are UTF-8 here, of CharSet.Unicode ones UTF-16; SetLastError reads errno.
  */
@@ -317,4 +319,44 @@ int SetRegistryPolicy(int64_t gpo, const uint16_t *subkey16, const uint16_t *nam
 	}
 	free(kept);
 	return file ? 0 : ERROR_FILE_NOT_FOUND;
+}
+
+/* The account of a binary SID, as DOMAIN and name; the sizes are in and out, as in Windows. */
+int LookupAccountSid(const char *system, const unsigned char *sid, char *name, uint32_t *name_size, char *domain, uint32_t *domain_size, int32_t *use)
+{
+	char text[256], path[1024], line[1024];
+	const char *root = getenv("STANDIN_ROOT");
+	unsigned long long authority = 0;
+	for (int i = 2; i < 8; i++)
+		authority = (authority << 8) | sid[i];
+	int n = snprintf(text, sizeof text, "S-%d-%llu", sid[0], authority);
+	for (int i = 0; i < sid[1]; i++) {
+		const unsigned char *sub = sid + 8 + 4 * i;
+		n += snprintf(text + n, sizeof text - n, "-%u", sub[0] | sub[1] << 8 | sub[2] << 16 | (uint32_t)sub[3] << 24);
+	}
+	snprintf(path, sizeof path, "%s/accounts", root ? root : ".");
+	FILE *file = fopen(path, "r");
+	while (file && fgets(line, sizeof line, file)) {
+		char *rest = line, *key = field(&rest), *dom = field(&rest), *account = field(&rest), *kind = field(&rest);
+		int found = !strcasecmp(key, text), fits = *name_size > strlen(account) && *domain_size > strlen(dom);
+		if (found) {
+			if (fits) {
+				strcpy(name, account);
+				strcpy(domain, dom);
+				*use = atoi(kind);
+			}
+			*name_size = (uint32_t)strlen(account) + (fits ? 0 : 1);
+			*domain_size = (uint32_t)strlen(dom) + (fits ? 0 : 1);
+		}
+		free(key); free(dom); free(account); free(kind);
+		if (found) {
+			fclose(file);
+			errno = fits ? 0 : ERROR_INSUFFICIENT_BUFFER;
+			return fits;
+		}
+	}
+	if (file)
+		fclose(file);
+	errno = 1332; /* ERROR_NONE_MAPPED */
+	return 0;
 }
