@@ -53,8 +53,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                 eventsGridView_ = AddGrid("Events", Resources.NONCOLLAPSECAP_Events);
                 templatesGridView_ = AddGrid("Templates", Resources.NONCOLLAPSECAP_Templates);
                 settingsPreview_ = new ListView { View = View.Details, FullRowSelect = true, Dock = DockStyle.Fill, Name = "SettingsPreview" };
-                settingsPreview_.Columns.Add(Data.Resources.ResourceManager.GetString("COLCAP_Setting") ?? "Setting", 250);
-                settingsPreview_.Columns.Add(Data.Resources.ResourceManager.GetString("COLCAP_Value") ?? "Value", 400);
+                settingsPreview_.Columns.Add(MMC.Resources.ResourceManager.GetString("COLCAP_Setting"), 250);
+                settingsPreview_.Columns.Add(MMC.Resources.ResourceManager.GetString("COLCAP_Value"), 400);
                 AddView(settingsPreview_, Resources.NONCOLLAPSECAP_SettingsPreview);
                 RefreshComponents(MainFormComponentType.All);
             }
@@ -103,7 +103,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                     {
                         rows = Enum.GetValues(typeof(AutoConnectWmiPropertyType)).Cast<AutoConnectWmiPropertyType>()
                             .Where(prop => prop.AllOfType<WmiStringMappingAttribute>().Any())
-                            .Select(prop => new ListViewItem(new[] { prop.GetName<LocalizedDisplayNameAttribute>("DisplayName") ?? prop.ToString(),
+                            .Select(prop => new ListViewItem(new[] { prop.GetDisplayName(),
                                 WmiValueTranslator.TranslateToHumanReadable(prop.AllOfType<WmiStringMappingAttribute>(), settings.GetValue(prop)) ?? string.Empty }))
                             .ToArray();
                     },
