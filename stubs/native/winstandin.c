@@ -268,7 +268,9 @@ int GetRegistryPolicy(int64_t gpo, const uint16_t *subkey16, const uint16_t *nam
 	while (file && fgets(line, sizeof line, file)) {
 		line[strcspn(line, "\r\n")] = 0;
 		char *rest = line, *key = field(&rest), *value_name = field(&rest), *kind = field(&rest), *state = field(&rest);
-		if (strcasecmp(key, subkey) || strcasecmp(value_name, name))
+		int found = !strcasecmp(key, subkey) && !strcasecmp(value_name, name), kind_value = atoi(kind), state_value = atoi(state);
+		free(key); free(value_name); free(kind); free(state);
+		if (!found)
 			continue;
 		fclose(file);
 		const char *root = getenv("STANDIN_ROOT");
@@ -276,8 +278,8 @@ int GetRegistryPolicy(int64_t gpo, const uint16_t *subkey16, const uint16_t *nam
 			snprintf(expanded, sizeof expanded, "%s%s", root ? root : "", rest + 14);
 		else
 			snprintf(expanded, sizeof expanded, "%s", rest);
-		*type = atoi(kind);
-		*status = atoi(state);
+		*type = kind_value;
+		*status = state_value;
 		int length = to_utf16(expanded, NULL) + 1;
 		if (!value || *needed < length) {
 			*needed = length;
@@ -305,7 +307,9 @@ int SetRegistryPolicy(int64_t gpo, const uint16_t *subkey16, const uint16_t *nam
 		char copy[4096], *rest = copy;
 		snprintf(copy, sizeof copy, "%s", line);
 		char *key = field(&rest), *value_name = field(&rest);
-		if (!strcasecmp(key, subkey) && !strcasecmp(value_name, name))
+		int found = !strcasecmp(key, subkey) && !strcasecmp(value_name, name);
+		free(key); free(value_name);
+		if (found)
 			continue;
 		kept = realloc(kept, size += strlen(line));
 		strcat(kept, line);
