@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
-using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
 using DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.UserControls;
@@ -27,9 +26,6 @@ namespace QUAVINIX.Tests
 			var grid = editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
 			Type(grid, grid.RowCount - 1, column, value);
 		}
-
-		private static void Publish(Control view) =>
-			view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnPublish").PerformClick();
 
 		[Fact]
 		public void CreatesAnAddressGroupWithTwoRanges()

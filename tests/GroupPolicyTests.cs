@@ -7,7 +7,6 @@ using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.Data.Types;
 using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
-using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
 using DalroTo.MMC.CoreUI.Tools;
 using MmcConsole;
 using Xunit;
@@ -75,7 +74,7 @@ namespace QUAVINIX.Tests
 					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
 				};
 				view.ControlsRecursive().OfType<Button>().Single(b => b.Name == "btnAddGroup").PerformClick();
-				view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnPublish").PerformClick();
+				Publish(view);
 			}
 			var group = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).ServerAddressList.Single(g => g.Name == "Cluster2");
 			Assert.Equal(new[] { "PRINTSRV02", "PRINTSRV01" }, group.Addresses.OrderBy(a => a.Order).Select(a => a.ServerName));

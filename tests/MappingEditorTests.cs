@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
-using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
 using DalroTo.MMC.CoreUI.Tools;
 using Xunit;
 
@@ -42,7 +41,7 @@ namespace QUAVINIX.Tests
 					editor.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
 				};
 				host.RunAction("CONTEXT_Edit_Edit");
-				view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnPublish").PerformClick();
+				Publish(view);
 				Assert.Equal("", string.Join("\n", dialogs.Messages));
 			}
 			var rules = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).DpmList.OrderBy(r => r.Order).ToList();

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
+using DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls;
 using DalroTo.MMC.CoreUI.Tools;
 using Microsoft.ManagementConsole;
 using MmcConsole;
@@ -69,6 +70,10 @@ namespace QUAVINIX.Tests
 
 		protected static IEnumerable<DataEntity> Rows(DataGridView grid) =>
 			grid.Rows.Cast<DataGridViewRow>().Select(r => r.DataBoundItem).OfType<DataEntity>();
+
+		/// <summary>The dirty panel's Publish button, as the user clicks it.</summary>
+		protected static void Publish(Control view) =>
+			view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnPublish").PerformClick();
 
 		/// <summary>Lets the window's queued work (DoAsync's UI half) run until the condition holds.</summary>
 		protected static void WaitFor(Func<bool> condition, int seconds = 20)
