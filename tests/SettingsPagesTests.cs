@@ -20,6 +20,7 @@ namespace QUAVINIX.Tests
 		[Fact]
 		public void ShowsTheServiceSettingsAndWritesAChangeOnOk()
 		{
+			using (var dialogs = new Dialogs())
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Select(host, "AutoConnect");
@@ -29,6 +30,9 @@ namespace QUAVINIX.Tests
 				WaitFor(() => auto.Checked);
 				Control<RadioButton>(sheet, "rbProtoTcp").Checked = true;
 				Assert.True(sheet.OK());
+				// The General page may tell, after the sheet closed, that a new database path needs a
+				// restart; it is answered here rather than left open for later tests.
+				Pump(500);
 			}
 			Assert.Contains("<property name=\"Protocol\" type=\"System.String\">TCPIP</property>", File.ReadAllText(Settings));
 		}
