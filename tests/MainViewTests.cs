@@ -47,8 +47,32 @@ namespace QUAVINIX.Tests
 				Assert.Equal(new[] { "Color", "Plain" }, Rows(Grid(view, "Templates")).Cast<PrinterTemplate>().Select(t => t.Name).OrderBy(n => n));
 				var settings = view.ControlsRecursive().OfType<ListView>().Single(l => l.Name == "SettingsPreview");
 				WaitFor(() => settings.Items.Count > 0);
+				// a setting of two properties, ListenToWTS,ListenToWTSOnDisconnect = 1,0
+				Assert.Equal("Logon / logoff", settings.Items.Cast<ListViewItem>().Single(i => i.Text == "Create and delete printers at").SubItems[1].Text);
+				Assert.DoesNotContain(settings.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "" || i.SubItems[1].Text.Contains("System."));
 				Assert.Empty(dialogs.Messages);
 			}
+		}
+
+		[Fact]
+		public void ShowsAnEventsPrintersAndStepsToTheNextEvent()
+		{
+			WriteServiceEvent("0,CLIENT8,10.0.0.78\n0,1,PRINTSRV01,Canon-Floor2,x,y,RDP,0\n0,1,PRINTSRV01,HP-Office,x,y,RDP,1\n");
+			var shown = new System.Collections.Generic.List<string>();
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				var events = Grid(Select(host, "AutoConnect"), "Events");
+				dialogs.OnForm = preview =>
+				{
+					var printers = preview.ControlsRecursive().OfType<AutoConnectMappingGridView>().Single(g => g.Name == "Printers");
+					WaitFor(() => printers.DataSource != null);
+					shown.Add(string.Join(",", Rows(printers).Cast<EventLogPrinter>().Select(p => p.Name)));
+					preview.ControlsRecursive().OfType<Button>().Single(b => b.Name == (shown.Count == 1 ? "Next" : "Close")).PerformClick();
+				};
+				DoubleClick(events, 0, 1);
+			}
+			Assert.Equal(new[] { "Canon-Floor2,HP-Office", "HP-Office" }, shown);
 		}
 
 		[Fact]

@@ -17,8 +17,10 @@ namespace QUAVINIX.Tests
 		private static T Control<T>(Form sheet, string name) where T : Control =>
 			sheet.ControlsRecursive().OfType<T>().Single(c => c.Name == name);
 
+		private static string Property(string name, object value) => $"<property name=\"{name}\" type=\"{value.GetType()}\">{value}</property>";
+
 		[Fact]
-		public void ShowsTheServiceSettingsAndWritesAChangeOnOk()
+		public void WritesTheChangesOfEveryTabOnOkAndReadsThemBack()
 		{
 			using (var dialogs = new Dialogs())
 			using (var host = StartServerExtension("PRINTSRV01"))
@@ -26,22 +28,39 @@ namespace QUAVINIX.Tests
 				Select(host, "AutoConnect");
 				host.RunAction("CONTEXT_Settings_Edit");
 				var sheet = Application.OpenForms.OfType<PropertySheet>().Last();
-				var auto = Control<RadioButton>(sheet, "rbProtoAuto");
-				WaitFor(() => auto.Checked);
-				Control<RadioButton>(sheet, "rbProtoTcp").Checked = true;
+				var threshold = Control<NumericUpDown>(sheet, "numMaxAllowedFailedMappings");
+				WaitFor(() => threshold.Value == 3 && Control<RadioButton>(sheet, "rbRuleAdmin").Checked);
+				Control<RadioButton>(sheet, "rbProtoTcp").PerformClick();
+				threshold.UpButton();
+				Control<RadioButton>(sheet, "rbNameSessionId").PerformClick();
+				Control<RadioButton>(sheet, "rbRuleAdminMap").PerformClick();
+				Click(Control<CheckBox>(sheet, "cbRuleUserDb"));
+				var tabs = sheet.ControlsRecursive().OfType<TabControl>().Single();
+				tabs.SelectedIndex = 2;
 				Assert.True(sheet.OK());
-				// The General page may tell, after the sheet closed, that a new database path needs a
-				// restart; it is answered here rather than left open for later tests.
+				Assert.False(sheet.Visible);
 				Pump(500);
+				Assert.Empty(dialogs.Messages);
+
+				host.RunAction("CONTEXT_Settings_Edit");
+				sheet = Application.OpenForms.OfType<PropertySheet>().Last();
+				WaitFor(() => Control<NumericUpDown>(sheet, "numMaxAllowedFailedMappings").Value == 4 && Control<RadioButton>(sheet, "rbRuleAdminMap").Checked);
+				sheet.Cancel();
 			}
-			Assert.Contains("<property name=\"Protocol\" type=\"System.String\">TCPIP</property>", File.ReadAllText(Settings));
+			string settings = File.ReadAllText(Settings);
+			foreach (var value in new[] { Property("Protocol", "TCPIP"), Property("MaxAllowedFailedMappings", 4u), Property("TPACScheme", "%N (s%S)"),
+				Property("InstallOrder", 2u), Property("StoreUserSessionSettings", 5u), Property("PrinterProperties", 1u), Property("CommentMode", 2u) })
+				Assert.Contains(value, settings);
 		}
 
 		[Fact]
 		public void LocksAPolicySettingAndTheUnlicensedSelfService()
 		{
 			using (var policy = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Policies\DalroTo\TPAutoConnect"))
+			{
 				policy.SetValue("Protocol", "VC");
+				policy.SetValue("MaxAllowedFailedMappings", 2, Microsoft.Win32.RegistryValueKind.DWord);
+			}
 			try
 			{
 				using (var host = StartServerExtension("PRINTSRV01"))
@@ -50,7 +69,8 @@ namespace QUAVINIX.Tests
 					host.RunAction("CONTEXT_Settings_Edit");
 					var sheet = Application.OpenForms.OfType<PropertySheet>().Last();
 					var tcp = Control<RadioButton>(sheet, "rbProtoTcp");
-					WaitFor(() => !tcp.Enabled);
+					var threshold = Control<NumericUpDown>(sheet, "numMaxAllowedFailedMappings");
+					WaitFor(() => !tcp.Enabled && !threshold.Enabled);
 					Assert.True(Control<CheckBox>(sheet, "cbLogWarn").Enabled);
 					Assert.False(Control<CheckBox>(sheet, "cbSelfService").Enabled, "selfservice");
 					sheet.Cancel();
@@ -76,6 +96,8 @@ namespace QUAVINIX.Tests
 			Assert.Equal("Errors, Warnings, Information", WmiValueTranslator.TranslateToHumanReadable(level, 7u));
 			Assert.Equal("Errors", WmiValueTranslator.TranslateToHumanReadable(level, 1u));
 			Assert.Equal("TCP", WmiValueTranslator.TranslateToHumanReadable(Mappings<WmiStringMappingAttribute>(AutoConnectWmiPropertyType.Protocol), "TCP"));
+			// a bitmask that does not match passes on to the next mapping
+			Assert.Equal("No", WmiValueTranslator.TranslateToHumanReadable(Mappings<WmiStringMappingAttribute>(AutoConnectWmiPropertyType.RestoreUserDevmode), 4u));
 		}
 	}
 }

@@ -112,9 +112,25 @@ namespace QUAVINIX.Tests
 		protected static void Click(Control control)
 		{
 			var args = new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0);
-			typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
-			typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
+			Raise(control, "OnMouseClick", args);
+			Raise(control, "OnClick", args);
 		}
+
+		/// <summary>A double click of the mouse on a grid's cell: presses that select it, then the double click.</summary>
+		protected static void DoubleClick(DataGridView grid, int row, int column)
+		{
+			System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(column, row, false);
+			foreach (int clicks in new[] { 1, 2 })
+			{
+				var args = new MouseEventArgs(MouseButtons.Left, clicks, cell.X + 3, cell.Y + 3, 0);
+				Raise(grid, "OnMouseDown", args);
+				Raise(grid, "OnMouseUp", args);
+				Raise(grid, clicks == 1 ? "OnMouseClick" : "OnMouseDoubleClick", args);
+			}
+		}
+
+		private static void Raise(Control control, string method, EventArgs args) =>
+			typeof(Control).GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
 
 		/// <summary>
 		/// Answers the modal dialogs the code opens while it is alive, as a user would: a file

@@ -86,7 +86,13 @@ namespace System.Management
 					throw new ManagementException($"Not found: {propertyName}");
 				return value is string text ? text.Replace("%STANDIN_ROOT%", Environment.GetEnvironmentVariable("STANDIN_ROOT")) : value;
 			}
-			set { Values[propertyName] = value; }
+			// WMI converts a value to the type of the property it is written to.
+			set
+			{
+				object old;
+				Values[propertyName] = value != null && Values.TryGetValue(propertyName, out old) && old != null && !(old is Array)
+					? Convert.ChangeType(value, old.GetType(), CultureInfo.InvariantCulture) : value;
+			}
 		}
 
 		public PropertyDataCollection Properties => new PropertyDataCollection(Values);

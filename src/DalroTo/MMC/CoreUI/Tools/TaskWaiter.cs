@@ -34,13 +34,14 @@ namespace DalroTo.MMC.CoreUI.Tools
 			{
 				while (!task.IsReady)
 					System.Threading.Thread.Sleep(10);
-				lock (sync_) pending_--;
 				try
 				{
 					onTaskFinished_?.Invoke(task, param);
 				}
 				finally
 				{
+					// Counted done once its handler has run, so onAllFinished follows every handler.
+					lock (sync_) pending_--;
 					if (IsAllDone && !bStopped_)
 						onAllFinished_?.Invoke();
 				}

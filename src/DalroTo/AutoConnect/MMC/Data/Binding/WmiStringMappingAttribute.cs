@@ -247,8 +247,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Binding
                     responseStrings.Add(MMC.Data.Resources.ResourceManager.GetString(translations[i]));
             }
 
-            // With no bit set, null is returned, and TranslateToHumanReadable then stops with
-            // null.
+            // With no bit set, null is returned, and TranslateToHumanReadable then tries the next
+            // attribute.
             if (responseStrings.Count > 0)
                 return responseStrings.Aggregate((a, b) => a + attr.SeperatorString + b);
 
@@ -267,8 +267,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Binding
         // Generic attribute-based translation
         public static string TranslateToHumanReadable(IEnumerable<WmiStringMappingAttribute> attrs, object value)
         {
-            // Attribute order matters: the first non-null translation wins, and an unmatched
-            // bitmask ends the search with null. Without any match, the value's own text is
+            // Attribute order matters: the first non-null translation wins; an unmatched bitmask
+            // passes on to the next attribute. Without any match, the value's own text is
             // returned.
             foreach (WmiStringMappingAttribute attr in attrs)
             {
@@ -279,7 +279,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Binding
                     translation = TranslateBitmask(attr, value);
 
                     if (translation == null)
-                        return null;
+                        continue;
                 }
                 else if (attr.Value.GetType().IsArray || attr.Translation.GetType().IsArray)
                 {

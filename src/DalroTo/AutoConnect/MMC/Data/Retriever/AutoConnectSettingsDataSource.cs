@@ -42,11 +42,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 
 		private void OnTaskFinished(Future<object, IEnumerable<UserControlHandler>> task, object param)
 		{
-			// Results are applied only once every queued task is done, so the handler of the last
-			// finished task applies its own result alone. Results of earlier tasks are not applied
-			// here.
-			if (!tasks_.IsAllDone) return;
-
+			// Each finished task applies its own result, whatever other tasks are still pending.
 			// The task returns control/settings pairs as its value; any other shape is skipped
 			// without applying anything.
 			var retList = task.Value as IEnumerable<Tuple<UserControlHandler, IEnumerable<Tuple<string, object>>>>;

@@ -71,8 +71,9 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
 		public bool Commit(ClassType classType)
 		{
 			ManagementObject instance;
-			if (!instances_.TryGetValue(classType, out instance) || instance == null)
-				return false;
+			lock (instances_)
+				if (!instances_.TryGetValue(classType, out instance) || instance == null)
+					return false;
 			try
 			{
 				instance.Put();
@@ -149,23 +150,27 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
 			}
 		}
 
+		/// <summary>The class's instance, read once; the pages of the property sheet ask at the same time.</summary>
 		private ManagementObject GetInstance(ClassType classType)
 		{
 			ManagementObject instance;
-			if (!instances_.TryGetValue(classType, out instance))
+			lock (instances_)
 			{
-				try
+				if (!instances_.TryGetValue(classType, out instance))
 				{
-					using (var managementClass = new ManagementClass(Connect(Namespace(classType)), new ManagementPath(ClassName(classType)), null))
+					try
 					{
-						instance = managementClass.GetInstances().Cast<ManagementObject>().FirstOrDefault();
+						using (var managementClass = new ManagementClass(Connect(Namespace(classType)), new ManagementPath(ClassName(classType)), null))
+						{
+							instance = managementClass.GetInstances().Cast<ManagementObject>().FirstOrDefault();
+						}
 					}
+					catch (ManagementException e)
+					{
+						Log.Err(e, $"Could not reach {classType} on {serverName_}");
+					}
+					instances_[classType] = instance;
 				}
-				catch (ManagementException e)
-				{
-					Log.Err(e, $"Could not reach {classType} on {serverName_}");
-				}
-				instances_[classType] = instance;
 			}
 			return instance;
 		}

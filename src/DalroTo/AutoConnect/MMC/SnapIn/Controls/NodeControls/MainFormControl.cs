@@ -8,6 +8,7 @@ using DalroTo.AutoConnect.MMC.Data.Binding;
 using DalroTo.AutoConnect.MMC.Data.Remote;
 using DalroTo.AutoConnect.MMC.Data.Retriever;
 using DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls;
+using DalroTo.AutoConnect.MMC.SnapIn.Forms.Misc;
 using DalroTo.AutoConnect.MMC.SnapIn.Tools;
 using DalroTo.AutoConnect.MMC.Types;
 using DalroTo.MMC.AutoConnect.Data.Retriever;
@@ -51,6 +52,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             {
                 Node.RefreshEvent += (sender, args) => RefreshComponents(MainFormComponentType.All);
                 eventsGridView_ = AddGrid("Events", Resources.NONCOLLAPSECAP_Events);
+                eventsGridView_.OpenEditorFunc = () => ShowEvent(eventsGridView_.CurrentCell?.RowIndex ?? -1);
                 templatesGridView_ = AddGrid("Templates", Resources.NONCOLLAPSECAP_Templates);
                 settingsPreview_ = new ListView { View = View.Details, FullRowSelect = true, Dock = DockStyle.Fill, Name = "SettingsPreview" };
                 settingsPreview_.Columns.Add(MMC.Resources.ResourceManager.GetString("COLCAP_Setting"), 250);
@@ -104,7 +106,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                         rows = Enum.GetValues(typeof(AutoConnectWmiPropertyType)).Cast<AutoConnectWmiPropertyType>()
                             .Where(prop => prop.AllOfType<WmiStringMappingAttribute>().Any())
                             .Select(prop => new ListViewItem(new[] { prop.GetDisplayName(),
-                                WmiValueTranslator.TranslateToHumanReadable(prop.AllOfType<WmiStringMappingAttribute>(), settings.GetValue(prop)) ?? string.Empty }))
+                                WmiValueTranslator.TranslateToHumanReadable(prop.AllOfType<WmiStringMappingAttribute>(), Aggregate(prop, settings.GetValue(prop))) ?? string.Empty }))
                             .ToArray();
                     },
                     () =>
@@ -115,6 +117,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             }
             Log.Trace("End", nameof(RefreshComponents));
         }
+
+        /// <summary>The values of a setting of several properties as its mappings match them: joined by its AggregateFormat.</summary>
+        private static object Aggregate(AutoConnectWmiPropertyType prop, object value) =>
+            value is object[] values ? string.Format(prop.AllOfType<WmiMultiplePropertyNamesAttribute>().First().AggregateFormat, values) : value;
 
         public override void UserInput_Refresh(object o)
         {
@@ -139,6 +145,20 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             Node.OverrideCurrentDataInDataGetter(Data.Tools.DataModelMapper.ToEntity<RootEntity>(model));
             UpdateDirtyState();
             UserInput_Refresh(null);
+        }
+
+        /// <summary>Shows an event with its printers, then its neighbour for as long as the preview asks for one.</summary>
+        private bool ShowEvent(int row)
+        {
+            while (row >= 0 && row < eventsGridView_.Rows.Count)
+            {
+                using (var preview = new EventLogPreview(Node.SnapInGlobals, (EventLog)eventsGridView_.Rows[row].DataBoundItem, row > 0, row < eventsGridView_.Rows.Count - 1))
+                {
+                    preview.ShowDialog(this);
+                    row = preview.ActionAfterClose == ActionAfterClose.NextLog ? row + 1 : preview.ActionAfterClose == ActionAfterClose.PreviousLog ? row - 1 : -1;
+                }
+            }
+            return true;
         }
 
         public void UserInput_RefreshEvents(object o)

@@ -26,9 +26,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 
 		public virtual PropertyPageType PropertyPageType => PropertyPageType.Undefined;
 
-		/// <summary>The handlers of the page's named controls, with their current values.</summary>
+		/// <summary>The handlers of the page's named controls but its labels, with their current values.</summary>
 		protected IEnumerable<UserControlHandler> Handlers =>
-			this.ControlsRecursive().Where(c => !string.IsNullOrEmpty(c.Name))
+			this.ControlsRecursive().Where(c => !string.IsNullOrEmpty(c.Name) && !(c is Label))
 				.Select(c => new UserControlHandler(null, null, c.Name, UserControlHandler.ValueOf(c), c)).ToList();
 
 		protected override void OnLoad(System.EventArgs e)
@@ -48,7 +48,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 			{
 				bool bEditable = dataSource_.GetReadOnlyState(handler) == ReadOnlyState.None;
 				Control control = controls.First(c => c.Name == handler.Name);
-				if (!bEditable && !(control is ContainerControl) && !(control is Panel) && !(control is GroupBox))
+				if (!bEditable && (!(control is ContainerControl) || control is UpDownBase) && !(control is Panel) && !(control is GroupBox))
 					control.Enabled = false;
 				if (control.Tag == null || control.Tag is bool)
 					control.Tag = bEditable;

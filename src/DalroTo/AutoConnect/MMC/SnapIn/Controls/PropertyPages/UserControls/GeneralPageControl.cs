@@ -121,8 +121,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
         public override void FinalizeAndWaitUntilDone()
         {
             base.FinalizeAndWaitUntilDone();
-            // Queued only after the base finalize has returned.
-            this.DoAsync(SignalGlobalPathChangeToUser);
+            // Queued to the control's thread only after the base finalize has returned.
+            this.DoAsync(null, SignalGlobalPathChangeToUser);
         }
 
         #region Component Designer generated code

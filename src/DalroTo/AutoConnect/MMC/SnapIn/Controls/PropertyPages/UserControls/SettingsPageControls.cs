@@ -48,6 +48,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
     /// <summary>Whether AutoConnect sets the default printer, and by which rule.</summary>
     public class DefaultPrinterPageControl : SettingsPageControl
     {
+        private readonly RadioButton rbRuleAdmin_ = new RadioButton { Name = "rbRuleAdmin", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_ClientPreference") };
+        private readonly RadioButton rbRuleAdminMap_ = new RadioButton { Name = "rbRuleAdminMap", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_MAPPreference") };
+        private RadioButton ruleShown_;
+
         public override PropertyPageType PropertyPageType => PropertyPageType.DefaultPrinter;
 
         public DefaultPrinterPageControl(IPropertyPageDataSource dataSource)
@@ -57,12 +61,36 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
             AddChoices(new RadioButton { Name = "rbDefaultYes", Text = Data.Resources.ResourceManager.GetString("VALUE_Yes") },
                 new RadioButton { Name = "rbDefaultNo", Text = Data.Resources.ResourceManager.GetString("VALUE_No") });
             AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.DefaultPrinter));
-            AddChoices(new RadioButton { Name = "rbRuleAdmin", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_UserDbPreference") },
-                new RadioButton { Name = "rbRuleAdminMap", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_MAPPreference") });
-            AddControl(new CheckBox { Name = "cbRuleUserDb", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_ClientPreference") });
+            AddChoices(rbRuleAdmin_, rbRuleAdminMap_);
+            AddControl(new CheckBox { Name = "cbRuleUserDb", Text = Data.Resources.ResourceManager.GetString("VALUE_DefaultPrinter_UserDbPreference") });
             AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.AutoSaveUserBasedSettings));
             AddControl(new CheckBox { Name = "cbAutoSaveUserSettings", Text = DisplayName(Data.Binding.AutoConnectWmiPropertyType.AutoSaveUserBasedSettings) });
             AddControl(new CheckBox { Name = "cbRestoreSettingsFromDb", Text = DisplayName(Data.Binding.AutoConnectWmiPropertyType.RestoreUserDevmode) });
+        }
+
+        private Data.Retriever.AutoConnectSettingsDataSource Settings => dataSource_ as Data.Retriever.AutoConnectSettingsDataSource;
+
+        /// <summary>
+        /// The rule is the order of InstallOrder, which the mappings leave to the page (Action = 0):
+        /// 1 takes the client's default printer, 2 and 4 (no DPM) that of Map additional printers.
+        /// </summary>
+        protected override void OnDataBound()
+        {
+            base.OnDataBound();
+            uint order = System.Convert.ToUInt32(Settings?.GetValue(Data.Binding.AutoConnectWmiPropertyType.AddPrintersFrom) ?? 0u);
+            ruleShown_ = order == 1u ? rbRuleAdmin_ : order == 2u || order == 4u ? rbRuleAdminMap_ : null;
+            if (ruleShown_ != null)
+                ruleShown_.Checked = true;
+        }
+
+        /// <summary>A rule the user chose is written; one left as shown keeps what the Printer creation page sets.</summary>
+        public override void ApplyChangesToDataSource()
+        {
+            RadioButton chosen = rbRuleAdmin_.Checked ? rbRuleAdmin_ : rbRuleAdminMap_.Checked ? rbRuleAdminMap_ : null;
+            if (chosen != null && chosen != ruleShown_)
+                Settings?.SetValue(Data.Binding.AutoConnectWmiPropertyType.AddPrintersFrom, false, chosen == rbRuleAdmin_ ? 1u : 2u);
+            ruleShown_ = chosen;
+            base.ApplyChangesToDataSource();
         }
     }
 

@@ -25,7 +25,20 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 
 		public object Value { get; }
 
-		public bool IsVisible => control_?.Visible ?? false;
+		/// <summary>
+		/// Whether the control is shown on its page. Every control of a tab that is not shown
+		/// reports itself hidden, so only a control hidden below a parent that is shown counts.
+		/// </summary>
+		public bool IsVisible
+		{
+			get
+			{
+				for (Control control = control_; control != null && !(control is DataBindablePageControl); control = control.Parent)
+					if (!control.Visible && (control.Parent?.Visible ?? true))
+						return false;
+				return control_ != null;
+			}
+		}
 
 		/// <summary>The value a control shows.</summary>
 		public static object ValueOf(Control control)
@@ -39,7 +52,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 			}
 		}
 
-		/// <summary>Shows a value in the control, on its thread; null leaves it as it is.</summary>
+		/// <summary>Shows a value in the control, queued to its thread; null leaves it as it is.</summary>
 		public void Apply(object value)
 		{
 			if (value == null || control_ == null)
@@ -53,7 +66,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 					case NumericUpDown numeric: numeric.Value = Math.Max(numeric.Minimum, Math.Min(numeric.Maximum, Convert.ToDecimal(value))); break;
 					default: control_.Text = Convert.ToString(value); break;
 				}
-			}, false);
+			});
 		}
 	}
 }
