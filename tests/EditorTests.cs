@@ -56,6 +56,7 @@ namespace QUAVINIX.Tests
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "Groups");
+				bool bKeptOpen = false;
 				dialogs.OnForm = form =>
 				{
 					var name = form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Name");
@@ -63,11 +64,17 @@ namespace QUAVINIX.Tests
 					AddRow(form, "Value", "10.9.0.1");
 					name.Text = "";
 					ok.PerformClick();
-					name.Text = "Lab";
-					ok.PerformClick();
-					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnCancel").PerformClick();
+					// the editor's own loop goes on: a refused OK leaves it open with its input
+					form.BeginInvoke(new MethodInvoker(() =>
+					{
+						bKeptOpen = form.Visible && form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First().RowCount == 1;
+						name.Text = "Lab";
+						ok.PerformClick();
+						form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnCancel").PerformClick();
+					}));
 				};
 				ClickGroupButton(view, "collapseIp", "Add group");
+				Assert.True(bKeptOpen);
 				Assert.Equal(new[] { "A group needs a name.", "A group of this name already exists." }, dialogs.Messages);
 				Assert.False(Node<MainNode>(host).DataGetter.Dirty);
 			}

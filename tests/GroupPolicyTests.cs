@@ -78,6 +78,9 @@ namespace QUAVINIX.Tests
 			}
 			var group = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).ServerAddressList.Single(g => g.Name == "Cluster2");
 			Assert.Equal(new[] { "PRINTSRV02", "PRINTSRV01" }, group.Addresses.OrderBy(a => a.Order).Select(a => a.ServerName));
+			// no status was set, so none is sent to the servers
+			foreach (string server in new[] { "PRINTSRV01", "PRINTSRV02" })
+				Assert.Contains("\"Status\" type=\"System.Int32\">0<", File.ReadAllText(Path.Combine(Root, server, "wmi", "root", "DalroTo", "DalroToServerGlobalExtension.xml")));
 		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.Types;
 using DalroTo.MMC.CoreUI.Tools;
+using DalroTo.MMC.CoreUI.UserControls;
 using Xunit;
 
 namespace QUAVINIX.Tests
@@ -15,11 +16,14 @@ namespace QUAVINIX.Tests
 		public void ShowsTheLiveStatusOfEachServer()
 		{
 			string live = Path.Combine(Root, "PRINTSRV02", "wmi", "root", "DalroTo", "DalroToServerGlobalExtension.xml");
-			File.WriteAllText(live, File.ReadAllText(live).Replace("\"Status\" type=\"System.Int32\">0<", "\"Status\" type=\"System.Int32\">2<"));
+			File.WriteAllText(live, File.ReadAllText(live).Replace("\"Status\" type=\"System.Int32\">0<", "\"Status\" type=\"System.Int32\">2<")
+				.Replace("\"FailedStatusReason\" type=\"System.Int32\">4<", "\"FailedStatusReason\" type=\"System.Int32\">2<"));
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				var grid = Grids(Select(host, "High availability")).Single(g => g.Name == "PrintCluster");
 				WaitFor(() => Rows(grid).Cast<ServerAddress>().Select(s => (ServerStatus)s.Status).SequenceEqual(new[] { ServerStatus.Ok, ServerStatus.Failed }));
+				// the reason of the failure is the server's own, here its clients' vote
+				Assert.Equal(FailResaon.ClientVoting, (FailResaon)Rows(grid).Cast<ServerAddress>().Last().FailedStatusReason);
 			}
 		}
 
@@ -48,14 +52,33 @@ namespace QUAVINIX.Tests
 			{
 				var grid = Grids(Select(host, "High availability")).Single(g => g.Name == "PrintCluster");
 				WaitFor(() => Rows(grid).Any());
-				grid.ClearSelection();
-				grid.Rows[1].Cells[1].Selected = true;
+				ClickCell(grid, 1, 1);
 				// The console sets the menu's source control when it pops up on the grid.
 				typeof(ContextMenu).GetField("src_control", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(grid.ContextMenu, grid);
 				var statusMenu = grid.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.MenuItems.Count == 2);
 				statusMenu.MenuItems[1].PerformClick();
 				WaitFor(() => File.ReadAllText(live).Contains("\"Status\" type=\"System.Int32\">3<"));
 			}
+			Assert.Contains("\"Status\" type=\"System.Int32\">0<", File.ReadAllText(live.Replace("PRINTSRV02", "PRINTSRV01")));
+		}
+
+		[Fact]
+		public void KeepsTheEditOfAnExistingGroupOnPublish()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				var view = Select(host, "High availability");
+				dialogs.OnForm = form =>
+				{
+					form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Comment").Text = "Main hall";
+					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+				};
+				view.ControlsRecursive().OfType<CollapsibleDataView>().Single(c => c.Name == "PrintCluster").Buttons.First(b => b.Text == "Edit group").PerformClick();
+				WaitFor(() => Node<DalroTo.AutoConnect.MMC.MainNode>(host).DataGetter.Dirty);
+				Publish(host.View.Control);
+			}
+			Assert.Equal("Main hall", DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).ServerAddressList.Single().Comment);
 		}
 
 		[Fact]

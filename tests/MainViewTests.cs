@@ -70,7 +70,7 @@ namespace QUAVINIX.Tests
 					shown.Add(string.Join(",", Rows(printers).Cast<EventLogPrinter>().Select(p => p.Name)));
 					preview.ControlsRecursive().OfType<Button>().Single(b => b.Name == (shown.Count == 1 ? "Next" : "Close")).PerformClick();
 				};
-				DoubleClick(events, 0, 1);
+				ClickCell(events, 0, 1, true);
 			}
 			Assert.Equal(new[] { "Canon-Floor2,HP-Office", "HP-Office" }, shown);
 		}

@@ -116,11 +116,11 @@ namespace QUAVINIX.Tests
 			Raise(control, "OnClick", args);
 		}
 
-		/// <summary>A double click of the mouse on a grid's cell: presses that select it, then the double click.</summary>
-		protected static void DoubleClick(DataGridView grid, int row, int column)
+		/// <summary>A click of the mouse on a grid's cell, or a double click: presses that select it, then the click.</summary>
+		protected static void ClickCell(DataGridView grid, int row, int column, bool bDouble = false)
 		{
 			System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(column, row, false);
-			foreach (int clicks in new[] { 1, 2 })
+			foreach (int clicks in bDouble ? new[] { 1, 2 } : new[] { 1 })
 			{
 				var args = new MouseEventArgs(MouseButtons.Left, clicks, cell.X + 3, cell.Y + 3, 0);
 				Raise(grid, "OnMouseDown", args);

@@ -63,10 +63,10 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
             {
                 var wmi = new WmiDataSource(server.ServerName);
                 var live = wmi.QueryInstances<object>(ClassType.DalroToServerGlobalExtension, null, null,
-                    "Status", "StatusComment", "FqdnServerName", "IpAddress", "Ip6Address", "OperatingSystem", "OsArchitecture", "LastBootUpTime").First();
+                    "Status", "StatusComment", "FailedStatusReason", "FqdnServerName", "IpAddress", "Ip6Address", "OperatingSystem", "OsArchitecture", "LastBootUpTime").First();
                 server.Status = Convert.ToInt32(live["Status"] ?? (int)ServerStatus.Unknown);
                 server.StatusComment = live["StatusComment"] as string;
-                server.FailedStatusReason = 0;
+                server.FailedStatusReason = Convert.ToInt32(live["FailedStatusReason"] ?? (int)FailResaon.Unknown);
                 server.FqdnServerName = live["FqdnServerName"] as string;
                 server.IpAddress = live["IpAddress"] as string;
                 server.Ip6Address = live["Ip6Address"] as string;
@@ -84,17 +84,19 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
         }
 
         /// <summary>
-        /// Sends each server of the group the status set for it. On the first server that cannot
+        /// Sends each server of the group the status a user set for it (status_set_by_user), once;
+        /// a pending or collected status is never written back. On the first server that cannot
         /// be written, usedServer names it and false is returned.
         /// </summary>
         public bool ApplyServerStatus(ServerAddressGroup group, out string usedServer)
         {
             usedServer = null;
-            foreach (ServerAddress server in group.Addresses)
+            foreach (ServerAddress server in group.Addresses.Where(s => s.CustomProperties.ContainsKey(DataEntityCustomProperties.status_set_by_user)))
             {
                 usedServer = server.ServerName;
                 if (!new WmiDataSource(server.ServerName).SetValue("Status", server.Status, true, ClassType.DalroToServerGlobalExtension))
                     return false;
+                server.CustomProperties.Remove(DataEntityCustomProperties.status_set_by_user);
             }
             return true;
         }

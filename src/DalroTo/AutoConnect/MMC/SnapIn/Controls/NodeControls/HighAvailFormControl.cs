@@ -258,6 +258,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 				AddSafetyRow();
 
 				tableLayoutPanel.ResumeLayout(true);
+				// Mono reckons the scroll area before the rows are placed; a second layout counts them.
+				tableLayoutPanel.PerformLayout();
 
 				UserInteraction_UpdateSubCaption();
 				// Fires the handlers registered by AddServerGroup. Grids are flagged initialized,
@@ -919,7 +921,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 				Name = serverGroup.Name,
 				Collapsible = true,
 				Size = new Size(700, 250),
-				Dock = DockStyle.Fill,
+				// Mono's scrolling panel leaves children docked Fill out of its scroll area, so the
+				// groups are docked Top there (the same in an AutoSize row) and the view scrolls.
+				Dock = Type.GetType("Mono.Runtime") == null ? DockStyle.Fill : DockStyle.Top,
 				Padding = new Padding(0,10,0,0)
 			};
 
@@ -931,7 +935,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			tableLayoutPanel.Controls.Add(collapsible, 0, tableLayoutPanel.Controls.Count);
 
 			// load data in grid
-			grid.ApplyDataSource(EntityDataType.Servers, serverGroup);
+			grid.ApplyDataSource(EntityDataType.Servers, serverGroup, false);
 
 			grid.ReadOnly = true;
 			grid.Sortable = false;

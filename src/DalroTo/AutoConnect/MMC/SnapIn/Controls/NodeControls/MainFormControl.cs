@@ -72,7 +72,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
         private void AddView(Control child, string caption)
         {
-            var view = new CollapsibleDataView { UseFullWidth = true, Name = child.Name, Collapsible = false, Size = new Size(700, 250), Dock = DockStyle.Fill, Padding = new Padding(0, 10, 0, 0) };
+            var view = new CollapsibleDataView { UseFullWidth = true, Name = child.Name, Collapsible = false, Size = new Size(700, 250), Dock = DockStyle.Top, Padding = new Padding(0, 10, 0, 0) };
             view.SetMainControl(child, true);
             view.AddCaptionControl(CollapsibleDataView.CreateDefaultCaptionControl(Font, new string[] { caption }), true);
             tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));

@@ -35,10 +35,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
             buttons_.Controls.Add(add);
             Controls.Add(GridView);
             Controls.Add(buttons_);
+            // The row of the click: Mono raises the click before it moves the selection there.
             GridView.CellClick += (s, e) =>
             {
                 if (!bSelecting_ && e.RowIndex >= 0)
-                    GroupSelectionChanged?.Invoke(this, new GroupChangeEventArgs(Selected));
+                    GroupSelectionChanged?.Invoke(this, new GroupChangeEventArgs(GridView.Rows[e.RowIndex].DataBoundItem as DataEntity));
             };
         }
 

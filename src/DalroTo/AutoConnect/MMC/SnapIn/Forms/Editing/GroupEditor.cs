@@ -534,7 +534,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
     {
       if (!gridCtrl.ValidateGridDataBeforeSave())
       {
-        // btnOk carries DialogResult.OK; resetting it to None keeps the modal dialog open.
+        // btnOk carries no DialogResult; None keeps the modal dialog open, OK is set on acceptance.
         this.DialogResult = DialogResult.None;
         return;
       }
@@ -581,6 +581,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
           }
         }
       }
+      this.DialogResult = DialogResult.OK;
     }
 
     private void btnApply_Click(object sender, EventArgs e)
@@ -978,7 +979,6 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
       // 
       // btnOk
       // 
-      this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
       resources.ApplyResources(this.btnOk, "btnOk");
       this.btnOk.Name = "btnOk";
       this.btnOk.UseVisualStyleBackColor = true;

@@ -1625,6 +1625,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
             // btn OK contains "manual" apply 
             this.btnApply_Click(sender, e);
+            // btnOk carries no DialogResult, so a refusal above keeps the editor open
+            this.DialogResult = DialogResult.OK;
         }
 
         private void btnApply_Click(object sender, EventArgs e)
@@ -1889,7 +1891,6 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
             // 
             // btnOk
             // 
-            this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this.btnOk, "btnOk");
             this.btnOk.Name = "btnOk";
             this.btnOk.UseVisualStyleBackColor = true;
