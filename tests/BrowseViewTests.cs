@@ -42,7 +42,7 @@ namespace QUAVINIX.Tests
 				Pump(300);
 				Assert.False(Node<MainNode>(host).DataGetter.Dirty);
 
-				grid.Columns["ClientName"].Visible = false;
+				ChooseFromHeaderMenu(grid, "ClientName", false);
 				var dirtyPanel = view.ControlsRecursive().OfType<DirtyWarningPanel>().Single();
 				Assert.True(dirtyPanel.Visible);
 				dirtyPanel.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnPublish").PerformClick();
@@ -77,12 +77,13 @@ namespace QUAVINIX.Tests
 		}
 
 		[Fact]
-		public void KeepsColumnWidthsAndCollapsedPanels()
+		public void KeepsColumnWidthsHiddenColumnsAndCollapsedPanels()
 		{
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "Groups");
 				GridOf(view, "collapseIp").Columns["Comment"].Width = 333;
+				ChooseFromHeaderMenu(GridOf(view, "collapseIp"), "Addresses", false);
 				var panel = view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == "collapseTargets");
 				Click(panel.ControlsRecursive().OfType<Button>().First(b => b.Name == "buttonCollapse"));
 				WaitFor(() => panel.Collapsed);
@@ -91,6 +92,7 @@ namespace QUAVINIX.Tests
 			{
 				Control view = Select(host, "Groups");
 				Assert.Equal(333, GridOf(view, "collapseIp").Columns["Comment"].Width);
+				Assert.False(GridOf(view, "collapseIp").Columns["Addresses"].Visible);
 				Assert.True(view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == "collapseTargets").Collapsed);
 			}
 		}
@@ -103,7 +105,7 @@ namespace QUAVINIX.Tests
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "Map additional printers");
-				Grids(view).Single().Columns["MacAddress"].Visible = true;
+				ChooseFromHeaderMenu(Grids(view).Single(), "MacAddress", true);
 				view.ControlsRecursive().OfType<DirtyWarningPanel>().Single().ControlsRecursive().OfType<Button>().First(b => b.Name == "btnSaveAs").PerformClick();
 			}
 			string xml = DalroTo.MMC.AutoConnect.Data.Retriever.Compressed.FromCompressed(System.IO.File.ReadAllBytes(export), DalroTo.MMC.AutoConnect.Data.Retriever.Compressed.DecompressType.Zlib).ToString();
@@ -118,7 +120,7 @@ namespace QUAVINIX.Tests
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "Map additional printers");
-				Grids(view).Single().Columns["MacAddress"].Visible = true;
+				ChooseFromHeaderMenu(Grids(view).Single(), "MacAddress", true);
 				var dirtyPanel = view.ControlsRecursive().OfType<DirtyWarningPanel>().Single();
 				Assert.True(Node<MainNode>(host).DataGetter.Dirty);
 				dirtyPanel.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnDiscard").PerformClick();

@@ -80,13 +80,12 @@ namespace QUAVINIX.Tests
 			}
 		}
 
-		private static void SelectRow(DataGridView grid, System.Func<object, bool> match)
-		{
-			DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().First(r => match(r.DataBoundItem));
-			grid.ClearSelection();
-			grid.CurrentCell = row.Cells.Cast<DataGridViewCell>().First(c => c.Visible);
-			row.Selected = true;
-		}
+		/// <summary>A click on the row that matches.</summary>
+		private static void SelectRow(DataGridView grid, System.Func<object, bool> match) =>
+			ClickCell(grid, grid.Rows.Cast<DataGridViewRow>().First(r => match(r.DataBoundItem)).Index, grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).First().Index);
+
+		private static AutoConnectMappingGridView GridOf(Control view, string panel) =>
+			view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == panel).ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
 
 		[Fact]
 		public void CreatesAPrinterGroupWithPrintersPickedFromTheServer()
@@ -122,6 +121,48 @@ namespace QUAVINIX.Tests
 		}
 
 		[Fact]
+		public void AddsOnlyTheNewlyPickedPrinterToAGroup()
+		{
+			var ticked = new System.Collections.Generic.List<string>();
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				dialogs.OnForm = form =>
+				{
+					if (form is GroupEditor)
+					{
+						form.ControlsRecursive().OfType<Button>().First(b => b.Name == "{3B7A585B-B852-4356-9B21-C95B91CCFDC2}").PerformClick();
+						form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+						// an OK refused would leave the editor open
+						form.BeginInvoke(new MethodInvoker(() => { if (form.Visible) form.Close(); }));
+					}
+					else
+					{
+						var printers = form.ControlsRecursive().OfType<AutoConnectMappingGridView>().Single();
+						WaitFor(() => printers.RowCount == 5);
+						ticked.AddRange(Rows(printers).Cast<Printer>().Where(p => p.Selected).Select(p => p.Name));
+						Rows(printers).Cast<Printer>().Single(p => p.Name == "Kyocera-Lab").Selected = true;
+						form.ControlsRecursive().OfType<Button>().First(b => b.Text == "OK").PerformClick();
+					}
+				};
+				SelectRow(GridOf(view, "collapseTargets"), g => true);
+				ClickGroupButton(view, "collapseTargets", "Edit group");
+				Assert.Empty(dialogs.Messages);
+				Publish(view);
+			}
+			Assert.Equal(new[] { "HP-Office", "Canon-Floor2" }, ticked);
+			var office = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).TargetList.Single();
+			Assert.Equal(new[] { "HP-Office", "Canon-Floor2", "Kyocera-Lab" }, office.Targets.Select(t => t.SessionPrinterName));
+		}
+
+		[Fact]
+		public void FindsNoPrintersOnAServerThatDoesNotAnswer()
+		{
+			Assert.Empty(DalroTo.AutoConnect.MMC.Data.Retriever.PrinterDataSource.GetPrinters("NOSUCHSRV"));
+		}
+
+		[Fact]
 		public void RemovesOnlyGroupsNothingRefersTo()
 		{
 			File.WriteAllText(DatabaseFile, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(DatabaseFile), "<MapList>.*</MapList>", "<MapList />", System.Text.RegularExpressions.RegexOptions.Singleline));
@@ -129,11 +170,16 @@ namespace QUAVINIX.Tests
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "Groups");
-				var grid = view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == "collapseIp").ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
-				SelectRow(grid, g => ((AddressRangeGroup)g).Name == "Office");
+				var grid = GridOf(view, "collapseIp");
+				SelectRow(grid, g => true);
+				Press(grid, Keys.Control | Keys.A);
 				ClickGroupButton(view, "collapseIp", "Remove group");
-				Assert.Contains("Dynamic printer matrix", dialogs.Messages.Single());
+				// Office is used by the matrix: neither is removed, and the used one is named
+				string message = dialogs.Messages.Single();
+				Assert.StartsWith("The group \"Office\" is used by:", message);
+				Assert.Contains("Dynamic printer matrix", message);
 				Assert.False(Node<MainNode>(host).DataGetter.Dirty);
+				Assert.Equal(2, Node<MainNode>(host).DataGetter.Instance.AddressRangeList.Count);
 
 				SelectRow(grid, g => ((AddressRangeGroup)g).Name == "Lab");
 				ClickGroupButton(view, "collapseIp", "Remove group");
@@ -152,8 +198,7 @@ namespace QUAVINIX.Tests
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "Groups");
-				var grid = view.ControlsRecursive().OfType<CollapsibleDataView>().First(c => c.Name == "collapseTargets").ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
-				SelectRow(grid, g => true);
+				SelectRow(GridOf(view, "collapseTargets"), g => true);
 				ClickGroupButton(view, "collapseTargets", "Sync comments and locations");
 				WaitFor(() => dialogs.Messages.Any());
 				Target target = Node<MainNode>(host).DataGetter.Instance.TargetList.Single().Targets.First();
@@ -176,6 +221,11 @@ namespace QUAVINIX.Tests
 				Assert.Equal(1, Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\DalroTo\TPSelfService", "IsGroupingEnabled", null));
 				var box = view.ControlsRecursive().OfType<CheckBox>().Single(c => c.Text == "Show in printer self-service");
 				Click(box);
+				Assert.Equal(0, Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\DalroTo\TPSelfService", "IsGroupingEnabled", null));
+				// shown again, the view shows the stored value and keeps it
+				Select(host, "AutoConnect");
+				view = Select(host, "Groups");
+				Assert.False(view.ControlsRecursive().OfType<CheckBox>().Single(c => c.Text == "Show in printer self-service").Checked);
 				Assert.Equal(0, Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\DalroTo\TPSelfService", "IsGroupingEnabled", null));
 			}
 		}

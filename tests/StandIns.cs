@@ -129,6 +129,40 @@ namespace QUAVINIX.Tests
 			}
 		}
 
+		/// <summary>
+		/// A right click on a column's header, and a click on the entry of the menu that pops up.
+		/// The popup runs its own loop (Mono's menu tracker of the form), which runs what is
+		/// queued to the grid: the choice, then a message that lets the loop see the popup gone.
+		/// </summary>
+		protected static void ChooseFromHeaderMenu(DataGridView grid, string column, bool bVisible)
+		{
+			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			bool bChosen = false;
+			grid.BeginInvoke(new MethodInvoker(() =>
+			{
+				object tracker = typeof(Control).GetProperty("ActiveTracker", flags).GetValue(grid.FindForm());
+				if (tracker == null)
+					return;
+				bChosen = true;
+				var menu = (Menu)tracker.GetType().GetField("TopMenu").GetValue(tracker);
+				MenuItem item = menu.MenuItems.Cast<MenuItem>().First(m => m.Text.StartsWith(grid.Columns[column].HeaderText));
+				Assert.NotEqual(bVisible, item.Checked);
+				tracker.GetType().GetMethod("ExecFocusedItem", flags).Invoke(tracker, new object[] { menu, item });
+				grid.BeginInvoke(new MethodInvoker(() => { }));
+			}));
+			// a hidden column is shown again from the header of a column that is shown
+			DataGridViewColumn at = grid.Columns[column].Visible ? grid.Columns[column] : grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).First();
+			System.Drawing.Rectangle header = grid.GetCellDisplayRectangle(at.Index, -1, false);
+			var args = new MouseEventArgs(MouseButtons.Right, 1, header.X + 3, header.Y + 3, 0);
+			Raise(grid, "OnMouseDown", args);
+			Raise(grid, "OnMouseUp", args);
+			Raise(grid, "OnMouseClick", args);
+			Assert.True(bChosen, "The header's menu did not open.");
+		}
+
+		/// <summary>Keys pressed in a control, as its KeyDown sees them.</summary>
+		protected static void Press(Control control, Keys keys) => Raise(control, "OnKeyDown", new KeyEventArgs(keys));
+
 		private static void Raise(Control control, string method, EventArgs args) =>
 			typeof(Control).GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
 

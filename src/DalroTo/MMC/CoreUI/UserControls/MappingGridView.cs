@@ -209,7 +209,7 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			
 			if (UserColumnManagement)
 			{
-				CellMouseClick += (sender, args) =>
+				DataGridViewCellMouseEventHandler showColumnMenu = (sender, args) =>
 				{
 					if (args.RowIndex == -1 && args.Button == MouseButtons.Right && args.Clicks == 1)
 					{
@@ -217,6 +217,10 @@ namespace DalroTo.MMC.CoreUI.UserControls
 						contextMenu.Show(this, this.PointToClient(new Point(Control.MousePosition.X, Control.MousePosition.Y)));
 					}
 				};
+				CellMouseClick += showColumnMenu;
+				// Mono raises no CellMouseClick for the column headers, only ColumnHeaderMouseClick.
+				if (Type.GetType("Mono.Runtime") != null)
+					ColumnHeaderMouseClick += showColumnMenu;
 			}
 
 			DoubleBuffered = true;

@@ -5,9 +5,9 @@ using Microsoft.Win32;
 namespace DalroTo.MMC.CoreUI.UserControls
 {
 	/// <summary>
-	/// Keeps the order and width of a grid's columns per user, under
+	/// Keeps the order, width and visibility of a grid's columns per user, under
 	/// HKCU\Software\DalroTo\&lt;unit&gt;\Columns\&lt;entity&gt;[\&lt;machine&gt;], one value a column:
-	/// "displayIndex;width".
+	/// "displayIndex;width;visible".
 	/// </summary>
 	public static class PersistentColumns
 	{
@@ -19,7 +19,7 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyName(unitName, entityKey, machineDiscriminator, subFolder)))
 			{
 				foreach (DataGridViewColumn column in grid.Columns)
-					key.SetValue(column.Name, $"{column.DisplayIndex};{column.Width}");
+					key.SetValue(column.Name, $"{column.DisplayIndex};{column.Width};{(column.Visible ? 1 : 0)}");
 			}
 		}
 
@@ -32,12 +32,14 @@ namespace DalroTo.MMC.CoreUI.UserControls
 				// Lowest index first, so that each column lands where it was.
 				var saved = grid.Columns.Cast<DataGridViewColumn>()
 					.Select(c => new { Column = c, Parts = (key.GetValue(c.Name) as string)?.Split(';') })
-					.Where(s => s.Parts?.Length == 2)
+					.Where(s => s.Parts?.Length >= 2)
 					.OrderBy(s => int.Parse(s.Parts[0]));
 				foreach (var s in saved)
 				{
 					s.Column.DisplayIndex = System.Math.Min(int.Parse(s.Parts[0]), grid.Columns.Count - 1);
 					s.Column.Width = int.Parse(s.Parts[1]);
+					if (s.Parts.Length > 2)
+						s.Column.Visible = s.Parts[2] == "1";
 				}
 			}
 		}

@@ -12,9 +12,18 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
         public static Printer[] GetPrinters(string serverName)
         {
             string server = serverName?.TrimStart('\\');
-            var infos = TemplateDataSource.RetrievePrinterList<WinSpool.PrinterInfo2>(WinSpool.PRINTER_ENUM_NAME, $@"\\{server}")
-                ?? TemplateDataSource.RetrievePrinterListWmi(server)
-                ?? new WinSpool.PrinterInfo2[0];
+            WinSpool.PrinterInfo2[] infos;
+            try
+            {
+                infos = TemplateDataSource.RetrievePrinterList<WinSpool.PrinterInfo2>(WinSpool.PRINTER_ENUM_NAME, $@"\\{server}")
+                    ?? TemplateDataSource.RetrievePrinterListWmi(server)
+                    ?? new WinSpool.PrinterInfo2[0];
+            }
+            catch (Exception e)
+            {
+                Log.Warn($"No printers from {server}: {e.Message}", nameof(GetPrinters));
+                infos = new WinSpool.PrinterInfo2[0];
+            }
             return infos.Select(i => new Printer
             {
                 Name = i.pPrinterName,

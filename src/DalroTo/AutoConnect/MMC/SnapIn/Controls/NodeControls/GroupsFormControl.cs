@@ -390,24 +390,28 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             var groupName = string.Empty;
             IEnumerable<DataEntity> referenceList = null;
             // The type of the first selected item decides which names are listed and which
-            // reference lookup runs.
+            // reference lookup runs; the references of every selected group are looked up, and
+            // the groups in use are the ones named.
             if (firstChild is AddressRangeGroup)
             {
                 groupName = string.Join(", ", selectedGroups.OfType<AddressRangeGroup>().Select(e => e.Name).ToArray());
-                referenceList = GroupTools.GetReferencesToAddressRangeGroup(rootData_, firstChild as AddressRangeGroup);
+                referenceList = selectedGroups.OfType<AddressRangeGroup>().SelectMany(e => GroupTools.GetReferencesToAddressRangeGroup(rootData_, e)).ToList();
             }
             else if (firstChild is TargetGroup)
             {
                 groupName = string.Join(", ", selectedGroups.OfType<TargetGroup>().Select(e => e.Name).ToArray());
-                referenceList = GroupTools.GetReferencesToTargetGroup(rootData_, firstChild as TargetGroup);
+                referenceList = selectedGroups.OfType<TargetGroup>().SelectMany(e => GroupTools.GetReferencesToTargetGroup(rootData_, e)).ToList();
             }
+            var usedGroupName = string.Join(", ", selectedGroups.OfType<IGroup>().Where(e => e is AddressRangeGroup
+                ? GroupTools.GetReferencesToAddressRangeGroup(rootData_, e as AddressRangeGroup).Any()
+                : GroupTools.GetReferencesToTargetGroup(rootData_, e as TargetGroup).Any()).Select(e => e.Name));
 
             // search for references and allow removal if none were found
             if (referenceList != null && referenceList.Any())
             {
                 // The resource stores "\n" as literal text, which is turned into real line breaks.
                 // Placeholder 0 takes the group names and 1 the list of referencing kinds.
-                var msgTxt = string.Format(Resources.MESSAGE_RemoveAnyGroup.Replace("\\n", "\n"), groupName, GenerateHumanReadableList(referenceList));
+                var msgTxt = string.Format(Resources.MESSAGE_RemoveAnyGroup.Replace("\\n", "\n"), usedGroupName, GenerateHumanReadableList(referenceList));
                 parentNode_.SnapInGlobals.SnapIn.Console.ShowDialog(new Microsoft.ManagementConsole.Advanced.MessageBoxParameters
                 {
                     Buttons = MessageBoxButtons.OK,
@@ -648,8 +652,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                             newCheckbox.Visible = true;
 
                             newCheckbox.Click += (s, ea) => { OnsscheckboxClick((CheckBox)s, ea); };
-                            // Run once at creation with the box checked. This syncs the registry
-                            // at load: a missing value is created as 1, and a stored 0 becomes 1.
+                            // Run once at creation, without a click: the box shows the stored
+                            // value, and a missing value is created as 1.
                             OnsscheckboxClick(newCheckbox, null);
                         }
                         else
@@ -799,7 +803,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
         /// <summary>
         /// Mirrors the checkbox into the server's registry through WMI registry methods. A write
         /// happens only when the stored DWORD disagrees: checked with 0 writes 1, unchecked with 1
-        /// writes 0. Any other stored value is left as it is.
+        /// writes 0. Any other stored value is left as it is. Without a click (args null) the box
+        /// takes the stored value instead.
         /// </summary>
         void OnsscheckboxClick(CheckBox sender, EventArgs args)
         {
@@ -812,7 +817,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             var result = new WmiDataSource(parentNode_.SnapInGlobals.ServerName).InvokeMethod(ClassType.WindowsRegistry, "GetDWORDValue", kOp);
             if (result["uValue"] != null)
             {
-                if (sender.Checked && result["uValue"].ToString() == Convert.ToString("0"))
+                if (args == null)
+                    sender.Checked = result["uValue"].ToString() != Convert.ToString("0");
+                else if (sender.Checked && result["uValue"].ToString() == Convert.ToString("0"))
                 {
                     kOp.Add("uValue", 1);
                     result = new WmiDataSource(parentNode_.SnapInGlobals.ServerName).InvokeMethod(ClassType.WindowsRegistry, "SetDWORDValue", kOp);

@@ -130,6 +130,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
       // Binding happens here rather than in the constructor, so GridControlCreated subscribers
       // always see a grid that already holds data.
       gridCtrl.GridControl.ApplyDataSource(ItemDataType, DataSource, true);
+      // entries added or removed (printers picked, rows deleted) make the editor dirty, so Apply persists them
+      ((BindingSourceList)gridCtrl.GridControl.DataSource).BackingDataListChanged += (sender, args) => Dirty = true;
       GridControlCreated?.Invoke(this, new GridControlCreatedEventArgs(gridCtrl.GridControl));
     }
 

@@ -29,7 +29,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Misc
             StartPosition = FormStartPosition.CenterParent;
 
             server_.Items.AddRange(serverGroup?.Addresses?.Select(a => (object)a.ServerName).ToArray() ?? new object[0]);
-            server_.Text = serverName ?? serverGroup?.Addresses?.FirstOrDefault()?.ServerName ?? string.Empty;
+            // a server group is given for a group of its name: its servers are the ones to ask
+            server_.Text = serverGroup?.Addresses?.FirstOrDefault()?.ServerName ?? serverName ?? string.Empty;
             var load = new Button { Text = Resources.CONTEXT_Edit_Refresh, AutoSize = true, Dock = DockStyle.Right, Name = "Load" };
             load.Click += (s, e) => LoadPrinters();
             var top = new Panel { Dock = DockStyle.Top, Height = 28 };
@@ -51,7 +52,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Misc
             Load += (s, e) => LoadPrinters();
         }
 
-        public IEnumerable<Printer> SelectedPrinters => printers_.Printers.Where(p => p.Selected).ToList();
+        /// <summary>The printers ticked that the caller did not have already.</summary>
+        public IEnumerable<Printer> SelectedPrinters => printers_.Printers.Where(p => p.Selected && !IsPreSelected(p)).ToList();
+
+        private bool IsPreSelected(Printer printer) =>
+            preSelect_.Contains(printer.ShareName, StringComparer.OrdinalIgnoreCase) || preSelect_.Contains(printer.Name, StringComparer.OrdinalIgnoreCase);
 
         /// <summary>Shows the selector; null when it is cancelled.</summary>
         public static PrinterSelector ShowModal(ServerAddressGroup serverGroup, string groupName, string serverName, bool multiSelect, string[] preSelect = null)
@@ -67,7 +72,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Misc
             Cursor = Cursors.WaitCursor;
             printers_ = new PrinterList { Printers = PrinterDataSource.GetPrinters(server_.Text.Trim()).ToList() };
             foreach (Printer printer in printers_.Printers)
-                printer.Selected = preSelect_.Contains(printer.ShareName, StringComparer.OrdinalIgnoreCase) || preSelect_.Contains(printer.Name, StringComparer.OrdinalIgnoreCase);
+                printer.Selected = IsPreSelected(printer);
+            // Mono's grid fails dropping the columns of a list that has a current cell, so none is current
+            grid_.CurrentCell = null;
             grid_.ApplyDataSource(EntityDataType.Printers, printers_, false);
             Cursor = DefaultCursor;
         }
