@@ -255,7 +255,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Binding
             return null;
         }
 
-        private static string MergeMultipleValues(IEnumerable<object> values, string aggregationString)
+        internal static string MergeMultipleValues(IEnumerable<object> values, string aggregationString)
         {
             // Booleans become 1 or 0, so "{0}:{1}" with true and 5 gives "1:5".
             var formatParameters = values.ToArray().Select(e => (e is bool) ? ((bool)e ? 1 : 0) : e);

@@ -389,22 +389,21 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             // check for references
             var groupName = string.Empty;
             IEnumerable<DataEntity> referenceList = null;
-            // The type of the first selected item decides which names are listed and which
-            // reference lookup runs; the references of every selected group are looked up, and
-            // the groups in use are the ones named.
+            // The type of the first selected item decides which names are listed; the references
+            // of every selected group are looked up, and the groups in use are the ones named.
             if (firstChild is AddressRangeGroup)
             {
                 groupName = string.Join(", ", selectedGroups.OfType<AddressRangeGroup>().Select(e => e.Name).ToArray());
-                referenceList = selectedGroups.OfType<AddressRangeGroup>().SelectMany(e => GroupTools.GetReferencesToAddressRangeGroup(rootData_, e)).ToList();
             }
             else if (firstChild is TargetGroup)
             {
                 groupName = string.Join(", ", selectedGroups.OfType<TargetGroup>().Select(e => e.Name).ToArray());
-                referenceList = selectedGroups.OfType<TargetGroup>().SelectMany(e => GroupTools.GetReferencesToTargetGroup(rootData_, e)).ToList();
             }
-            var usedGroupName = string.Join(", ", selectedGroups.OfType<IGroup>().Where(e => e is AddressRangeGroup
-                ? GroupTools.GetReferencesToAddressRangeGroup(rootData_, e as AddressRangeGroup).Any()
-                : GroupTools.GetReferencesToTargetGroup(rootData_, e as TargetGroup).Any()).Select(e => e.Name));
+            var usedGroups = selectedGroups.OfType<IGroup>()
+                .Select(e => new { e.Name, References = (e is AddressRangeGroup a ? GroupTools.GetReferencesToAddressRangeGroup(rootData_, a) : GroupTools.GetReferencesToTargetGroup(rootData_, e as TargetGroup)).ToList() })
+                .Where(e => e.References.Any()).ToList();
+            referenceList = usedGroups.SelectMany(e => e.References).ToList();
+            var usedGroupName = string.Join(", ", usedGroups.Select(e => e.Name));
 
             // search for references and allow removal if none were found
             if (referenceList != null && referenceList.Any())

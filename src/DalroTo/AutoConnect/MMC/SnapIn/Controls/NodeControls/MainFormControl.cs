@@ -120,7 +120,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
         /// <summary>The values of a setting of several properties as its mappings match them: joined by its AggregateFormat.</summary>
         private static object Aggregate(AutoConnectWmiPropertyType prop, object value) =>
-            value is object[] values ? string.Format(prop.AllOfType<WmiMultiplePropertyNamesAttribute>().First().AggregateFormat, values) : value;
+            value is object[] values ? WmiValueTranslator.MergeMultipleValues(values, prop.AllOfType<WmiMultiplePropertyNamesAttribute>().First().AggregateFormat) : value;
 
         public override void UserInput_Refresh(object o)
         {
