@@ -80,6 +80,36 @@ namespace QUAVINIX.Tests
 			}
 		}
 
+		[Fact]
+		public void RefusesRenamingAGroupOntoAnotherGroupsName()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				bool bKeptOpen = false;
+				dialogs.OnForm = form =>
+				{
+					var name = form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Name");
+					var ok = form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk");
+					name.Text = "office";
+					ok.PerformClick();
+					form.BeginInvoke(new MethodInvoker(() =>
+					{
+						bKeptOpen = form.Visible && name.Text == "office";
+						// its own name in other case is no collision
+						name.Text = "LAB";
+						ok.PerformClick();
+					}));
+				};
+				SelectRow(GridOf(view, "collapseIp"), g => ((IGroup)g).Name == "Lab");
+				ClickGroupButton(view, "collapseIp", "Edit group");
+				Assert.True(bKeptOpen);
+				Assert.Equal(new[] { "A group of this name already exists." }, dialogs.Messages);
+				Assert.Equal(new[] { "Office", "LAB" }, Rows(GridOf(view, "collapseIp")).Cast<IGroup>().Select(g => g.Name));
+			}
+		}
+
 		/// <summary>A click on the row that matches.</summary>
 		private static void SelectRow(DataGridView grid, System.Func<object, bool> match) =>
 			ClickCell(grid, grid.Rows.Cast<DataGridViewRow>().First(r => match(r.DataBoundItem)).Index, grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).First().Index);

@@ -49,6 +49,28 @@ namespace QUAVINIX.Tests
 			Assert.Equal(@"\\PRINTSRV01\Canon-Floor2", rules[0].TargetString);
 		}
 
+		[Fact]
+		public void ApplyWritesTheTableAndKeepsTheEditorOpen()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Select(host, "Dynamic printer matrix");
+				bool bKeptOpen = false;
+				dialogs.OnForm = editor =>
+				{
+					var grid = editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(g => g.Name.StartsWith("gridView"));
+					Type(grid, 0, "TargetString", @"\\PRINTSRV01\Canon-Floor2");
+					EditorButton(editor, "btnApply").PerformClick();
+					editor.BeginInvoke(new MethodInvoker(() => { bKeptOpen = editor.Visible && editor.DialogResult == DialogResult.None; editor.Close(); }));
+				};
+				host.RunAction("CONTEXT_Edit_Edit");
+				Assert.True(bKeptOpen);
+				Assert.True(Node<MainNode>(host).DataGetter.Dirty);
+				Assert.Equal(@"\\PRINTSRV01\Canon-Floor2", Node<MainNode>(host).DataGetter.Instance.DpmList.Single().TargetString);
+			}
+		}
+
 		/// <summary>J22: the target cell of a matrix row offers the print server's templates.</summary>
 		[Fact]
 		public void OffersThePrintServersTemplatesAsTargets()

@@ -17,6 +17,12 @@ namespace QUAVINIX.Tests
 		private static T Control<T>(Form sheet, string name) where T : Control =>
 			sheet.ControlsRecursive().OfType<T>().Single(c => c.Name == name);
 
+		private string SettingsBeingWritten()
+		{
+			try { return File.ReadAllText(Settings); }
+			catch (IOException) { return string.Empty; }
+		}
+
 		private static string Property(string name, object value) => $"<property name=\"{name}\" type=\"{value.GetType()}\">{value}</property>";
 
 		[Fact]
@@ -32,7 +38,7 @@ namespace QUAVINIX.Tests
 				WaitFor(() => threshold.Value == 3 && Control<RadioButton>(sheet, "rbRuleAdmin").Checked);
 				Control<RadioButton>(sheet, "rbProtoTcp").PerformClick();
 				threshold.UpButton();
-				Control<RadioButton>(sheet, "rbNameSessionId").PerformClick();
+				Control<RadioButton>(sheet, "rbNameIP").PerformClick();
 				Control<RadioButton>(sheet, "rbRuleAdminMap").PerformClick();
 				Click(Control<CheckBox>(sheet, "cbRuleUserDb"));
 				var tabs = sheet.ControlsRecursive().OfType<TabControl>().Single();
@@ -45,12 +51,36 @@ namespace QUAVINIX.Tests
 				host.RunAction("CONTEXT_Settings_Edit");
 				sheet = Application.OpenForms.OfType<PropertySheet>().Last();
 				WaitFor(() => Control<NumericUpDown>(sheet, "numMaxAllowedFailedMappings").Value == 4 && Control<RadioButton>(sheet, "rbRuleAdminMap").Checked);
+				Pump(300);
+				// the chosen scheme, not the fallback that also matches it
+				Assert.True(Control<RadioButton>(sheet, "rbNameIP").Checked);
 				sheet.Cancel();
 			}
 			string settings = File.ReadAllText(Settings);
-			foreach (var value in new[] { Property("Protocol", "TCPIP"), Property("MaxAllowedFailedMappings", 4u), Property("TPACScheme", "%N (s%S)"),
+			foreach (var value in new[] { Property("Protocol", "TCPIP"), Property("MaxAllowedFailedMappings", 4u), Property("ConnectToClient", "ClientAddress"),
 				Property("InstallOrder", 2u), Property("StoreUserSessionSettings", 5u), Property("PrinterProperties", 1u), Property("CommentMode", 2u) })
 				Assert.Contains(value, settings);
+		}
+
+		[Fact]
+		public void ApplyWritesTheChangesOfTwoTabs()
+		{
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Select(host, "AutoConnect");
+				host.RunAction("CONTEXT_Settings_Edit");
+				var sheet = Application.OpenForms.OfType<PropertySheet>().Last();
+				var threshold = Control<NumericUpDown>(sheet, "numMaxAllowedFailedMappings");
+				WaitFor(() => threshold.Value == 3);
+				threshold.UpButton();
+				Click(Control<CheckBox>(sheet, "cbAutoReconnPrnSrv"));
+				Control<RadioButton>(sheet, "rbNameIP").PerformClick();
+				sheet.ControlsRecursive().OfType<Button>().Single(b => b.Text == "Apply").PerformClick();
+				// both pages' commits run at once; the one written last holds both tabs
+				WaitFor(() => new[] { Property("ConnectToClient", "ClientAddress"), Property("MaxAllowedFailedMappings", 4u), Property("AutoRemappingEnabled", 0u) }
+					.All(SettingsBeingWritten().Contains));
+				sheet.Cancel();
+			}
 		}
 
 		[Fact]

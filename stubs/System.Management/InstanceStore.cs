@@ -28,11 +28,17 @@ namespace System.Management
 
 		public ManagementObjectCollection Instances => new ManagementObjectCollection(instances_);
 
+		/// <summary>Taken by each Put and each written property: a provider takes one Put after another.</summary>
+		internal static readonly object PutLock = new object();
+
 		public void Save()
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(file_));
-			new XDocument(new XElement("instances", instances_.Select(i => new XElement("instance",
-				i.Values.Select(v => new XElement("property", new XAttribute("name", v.Key), Format(v.Value))))))).Save(file_);
+			lock (PutLock)
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(file_));
+				new XDocument(new XElement("instances", instances_.Select(i => new XElement("instance",
+					i.Values.Select(v => new XElement("property", new XAttribute("name", v.Key), Format(v.Value))))))).Save(file_);
+			}
 		}
 
 		private static object Parse(XElement property)

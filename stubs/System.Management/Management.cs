@@ -90,8 +90,9 @@ namespace System.Management
 			set
 			{
 				object old;
-				Values[propertyName] = value != null && Values.TryGetValue(propertyName, out old) && old != null && !(old is Array)
-					? Convert.ChangeType(value, old.GetType(), CultureInfo.InvariantCulture) : value;
+				lock (InstanceStore.PutLock)
+					Values[propertyName] = value != null && Values.TryGetValue(propertyName, out old) && old != null && !(old is Array)
+						? Convert.ChangeType(value, old.GetType(), CultureInfo.InvariantCulture) : value;
 			}
 		}
 

@@ -22,7 +22,8 @@ namespace DalroTo.AutoConnect.MMC.Data
         /// <summary>
         /// Checks the <see cref="Group">group</see> for contraint (and some pseudo structural) inconsistencies.
         /// </summary>
-        public static void ValidateGroup(RootEntity root, EntityDataType dataType, bool bIsNewEntity, DataEntity grp)
+        /// <param name="editedId">The Id the edited group has in the root list (an HA group's Id is its name, so it is the one from before the edit).</param>
+        public static void ValidateGroup(RootEntity root, EntityDataType dataType, bool bIsNewEntity, DataEntity grp, string editedId)
         {
             IIdentityEntity grpIdentity = grp as IIdentityEntity;
             IGroup dataGroup = grp as IGroup;
@@ -34,12 +35,9 @@ namespace DalroTo.AutoConnect.MMC.Data
             ValidateGroupNameConstraints(root, dataType, grp);
             ValidateGroupItemCount(grp as IGroup);
 
-            // Group name uniqueness is checked only for new entities. An existing group would
-            // otherwise collide with itself in the root list.
-            if (bIsNewEntity)
-            {
-                ValidateGroupNameUniqueness(root, dataType, grp);
-            }
+            // Group names are unique among new and edited groups alike; an edited group is left out
+            // of the root list by its Id, so it does not collide with itself.
+            ValidateGroupNameUniqueness(root, dataType, grp, bIsNewEntity ? null : editedId);
 
             if (dataType == EntityDataType.TargetGroups)
             {
@@ -130,9 +128,9 @@ namespace DalroTo.AutoConnect.MMC.Data
 
         /// <summary>
         /// Compares case-insensitively against all groups of the same kind. Automatically created
-        /// target groups are skipped, so a new group may reuse their names.
+        /// target groups are skipped, so a new group may reuse their names, and so is the edited group.
         /// </summary>
-        private static void ValidateGroupNameUniqueness(RootEntity root, EntityDataType dataType, DataEntity grp)
+        private static void ValidateGroupNameUniqueness(RootEntity root, EntityDataType dataType, DataEntity grp, string editedId)
         {
             IEnumerable<DataEntity> groupEnumerable;
 
@@ -156,6 +154,11 @@ namespace DalroTo.AutoConnect.MMC.Data
             {
                 // Exclude all automatically created target groups
                 if (dataType == EntityDataType.TargetGroups && Tools.GroupTools.IsAutomaticallyCreatedGroup(listGrp as TargetGroup))
+                {
+                    continue;
+                }
+
+                if (editedId != null && (listGrp as IIdentityEntity)?.Id == editedId)
                 {
                     continue;
                 }

@@ -80,6 +80,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                 Log.Warn($"No live data from {server.ServerName}: {e.Message}", nameof(Collect));
                 server.Status = (int)ServerStatus.Failed;
                 server.FailedStatusReason = (int)FailResaon.ConnectionFailed;
+                // what it had is another server's (or an older) state
+                server.StatusComment = server.FqdnServerName = server.IpAddress = server.Ip6Address = server.OperatingSystem = server.OsArchitecture = server.Uptime = null;
             }
         }
 

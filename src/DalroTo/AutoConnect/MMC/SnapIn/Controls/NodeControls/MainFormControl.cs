@@ -106,7 +106,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                         rows = Enum.GetValues(typeof(AutoConnectWmiPropertyType)).Cast<AutoConnectWmiPropertyType>()
                             .Where(prop => prop.AllOfType<WmiStringMappingAttribute>().Any())
                             .Select(prop => new ListViewItem(new[] { prop.GetDisplayName(),
-                                WmiValueTranslator.TranslateToHumanReadable(prop.AllOfType<WmiStringMappingAttribute>(), Aggregate(prop, settings.GetValue(prop))) ?? string.Empty }))
+                                WmiValueTranslator.TranslateToHumanReadable(prop.AllOfType<WmiStringMappingAttribute>(), WmiValueTranslator.FilterValue(prop.AllOfType<OverrideValueIfAttribute>(),
+                                    name => dataSource.GetValue(name, ClassType.Default), Aggregate(prop, settings.GetValue(prop)))) ?? string.Empty }))
                             .ToArray();
                     },
                     () =>

@@ -545,7 +545,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
       try
       {
-        DataEntityValidator.ValidateGroup(RootEntity as RootEntity, EntityDataType, EditMode == EditMode.New, dataSource);
+        DataEntityValidator.ValidateGroup(RootEntity as RootEntity, EntityDataType, EditMode == EditMode.New, dataSource, (DataSource as IIdentityEntity)?.Id);
         if (EntityDataType == EntityDataType.TargetGroups)
         {
           foreach (var elem in (RootEntity as RootEntity).TargetList)
@@ -600,7 +600,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         var dataSource = ApplyDataToVolatileDataSource();
         try
         {
-          DataEntityValidator.ValidateGroup(RootEntity as RootEntity, EntityDataType, EditMode == EditMode.New, dataSource);
+          DataEntityValidator.ValidateGroup(RootEntity as RootEntity, EntityDataType, EditMode == EditMode.New, dataSource, (DataSource as IIdentityEntity)?.Id);
 
           if (EntityDataType == EntityDataType.TargetGroups)
           {

@@ -1625,8 +1625,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
             // btn OK contains "manual" apply 
             this.btnApply_Click(sender, e);
-            // btnOk carries no DialogResult, so a refusal above keeps the editor open
-            this.DialogResult = DialogResult.OK;
+            // btnOk carries no DialogResult, so a refusal above keeps the editor open; Apply (wired here too) keeps it open
+            if (sender == this.btnOk)
+                this.DialogResult = DialogResult.OK;
         }
 
         private void btnApply_Click(object sender, EventArgs e)

@@ -70,6 +70,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 
         private Data.Retriever.AutoConnectSettingsDataSource Settings => dataSource_ as Data.Retriever.AutoConnectSettingsDataSource;
 
+        /// <summary>InstallOrder as it stands; 4 while DPM is disabled, which a map rule keeps.</summary>
+        private uint CurrentOrder => System.Convert.ToUInt32(Settings?.GetValue(Data.Binding.AutoConnectWmiPropertyType.AddPrintersFrom) ?? 0u);
+
         /// <summary>
         /// The rule is the order of InstallOrder, which the mappings leave to the page (Action = 0):
         /// 1 takes the client's default printer, 2 and 4 (no DPM) that of Map additional printers.
@@ -77,7 +80,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
         protected override void OnDataBound()
         {
             base.OnDataBound();
-            uint order = System.Convert.ToUInt32(Settings?.GetValue(Data.Binding.AutoConnectWmiPropertyType.AddPrintersFrom) ?? 0u);
+            uint order = CurrentOrder;
             ruleShown_ = order == 1u ? rbRuleAdmin_ : order == 2u || order == 4u ? rbRuleAdminMap_ : null;
             if (ruleShown_ != null)
                 ruleShown_.Checked = true;
@@ -88,7 +91,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
         {
             RadioButton chosen = rbRuleAdmin_.Checked ? rbRuleAdmin_ : rbRuleAdminMap_.Checked ? rbRuleAdminMap_ : null;
             if (chosen != null && chosen != ruleShown_)
-                Settings?.SetValue(Data.Binding.AutoConnectWmiPropertyType.AddPrintersFrom, false, chosen == rbRuleAdmin_ ? 1u : 2u);
+                Settings?.SetValue(Data.Binding.AutoConnectWmiPropertyType.AddPrintersFrom, false, chosen == rbRuleAdmin_ ? 1u : CurrentOrder == 4u ? 4u : 2u);
             ruleShown_ = chosen;
             base.ApplyChangesToDataSource();
         }
@@ -103,9 +106,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
             : base(dataSource)
         {
             AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.PrinterNameContains));
-            AddChoices(new RadioButton { Name = "rbNameClient", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientName") },
+            // The fallback scheme first: the values are applied in this order, so a specific scheme it overlaps wins.
+            AddChoices(new RadioButton { Name = "rbNameIpOrName", Text = $"{Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientIPAddress")} / {Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientName")}" },
+                new RadioButton { Name = "rbNameClient", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientName") },
                 new RadioButton { Name = "rbNameIP", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientIPAddress") },
-                new RadioButton { Name = "rbNameIpOrName", Text = $"{Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientIPAddress")} / {Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_ClientName")}" },
                 new RadioButton { Name = "rbNameSessionId", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterNameContains_SessionId") });
             AddCaption(DisplayName(Data.Binding.AutoConnectWmiPropertyType.UserAccessRights));
             AddChoices(new RadioButton { Name = "rbRightsDoc", Text = Data.Resources.ResourceManager.GetString("VALUE_PrinterAccessRigths_Document") },
