@@ -110,6 +110,44 @@ namespace QUAVINIX.Tests
 			}
 		}
 
+		[Fact]
+		public void AppliesARangeEditedAlone()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				dialogs.OnForm = form =>
+				{
+					Type(form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(), 0, "Value", "192.168.2.*");
+					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+				};
+				SelectRow(GridOf(view, "collapseIp"), g => ((IGroup)g).Name == "Lab");
+				ClickGroupButton(view, "collapseIp", "Edit group");
+				Assert.Equal("192.168.2.*", Node<MainNode>(host).DataGetter.Instance.AddressRangeList.Single(g => g.Name == "Lab").Addresses.Single().Value);
+			}
+		}
+
+		[Fact]
+		public void KeepsARangeAsAppliedWhenItsLaterChangeIsCancelled()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Control view = Select(host, "Groups");
+				dialogs.OnForm = form =>
+				{
+					AddRow(form, "Value", "10.5.0.1");
+					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnApply").PerformClick();
+					Type(form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(), 1, "Value", "10.6.0.1");
+					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnCancel").PerformClick();
+				};
+				SelectRow(GridOf(view, "collapseIp"), g => ((IGroup)g).Name == "Lab");
+				ClickGroupButton(view, "collapseIp", "Edit group");
+				Assert.Equal(new[] { "192.168.1.*", "10.5.0.1" }, Node<MainNode>(host).DataGetter.Instance.AddressRangeList.Single(g => g.Name == "Lab").Addresses.Select(a => a.Value));
+			}
+		}
+
 		/// <summary>A click on the row that matches.</summary>
 		private static void SelectRow(DataGridView grid, System.Func<object, bool> match) =>
 			ClickCell(grid, grid.Rows.Cast<DataGridViewRow>().First(r => match(r.DataBoundItem)).Index, grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).First().Index);

@@ -54,7 +54,7 @@ namespace QUAVINIX.Tests
 			}
 		}
 
-		/// <summary>J24 where the licence allows it: a new HA server group, published to the policy's database.</summary>
+		/// <summary>J24 where the licence allows it: a new HA server group, applied, renamed and published to the policy's database.</summary>
 		[Fact]
 		public void CreatesAServerGroupThatSurvivesPublish()
 		{
@@ -64,17 +64,24 @@ namespace QUAVINIX.Tests
 				var view = Select(host, "High availability");
 				dialogs.OnForm = form =>
 				{
-					form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Name").Text = "Cluster2";
+					var name = form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Name");
+					name.Text = "Cluster1";
 					foreach (string server in new[] { "PRINTSRV02", "PRINTSRV01" })
 					{
 						form.ControlsRecursive().OfType<Button>().First(b => b.Name == "{C30ADD11-12AF-4FF4-8AC0-7E3DBA1332BE}").PerformClick();
 						var grid = form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First();
 						Type(grid, grid.RowCount - 1, "ServerName", server);
 					}
+					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnApply").PerformClick();
+					// the applied group is in the list now, and is no other group of its new name
+					name.Text = "Cluster2";
 					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+					if (form.DialogResult == DialogResult.None)
+						form.Close();
 				};
 				view.ControlsRecursive().OfType<Button>().Single(b => b.Name == "btnAddGroup").PerformClick();
 				Publish(view);
+				Assert.DoesNotContain("A group of this name already exists.", dialogs.Messages);
 			}
 			var group = DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).ServerAddressList.Single(g => g.Name == "Cluster2");
 			Assert.Equal(new[] { "PRINTSRV02", "PRINTSRV01" }, group.Addresses.OrderBy(a => a.Order).Select(a => a.ServerName));

@@ -71,6 +71,29 @@ namespace QUAVINIX.Tests
 			}
 		}
 
+		[Fact]
+		public void KeepsARowAsAppliedWhenItsLaterChangeIsCancelled()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Select(host, "Dynamic printer matrix");
+				dialogs.OnForm = editor =>
+				{
+					var grid = editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(g => g.Name.StartsWith("gridView"));
+					EditorButton(editor, "{03495FE2-A446-4F47-98D2-D6D07447F91D}").PerformClick();
+					int added = Rows(grid).Cast<MatchingDynamicPrinterMatrix>().ToList().FindIndex(r => string.IsNullOrEmpty(r.TargetString));
+					Type(grid, added, "AddressRangeGroupReference", "Lab");
+					Type(grid, added, "TargetString", @"\\PRINTSRV01\Canon-Floor2");
+					EditorButton(editor, "btnApply").PerformClick();
+					Type(grid, Rows(grid).Cast<MatchingDynamicPrinterMatrix>().ToList().FindIndex(r => r.AddressRangeGroupReference == "Lab"), "AddressRangeGroupReference", "NoSuchGroup");
+					EditorButton(editor, "btnCancel").PerformClick();
+				};
+				host.RunAction("CONTEXT_Edit_Edit");
+				Assert.Equal(new[] { "Lab", "Office" }, Node<MainNode>(host).DataGetter.Instance.DpmList.Select(r => r.AddressRangeGroupReference).OrderBy(n => n));
+			}
+		}
+
 		/// <summary>J22: the target cell of a matrix row offers the print server's templates.</summary>
 		[Fact]
 		public void OffersThePrintServersTemplatesAsTargets()

@@ -36,7 +36,8 @@ namespace DalroTo.AutoConnect.MMC.Data
             ValidateGroupItemCount(grp as IGroup);
 
             // Group names are unique among new and edited groups alike; an edited group is left out
-            // of the root list by its Id, so it does not collide with itself.
+            // of the root list by its Id (a group applied once is the very object in the list), so it
+            // does not collide with itself.
             ValidateGroupNameUniqueness(root, dataType, grp, bIsNewEntity ? null : editedId);
 
             if (dataType == EntityDataType.TargetGroups)
@@ -128,7 +129,8 @@ namespace DalroTo.AutoConnect.MMC.Data
 
         /// <summary>
         /// Compares case-insensitively against all groups of the same kind. Automatically created
-        /// target groups are skipped, so a new group may reuse their names, and so is the edited group.
+        /// target groups are skipped, so a new group may reuse their names, and so is the edited group,
+        /// found as the same object or by its Id.
         /// </summary>
         private static void ValidateGroupNameUniqueness(RootEntity root, EntityDataType dataType, DataEntity grp, string editedId)
         {
@@ -158,7 +160,7 @@ namespace DalroTo.AutoConnect.MMC.Data
                     continue;
                 }
 
-                if (editedId != null && (listGrp as IIdentityEntity)?.Id == editedId)
+                if (ReferenceEquals(listGrp, grp) || editedId != null && (listGrp as IIdentityEntity)?.Id == editedId)
                 {
                     continue;
                 }

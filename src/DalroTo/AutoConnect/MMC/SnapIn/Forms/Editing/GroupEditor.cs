@@ -129,6 +129,13 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
       base.OnCreateControl();
       // Binding happens here rather than in the constructor, so GridControlCreated subscribers
       // always see a grid that already holds data.
+      BindCopyOfDataSource();
+      // edited cells make the editor dirty, so Apply persists them
+      gridCtrl.GridControl.CellValueChanged += (sender, args) => Dirty = true;
+    }
+
+    private void BindCopyOfDataSource()
+    {
       gridCtrl.GridControl.ApplyDataSource(ItemDataType, DataSource, true);
       // entries added or removed (printers picked, rows deleted) make the editor dirty, so Apply persists them
       ((BindingSourceList)gridCtrl.GridControl.DataSource).BackingDataListChanged += (sender, args) => Dirty = true;
@@ -637,6 +644,16 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         hints?.PrePersistToSource(EntityDataType, RootEntity as RootEntity, dataSource);
 
         persistFunc_?.Invoke(EntityDataType, RootEntity, dataSource, prev, EditMode == EditMode.New);
+
+        // Apply merges a new group and new entries themselves into the root; the editor, if kept open, goes on
+        // with a copy of the group as the root holds it, so later edits reach it only by Apply or OK, filtered as before.
+        if (DialogResult != DialogResult.OK)
+        {
+          if (EditMode == EditMode.New)
+            DataSource = dataSource;
+          BindCopyOfDataSource();
+          gridCtrl.OnFilterTextChanged(null, null);
+        }
 
         // After the first successful save, a new group becomes an edit, so later applies validate
         // and persist it as existing.

@@ -347,11 +347,17 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         protected override void OnCreateControl()
         {
             base.OnCreateControl();
-            this.gridView.GridControl.ApplyDataSource(this.DataType, this.DataSource, true);
-            // rows added, removed or moved and edited cells make the editor dirty, so Apply persists them
-            ((BindingSourceList)this.gridView.GridControl.DataSource).BackingDataListChanged += (sender, args) => this.Dirty = true;
+            this.BindCopyOfDataSource();
+            // so do edited cells
             this.gridView.GridControl.CellValueChanged += (sender, args) => this.Dirty = true;
             this.SelectRowAndColumn(this.SelectedRow, this.SelectedColumn);
+        }
+
+        private void BindCopyOfDataSource()
+        {
+            this.gridView.GridControl.ApplyDataSource(this.DataType, this.DataSource, true);
+            // rows added, removed or moved make the editor dirty, so Apply persists them
+            ((BindingSourceList)this.gridView.GridControl.DataSource).BackingDataListChanged += (sender, args) => this.Dirty = true;
         }
 
         public static bool ShowModal(SnapInGlobals globals, EntityDataType type, DataEntity dataSet, WriteToDataSourceDelegate persistFunc, DataEntity selectedRow, int selectedColumn, OneParamFunc<AutoConnectMappingGridView> setupAction = null)
@@ -1648,6 +1654,14 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                 GroupTools.AutoCreateGroupsForIllegalReferences(this.DataSource as RootEntity, this.DataType);
 
                 this.persistFunc_(this.DataType, this.DataSource, null, null);
+
+                // Apply merges new rows themselves into the table; the editor, if kept open, goes on with a copy of it,
+                // so later edits reach the table only by Apply or OK, filtered as before
+                if (sender != this.btnOk)
+                {
+                    this.BindCopyOfDataSource();
+                    this.gridView.OnFilterTextChanged(null, null);
+                }
             }
 
             this.Dirty = false;
