@@ -89,6 +89,10 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 
 		public void ApplyDataToView(PropertyPageType pageType, IEnumerable<UserControlHandler> controls, Action onReadyFunc)
 		{
+			// The callback runs once all queued tasks are done, and only then; it is listed before
+			// the task starts, so a task done at once still calls it. The list is never cleared, so
+			// callbacks from earlier loads run again on every later completion.
+			onLastCallList_.Add(onReadyFunc);
 			tasks_.Add(new Future<object, IEnumerable<UserControlHandler>>(
 				(IEnumerable<UserControlHandler> ctrlSet) =>
 				{
@@ -102,10 +106,6 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 						}
 					);
 				}, controls, false), null);
-
-			// The callback runs once all queued tasks are done, and only then. The list is never
-			// cleared, so callbacks from earlier loads run again on every later completion.
-			onLastCallList_.Add(onReadyFunc);
 		}
 
 		IList<Action> onLastCallList_;
