@@ -111,40 +111,33 @@ namespace QUAVINIX.Tests
 		}
 
 		[Fact]
-		public void AppliesARangeEditedAlone()
-		{
-			using (var dialogs = new Dialogs())
-			using (var host = StartServerExtension("PRINTSRV01"))
+		public void AppliesARangeEditedAlone() =>
+			Assert.Equal(new[] { "192.168.2.*" }, EditLab(form =>
 			{
-				Control view = Select(host, "Groups");
-				dialogs.OnForm = form =>
-				{
-					Type(form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(), 0, "Value", "192.168.2.*");
-					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
-				};
-				SelectRow(GridOf(view, "collapseIp"), g => ((IGroup)g).Name == "Lab");
-				ClickGroupButton(view, "collapseIp", "Edit group");
-				Assert.Equal("192.168.2.*", Node<MainNode>(host).DataGetter.Instance.AddressRangeList.Single(g => g.Name == "Lab").Addresses.Single().Value);
-			}
-		}
+				Type(form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(), 0, "Value", "192.168.2.*");
+				form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+			}));
 
 		[Fact]
-		public void KeepsARangeAsAppliedWhenItsLaterChangeIsCancelled()
+		public void KeepsARangeAsAppliedWhenItsLaterChangeIsCancelled() =>
+			Assert.Equal(new[] { "192.168.1.*", "10.5.0.1" }, EditLab(form =>
+			{
+				AddRow(form, "Value", "10.5.0.1");
+				form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnApply").PerformClick();
+				Type(form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(), 1, "Value", "10.6.0.1");
+				form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnCancel").PerformClick();
+			}));
+
+		/// <summary>Edits the address group Lab in the editor that Edit group opens; returns its ranges as the console then holds them.</summary>
+		private static string[] EditLab(System.Action<Form> onEditor)
 		{
-			using (var dialogs = new Dialogs())
+			using (new Dialogs { OnForm = onEditor })
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "Groups");
-				dialogs.OnForm = form =>
-				{
-					AddRow(form, "Value", "10.5.0.1");
-					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnApply").PerformClick();
-					Type(form.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(), 1, "Value", "10.6.0.1");
-					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnCancel").PerformClick();
-				};
 				SelectRow(GridOf(view, "collapseIp"), g => ((IGroup)g).Name == "Lab");
 				ClickGroupButton(view, "collapseIp", "Edit group");
-				Assert.Equal(new[] { "192.168.1.*", "10.5.0.1" }, Node<MainNode>(host).DataGetter.Instance.AddressRangeList.Single(g => g.Name == "Lab").Addresses.Select(a => a.Value));
+				return Node<MainNode>(host).DataGetter.Instance.AddressRangeList.Single(g => g.Name == "Lab").Addresses.Select(a => a.Value).ToArray();
 			}
 		}
 
