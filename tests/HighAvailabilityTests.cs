@@ -52,14 +52,43 @@ namespace QUAVINIX.Tests
 			{
 				var grid = Grids(Select(host, "High availability")).Single(g => g.Name == "PrintCluster");
 				WaitFor(() => Rows(grid).Any());
-				ClickCell(grid, 1, 1);
-				// The console sets the menu's source control when it pops up on the grid.
-				typeof(ContextMenu).GetField("src_control", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(grid.ContextMenu, grid);
-				var statusMenu = grid.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.MenuItems.Count == 2);
-				statusMenu.MenuItems[1].PerformClick();
+				ChooseMaintenance(grid, 1);
 				WaitFor(() => File.ReadAllText(live).Contains("\"Status\" type=\"System.Int32\">3<"));
 			}
 			Assert.Contains("\"Status\" type=\"System.Int32\">0<", File.ReadAllText(live.Replace("PRINTSRV02", "PRINTSRV01")));
+		}
+
+		/// <summary>A click on a server's row, and on Maintenance in the status submenu of the grid's context menu.</summary>
+		private static void ChooseMaintenance(DataGridView grid, int row)
+		{
+			ClickCell(grid, row, 1);
+			// The console sets the menu's source control when it pops up on the grid.
+			typeof(ContextMenu).GetField("src_control", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(grid.ContextMenu, grid);
+			grid.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.MenuItems.Count == 2).MenuItems[1].PerformClick();
+		}
+
+		[Fact]
+		public void SendsAFailedStatusNoMoreOnTheNextSave()
+		{
+			Directory.Delete(Path.Combine(Root, "PRINTSRV02"), true);
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				var view = Select(host, "High availability");
+				var grid = Grids(view).Single(g => g.Name == "PrintCluster");
+				WaitFor(() => Rows(grid).Cast<ServerAddress>().Any(s => s.Status == (int)ServerStatus.Failed));
+				ChooseMaintenance(grid, 1);
+				WaitFor(() => dialogs.Messages.Any());
+				dialogs.OnForm = form =>
+				{
+					form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Comment").Text = "Main hall";
+					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+				};
+				view.ControlsRecursive().OfType<CollapsibleDataView>().Single(c => c.Name == "PrintCluster").Buttons.First(b => b.Text == "Edit group").PerformClick();
+				WaitFor(() => Node<DalroTo.AutoConnect.MMC.MainNode>(host).DataGetter.Dirty);
+				Pump(500);
+				Assert.Equal(new[] { "Could not send the configuration to PRINTSRV02." }, dialogs.Messages.Where(m => !m.StartsWith("This server group")));
+			}
 		}
 
 		[Fact]

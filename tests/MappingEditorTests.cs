@@ -94,6 +94,27 @@ namespace QUAVINIX.Tests
 			}
 		}
 
+		[Fact]
+		public void KeepsTheViewsFilterAfterTheEditorsOk()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				var grid = Grids(Select(host, "Dynamic printer matrix")).Single();
+				host.View.Control.ControlsRecursive().OfType<TextBox>().Single(t => t.Name.EndsWith("{ACDCEDE4-5208-463F-BBCE-323B9EED6836}")).Text = "zzz";
+				WaitFor(() => !Rows(grid).Any());
+				dialogs.OnForm = editor =>
+				{
+					Type(editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(g => g.Name.StartsWith("gridView")), 0, "Comment", "hall");
+					EditorButton(editor, "btnOk").PerformClick();
+				};
+				host.RunAction("CONTEXT_Edit_Edit");
+				WaitFor(() => Node<MainNode>(host).DataGetter.Dirty);
+				Pump(1000);
+				Assert.Empty(Rows(grid));
+			}
+		}
+
 		/// <summary>J22: the target cell of a matrix row offers the print server's templates.</summary>
 		[Fact]
 		public void OffersThePrintServersTemplatesAsTargets()

@@ -87,8 +87,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 
         /// <summary>
         /// Sends each server of the group the status a user set for it (status_set_by_user), once;
-        /// a pending or collected status is never written back. On the first server that cannot
-        /// be written, usedServer names it and false is returned.
+        /// a pending or collected status is never written back, nor a failed one sent again. On the
+        /// first server that cannot be written, usedServer names it and false is returned.
         /// </summary>
         public bool ApplyServerStatus(ServerAddressGroup group, out string usedServer)
         {
@@ -96,9 +96,9 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
             foreach (ServerAddress server in group.Addresses.Where(s => s.CustomProperties.ContainsKey(DataEntityCustomProperties.status_set_by_user)))
             {
                 usedServer = server.ServerName;
+                server.CustomProperties.Remove(DataEntityCustomProperties.status_set_by_user);
                 if (!new WmiDataSource(server.ServerName).SetValue("Status", server.Status, true, ClassType.DalroToServerGlobalExtension))
                     return false;
-                server.CustomProperties.Remove(DataEntityCustomProperties.status_set_by_user);
             }
             return true;
         }

@@ -879,6 +879,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
                 gridIp_.UpdateFilterItem(new SingleItemGroupsPropertyFilter());
                 gridTargets_.UpdateFilterItem(new SingleItemGroupsPropertyFilter());
+                // the new lists are filtered by the search boxes' texts again
+                gridIp_.ApplyFilter();
+                gridTargets_.ApplyFilter();
 
                 ReadOnly = false;
             });

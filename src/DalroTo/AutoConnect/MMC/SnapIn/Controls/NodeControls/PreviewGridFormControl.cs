@@ -585,6 +585,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			    () =>
 			    {
 				    this.gridView_.GridControl.ApplyDataSource(this.parentNode_.DataType, data, false);
+				    // the new list is filtered by the search box's text again
+				    this.gridView_.ApplyFilter();
 				    this.gridView_.HelpText = GenerateHelpText();
 			    });
 	    }

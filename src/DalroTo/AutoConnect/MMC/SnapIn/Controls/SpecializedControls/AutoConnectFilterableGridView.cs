@@ -442,9 +442,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
       }
 
       /// <summary>
-      /// executed by the keystroke timer, after the filter value was changed
+      /// executed by the keystroke timer, after the filter value was changed, and by a view that bound a new list
       /// </summary>
-      private void ApplyFilter()
+      public void ApplyFilter()
       {
          // The timer is stopped so it fires only once per pause in typing.
          keyStrokeTimer_.Stop();
