@@ -652,7 +652,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
           if (EditMode == EditMode.New)
             DataSource = dataSource;
           BindCopyOfDataSource();
-          gridCtrl.OnFilterTextChanged(null, null);
+          gridCtrl.ApplyFilter();
         }
 
         // After the first successful save, a new group becomes an edit, so later applies validate

@@ -1660,7 +1660,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                 if (sender != this.btnOk)
                 {
                     this.BindCopyOfDataSource();
-                    this.gridView.OnFilterTextChanged(null, null);
+                    this.gridView.ApplyFilter();
                 }
             }
 
