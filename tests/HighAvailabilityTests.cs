@@ -5,6 +5,7 @@ using DalroTo.AutoConnect.MMC.Data;
 using DalroTo.AutoConnect.MMC.Types;
 using DalroTo.MMC.CoreUI.Tools;
 using DalroTo.MMC.CoreUI.UserControls;
+using MmcConsole;
 using Xunit;
 
 namespace QUAVINIX.Tests
@@ -67,6 +68,18 @@ namespace QUAVINIX.Tests
 			grid.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.MenuItems.Count == 2).MenuItems[1].PerformClick();
 		}
 
+		/// <summary>Edit group on PrintCluster, the comment "Main hall", OK; returns once the node holds the change.</summary>
+		private static void EditPrintClusterComment(Dialogs dialogs, ConsoleHost host, Control view)
+		{
+			dialogs.OnForm = form =>
+			{
+				form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Comment").Text = "Main hall";
+				form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
+			};
+			view.ControlsRecursive().OfType<CollapsibleDataView>().Single(c => c.Name == "PrintCluster").Buttons.First(b => b.Text == "Edit group").PerformClick();
+			WaitFor(() => Node<DalroTo.AutoConnect.MMC.MainNode>(host).DataGetter.Dirty);
+		}
+
 		[Fact]
 		public void SendsAFailedStatusNoMoreOnTheNextSave()
 		{
@@ -79,13 +92,7 @@ namespace QUAVINIX.Tests
 				WaitFor(() => Rows(grid).Cast<ServerAddress>().Any(s => s.Status == (int)ServerStatus.Failed));
 				ChooseMaintenance(grid, 1);
 				WaitFor(() => dialogs.Messages.Any());
-				dialogs.OnForm = form =>
-				{
-					form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Comment").Text = "Main hall";
-					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
-				};
-				view.ControlsRecursive().OfType<CollapsibleDataView>().Single(c => c.Name == "PrintCluster").Buttons.First(b => b.Text == "Edit group").PerformClick();
-				WaitFor(() => Node<DalroTo.AutoConnect.MMC.MainNode>(host).DataGetter.Dirty);
+				EditPrintClusterComment(dialogs, host, view);
 				Pump(500);
 				Assert.Equal(new[] { "Could not send the configuration to PRINTSRV02." }, dialogs.Messages.Where(m => !m.StartsWith("This server group")));
 			}
@@ -98,13 +105,7 @@ namespace QUAVINIX.Tests
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				var view = Select(host, "High availability");
-				dialogs.OnForm = form =>
-				{
-					form.ControlsRecursive().OfType<TextBox>().First(t => t.Name == "Comment").Text = "Main hall";
-					form.ControlsRecursive().OfType<Button>().First(b => b.Name == "btnOk").PerformClick();
-				};
-				view.ControlsRecursive().OfType<CollapsibleDataView>().Single(c => c.Name == "PrintCluster").Buttons.First(b => b.Text == "Edit group").PerformClick();
-				WaitFor(() => Node<DalroTo.AutoConnect.MMC.MainNode>(host).DataGetter.Dirty);
+				EditPrintClusterComment(dialogs, host, view);
 				Publish(host.View.Control);
 			}
 			Assert.Equal("Main hall", DalroTo.MMC.AutoConnect.Data.AutoConnectDataModel.Deserialize(File.ReadAllText(DatabaseFile)).ServerAddressList.Single().Comment);
