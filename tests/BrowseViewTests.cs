@@ -28,6 +28,21 @@ namespace QUAVINIX.Tests
 		}
 
 		[Fact]
+		public void DeletesTheRowSelectedInASortedList()
+		{
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				var grid = GridOf(Select(host, "Groups"), "collapseIp");
+				int name = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).First().Index;
+				ClickCell(grid, -1, name);
+				Assert.Equal(new[] { "Lab", "Office" }, Rows(grid).Cast<AddressRangeGroup>().Select(g => g.Name));
+				ClickCell(grid, 0, name);
+				Press(grid, Keys.Delete);
+				Assert.Equal(new[] { "Office" }, Rows(grid).Cast<AddressRangeGroup>().Select(g => g.Name));
+			}
+		}
+
+		[Fact]
 		public void ShowsATableWithItsCountsAndKeepsHiddenColumnsWithTheTables()
 		{
 			using (var host = StartServerExtension("PRINTSRV01"))

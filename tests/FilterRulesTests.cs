@@ -38,6 +38,14 @@ namespace QUAVINIX.Tests
 		}
 
 		[Fact]
+		public void MatchesDatesWithinALessThanSpan()
+		{
+			var filter = new DalroTo.AutoConnect.MMC.Data.SearchFilters.DateTimeSearchFilter();
+			Assert.True(filter.IsMatch(null, null, "DateAndTime", System.DateTime.Now.AddHours(-1), "< 1.00:00:00", false, false));
+			Assert.False(filter.IsMatch(null, null, "DateAndTime", System.DateTime.Now.AddDays(-3), "< 1.00:00:00", false, false));
+		}
+
+		[Fact]
 		public void KeepsLiteralWildcardsEscapedBetweenTypedAndStoredForm()
 		{
 			Assert.Equal("50[%] off*", WildCardFilter.MaskEscapes(@"50\% off*"));

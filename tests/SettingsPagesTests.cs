@@ -128,6 +128,8 @@ namespace QUAVINIX.Tests
 			Assert.Equal("TCP", WmiValueTranslator.TranslateToHumanReadable(Mappings<WmiStringMappingAttribute>(AutoConnectWmiPropertyType.Protocol), "TCP"));
 			// a bitmask that does not match passes on to the next mapping
 			Assert.Equal("No", WmiValueTranslator.TranslateToHumanReadable(Mappings<WmiStringMappingAttribute>(AutoConnectWmiPropertyType.RestoreUserDevmode), 4u));
+			// the user database chooses the default printer only where its bit 1 is set
+			Assert.Equal("3,2", WmiValueTranslator.TranslateToHumanReadable(Mappings<WmiStringMappingAttribute>(AutoConnectWmiPropertyType.DefaultPrinter), "3,2"));
 		}
 	}
 }

@@ -317,10 +317,10 @@ namespace DalroTo.AutoConnect.MMC.Data
 
         public void Remove(object value)
         {
-            // Remove looks the item up in the backing list, not the filtered view, so it works
-            // even when the item is currently hidden by a filter.
-            var index = DirectSourceList?.IndexOf(value as DataEntity) ?? -1;
-            if (index >= 0 && index < DirectSourceList?.Count)
+            // Remove looks the item up in the view, whose positions RemoveAt takes; the items
+            // removed are rows selected in the grid.
+            var index = DirectSourceList != null ? IndexOf(value) : -1;
+            if (index >= 0)
             {
                 RemoveAt(index);
             }
@@ -333,13 +333,15 @@ namespace DalroTo.AutoConnect.MMC.Data
                 return;
             }
 
-            DirectSourceList.RemoveAt(index);
+            // The index is a view position, as the grid passes it; under a filter or sort the
+            // backing list holds that row elsewhere.
+            DirectSourceList.Remove(SourceList[index]);
             BackingDataListChanged?.Invoke(this, EventArgs.Empty);
 
             if (!HasFilters)
             {
-                // The index is a backing-list position, which matches the grid row only when no
-                // filter is active; with filters the whole view is reset.
+                // Without filters the view position is the grid row; with filters the whole
+                // view is reset.
                 ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
             }
             else
@@ -405,22 +407,22 @@ namespace DalroTo.AutoConnect.MMC.Data
 
         public void Insert(int index, object value)
         {
-            // Clear the cache before inserting, because an out-of-range index is checked against
-            // the backing list and the view must be rebuilt afterwards.
+            // Clear the cache before inserting, because the index is looked up in the view and
+            // the view must be rebuilt afterwards.
             cachedSourceList_ = null;
 
             if (DirectSourceList != null)
             {
-                // An index past the end is clamped, which turns the insert into an append.
-                if (index > DirectSourceList.Count)
-                {
-                    index = DirectSourceList.Count;
-                }
+                // The index is a view position: the item goes in before the row shown there, and
+                // an index past the last row turns the insert into an append.
+                index = index < Count ? DirectSourceList.IndexOf(this[index]) : DirectSourceList.Count;
 
 
                 DirectSourceList.Insert(index, value as DataEntity);
+                cachedSourceList_ = null;
                 BackingDataListChanged?.Invoke(this, EventArgs.Empty);
-                ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemAdded, index));
+                // As in Add, a filtered view is reset, since the new row may not pass the filters.
+                ListChanged?.Invoke(this, HasFilters ? new ListChangedEventArgs(ListChangedType.Reset, -1) : new ListChangedEventArgs(ListChangedType.ItemAdded, IndexOf(value)));
             }
         }
 
@@ -536,9 +538,9 @@ namespace DalroTo.AutoConnect.MMC.Data
         public object AddNew()
         {
             var val = CreateNew();
-            // The position is remembered so that CancelNew can remove this row only if the grid
-            // cancels that same index.
-            addNewPos_ = Add(val);
+            // The view position is remembered so that CancelNew can remove this row only if the
+            // grid cancels that same index; Add returns the backing list's.
+            addNewPos_ = Add(val) >= 0 ? IndexOf(val) : -1;
             return val;
         }
 
@@ -574,14 +576,15 @@ namespace DalroTo.AutoConnect.MMC.Data
 
         public void RemoveSort()
         {
-            // RemoveSort raises no ListChanged, so the cached sorted view stays until some other
-            // change clears it.
+            // The Reset clears the cached sorted view, so the rows come back in list order.
             SortProperty = null;
+            ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.Reset, -1));
         }
 
         public bool AllowNew
         {
-            get { return true; }
+            // CreateNew has no branch for GroupPolicy rows.
+            get { return _entityDataType != EntityDataType.GroupPolicy; }
         }
 
         public bool AllowEdit

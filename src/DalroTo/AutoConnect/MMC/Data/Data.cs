@@ -112,19 +112,16 @@ namespace DalroTo.AutoConnect.MMC.Data
   public T Clone<T>()
   {
    // The custom properties, such as the dirty flag, are taken off before cloning so the clone
-   // starts without them. They are then restored on the clone only, and this instance is left with
-   // an empty dictionary.
+   // starts without them. They are then restored on this instance.
    Dictionary<string, object> storedProperties = new Dictionary<string, object>(CustomProperties);
    CustomProperties.Clear(); // unerwuenschtes Pollution des ERGEBNIS-Objektes abschalten
 
-   // The copy made inside the Dictionary constructor holds the same value objects, so restored
-   // entries are shared references rather than copies.
    T retVal = ObjectCloner.Clone<T>(this);
 
    // ursprungszustand wiederherstellen
    foreach (KeyValuePair<string, object> kvp in storedProperties)
    {
-     (retVal as DataEntity).CustomProperties[kvp.Key] = kvp.Value;
+     CustomProperties[kvp.Key] = kvp.Value;
    }
    return retVal;
   }
@@ -224,11 +221,11 @@ namespace DalroTo.AutoConnect.MMC.Data
       Type piType = pi.PropertyType;
 
       object[] noParameters = {};
-      // A nested entity is merged by recursion with the whole source passed through. This relies
+      // A nested entity is merged by recursion with its counterpart in the source. This relies
       // on the value of this property being non-null.
       if (piType.IsSubclassOf(typeof (DataEntity))) 
       {
-        (pi.GetValue(this, noParameters) as DataEntity).DeepOverwriteWith(source, forceOverwrite, keepDirtyFlag);
+        (pi.GetValue(this, noParameters) as DataEntity).DeepOverwriteWith(pi.GetValue(source, noParameters) as DataEntity, forceOverwrite, keepDirtyFlag);
       } 
       else if (typeof(IList).IsAssignableFrom(piType))
       {
@@ -236,6 +233,8 @@ namespace DalroTo.AutoConnect.MMC.Data
         var iListB = (IList)pi.GetValue(source, noParameters);
 
         if (iListB == null) continue;
+        // A target without the list gets an empty one, which the source's entries then fill.
+        if (iListA == null) pi.SetValue(this, iListA = (IList)Activator.CreateInstance(piType), noParameters);
 
         // Each list is indexed by identifier so matching does not depend on position; entries
         // whose identifier is null are left out of the index, and two entries with the same
@@ -298,8 +297,9 @@ namespace DalroTo.AutoConnect.MMC.Data
       else 
       {
         // Scalar and string properties are copied by value through reflection, whether or not they
-        // are dirty.
-        pi.SetValue(this, GetPropertyValue(source, pi.Name), noParameters);
+        // are dirty; the custom properties are copied into a dictionary of this entity's own.
+        object value = GetPropertyValue(source, pi.Name);
+        pi.SetValue(this, value is IDictionary<string, object> dictionary ? new Dictionary<string, object>(dictionary) : value, noParameters);
       }
     }
   }

@@ -127,9 +127,7 @@ namespace DalroTo.AutoConnect.MMC.Data
                     Type referencedType;
                     var referencedValueInfo = GetReferencedPropertyInfo(kv.Value, out referencedType);
                     var objWithOldIdentifier = FindObjectWithOldIdentifierValue(root, val);
-                    // Old values are compared with Equals, while FindObjectWithOldIdentifierValue
-                    // uses reference equality on object, so boxed or separately created equal
-                    // strings may not be found.
+                    // Old values are compared with Equals, here and in FindObjectWithOldIdentifierValue.
                     if (objWithOldIdentifier != null && val != null && val.Equals(GetOldValueOfReferencable(referencedValueInfo, objWithOldIdentifier))
                         && !val.Equals(GetValue(referencedValueInfo, objWithOldIdentifier)))
                     {
@@ -173,8 +171,7 @@ namespace DalroTo.AutoConnect.MMC.Data
 
         /// <summary>
         /// Depth-first search through List properties whose element type is exactly DataEntity;
-        /// returns the first object whose stored old identifier is the same object reference as the
-        /// given value.
+        /// returns the first object whose stored old identifier equals the given value.
         /// </summary>
         private static object FindObjectWithOldIdentifierValue(DataEntity start, object oldIdentifierValue)
         {
@@ -183,7 +180,7 @@ namespace DalroTo.AutoConnect.MMC.Data
             {
                 foreach (var obj in prop.GetValue(start, null) as System.Collections.IEnumerable)
                 {
-                    if (GetOldValueOf(obj as DataEntity, (obj as DataEntity).GetReferencePropertyName()) == oldIdentifierValue)
+                    if (Equals(GetOldValueOf(obj as DataEntity, (obj as DataEntity).GetReferencePropertyName()), oldIdentifierValue))
                     {
                         return obj;
                     }

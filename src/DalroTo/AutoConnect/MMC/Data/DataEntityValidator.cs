@@ -16,7 +16,7 @@ namespace DalroTo.AutoConnect.MMC.Data
         /// Matches a target string like \\server\share. Group 1 captures the text between the
         /// leading double backslash and the next backslash.
         /// </summary>
-        public const string ServerGroupStringPattern = @"\\\\(.*)\\(.*)";
+        public const string ServerGroupStringPattern = @"\\\\([^\\]*)\\(.*)";
         public const string ServerAddressStringPattern = @"\\{0}\{1}";
 
         /// <summary>

@@ -139,7 +139,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Binding
         [WmiStringMapping(@"0,[^1357]+", "EVENTDATA_NotApplicable")]
         [WmiStringMapping(@"1,[^1357]+", "VALUE_DefaultPrinter_ClientPreference")]
         [WmiStringMapping(@"[24]+,[^1357]+", "VALUE_DefaultPrinter_MAPPreference")]
-		[WmiStringMapping(@".*,(1|2|3|4|5|6|7)", "VALUE_DefaultPrinter_UserDbPreference")]
+		[WmiStringMapping(@".*,(1|3|5|7)", "VALUE_DefaultPrinter_UserDbPreference")]
 		[WmiControlMapping(0, default(object), "RuleAdmin", Action = 0)]
 		DefaultPrinter,
 

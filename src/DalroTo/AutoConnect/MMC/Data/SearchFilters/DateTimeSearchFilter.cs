@@ -15,20 +15,20 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
         /// <param name="compareTo">a string containing "&lt; {TimeSpan}"</param>
         public bool IsMatch(object rootComponent, object component, string propertyName, object value, object compareTo, bool bExactMatch, bool bAllowWildcardMatch)
         {
-            // A value that is not a DateTime counts as DateTime.MinValue, which never meets a
-            // non-negative span.
+            // A value that is not a DateTime counts as DateTime.MinValue, which lies beyond any
+            // span.
             var val = value as DateTime?;
             var dt = val ?? DateTime.MinValue;
 
             TimeSpan tspan;
-            if (!TimeSpan.TryParse(compareTo as string, out tspan))
+            if (!TimeSpan.TryParse((compareTo as string)?.TrimStart('<', ' '), out tspan))
             {
                 return false;
             }
 
-            // Matches when the date lies at least tspan ahead of now; for example, a date 10 days
-            // away matches "7.00:00:00" but not "14.00:00:00".
-            return ((dt - DateTime.Now).CompareTo(tspan) >= 0);
+            // Matches when the date lies within tspan of now, before or after; for example, a
+            // date 10 days away matches "< 14.00:00:00" but not "< 7.00:00:00".
+            return ((dt - DateTime.Now).Duration().CompareTo(tspan) < 0);
         }
     }
 }

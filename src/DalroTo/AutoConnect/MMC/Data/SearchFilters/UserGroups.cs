@@ -57,12 +57,12 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
             try {
                 // Queries the global catalog so that a user from any domain of the current forest
                 // can be found.
-                DirectoryEntry forest = new DirectoryEntry("GC://" + Domain.GetCurrentDomain().Forest); // port 3268
+                using DirectoryEntry forest = new DirectoryEntry("GC://" + Domain.GetCurrentDomain().Forest); // port 3268
                 // The name is escaped so its characters cannot change the filter structure, e.g.
                 // "a*b" is searched as "a\2ab".
                 string filter = String.Format(AD_USER_FILTER, EscapeLdapFilterValue(userName));
 
-                DirectorySearcher searcher = new DirectorySearcher(forest, filter) { SearchScope = SearchScope.Subtree };
+                using DirectorySearcher searcher = new DirectorySearcher(forest, filter) { SearchScope = SearchScope.Subtree };
                 searcher.PropertiesToLoad.Clear();
                 searcher.PropertiesToLoad.Add(AD_UPN);
                 searcher.PropertiesToLoad.Add(AD_SID);
@@ -100,7 +100,7 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
 
                 Log.Info("Using user principal name '{0}'.", upn);
                 // Groups come from the identity built for this UPN, not from the directory search.
-                WindowsIdentity user = new WindowsIdentity(upn);
+                using WindowsIdentity user = new WindowsIdentity(upn);
                 foreach (IdentityReference group in user.Groups) {
                     // Translate throws for a SID that cannot be mapped, which fails the whole
                     // domain lookup.
@@ -152,8 +152,8 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
             try {
                 string strSIDName = string.Empty;
                 // The WinNT provider addresses the accounts of this machine only.
-                DirectoryEntry localMachine = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer");
-                DirectoryEntry user = localMachine.Children.Find(userName, "user");
+                using DirectoryEntry localMachine = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer");
+                using DirectoryEntry user = localMachine.Children.Find(userName, "user");
                 if (user == null) {
                     Log.Warn("User not found on local machine.", "FindLocalUserGroups");
                     return false;
@@ -166,7 +166,7 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
                 Groups.Add(strSIDName);
                 // A group whose SID cannot be resolved is skipped rather than failing the lookup.
                 foreach (object groupObject in (System.Collections.IEnumerable)user.Invoke("Groups")) {
-                    DirectoryEntry localGroup = new DirectoryEntry(groupObject);
+                    using DirectoryEntry localGroup = new DirectoryEntry(groupObject);
                     if (LookupName((byte[])localGroup.Properties[AD_SID][0], ref strSIDName)) {
                         Groups.Add(strSIDName);
                         Log.Info("Found local user group '{0}'.", strSIDName);

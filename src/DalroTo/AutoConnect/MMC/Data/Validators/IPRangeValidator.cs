@@ -49,6 +49,9 @@ namespace DalroTo.AutoConnect.MMC.Data.Validators
                             }
                             catch (Exception)
                             {
+                                // An address that cannot be checked fails the group as well.
+                                oneValidationSuccessfull = false;
+                                break;
                             }
                             // An empty or unknown group leaves this false, so the name is
                             // rejected.

@@ -41,7 +41,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         public delegate void WriteToDataSourceDelegate(EntityDataType type, DataEntity data, DataEntity element = null, DataEntity uneditedElement = null, bool isNewElement = false);
 
         private const string ServerAddressStringPattern = @"\\\\{0}\\";
-        private const string ServerGroupStringPattern = @"\\\\(.*)\\(.*)";
+        private const string ServerGroupStringPattern = @"\\\\([^\\]*)\\(.*)";
 
         public MappingEditor(SnapInGlobals globals, EntityDataType type, DataEntity dataSet, WriteToDataSourceDelegate dataSourcePersistFunc) : base(globals)
         {
