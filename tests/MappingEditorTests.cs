@@ -95,6 +95,56 @@ namespace QUAVINIX.Tests
 		}
 
 		[Fact]
+		public void InsertsARowAboveTheRightClickedRowOfAFilteredTable()
+		{
+			string[] order = null;
+			using (var dialogs = new Dialogs { OnForm = editor =>
+				{
+					var grid = editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(g => g.Name.StartsWith("gridView"));
+					EditorButton(editor, "{03495FE2-A446-4F47-98D2-D6D07447F91D}").PerformClick();
+					Type(grid, 0, "AddressRangeGroupReference", "Lab");
+					editor.ControlsRecursive().OfType<TextBox>().Single(t => t.Name.EndsWith("{ACDCEDE4-5208-463F-BBCE-323B9EED6836}")).Text = "Office";
+					WaitFor(() => Rows(grid).Count() == 1);
+					ChooseFromMenu(grid, 0, grid.Columns["AddressRangeGroupReference"].Index, "Insert above");
+					order = ((BindingSourceList)grid.DataSource).DirectSourceListPublic.Cast<MatchingDynamicPrinterMatrix>().Select(r => r.AddressRangeGroupReference).ToArray();
+					editor.Close();
+				} })
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Select(host, "Dynamic printer matrix");
+				host.RunAction("CONTEXT_Edit_Edit");
+				Assert.True(order != null, string.Join("\n", dialogs.Messages));
+			}
+			Assert.Equal(new[] { "Lab", "*", "Office" }, order);
+		}
+
+		[Fact]
+		public void AddsASpecialRuleWhileTheFilterHidesIt()
+		{
+			string[] labels = null;
+			using (var dialogs = new Dialogs { OnForm = editor =>
+				{
+					var grid = editor.ControlsRecursive().OfType<AutoConnectMappingGridView>().First(g => g.Name.StartsWith("gridView"));
+					var search = editor.ControlsRecursive().OfType<TextBox>().Single(t => t.Name.EndsWith("{ACDCEDE4-5208-463F-BBCE-323B9EED6836}"));
+					search.Focus();
+					search.Text = "zzz";
+					WaitFor(() => !Rows(grid).Any());
+					var special = EditorButton(editor, "{86B8498C-1391-45AA-B0DB-0351E805B6AE}");
+					ChooseFromMenu(special, special.PerformClick, "Printers matching are ignored");
+					labels = editor.ControlsRecursive().OfType<Label>().Select(l => l.Text).ToArray();
+					editor.Close();
+				} })
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Select(host, "Dynamic printer matrix");
+				host.RunAction("CONTEXT_Edit_Edit");
+				Assert.True(labels != null, string.Join("\n", dialogs.Messages));
+			}
+			// the caption counts the new rule
+			Assert.Contains("0 of 2 rows shown (filtered)", labels);
+		}
+
+		[Fact]
 		public void KeepsTheViewsFilterAfterTheEditorsOk()
 		{
 			using (var dialogs = new Dialogs())

@@ -130,34 +130,52 @@ namespace QUAVINIX.Tests
 		}
 
 		/// <summary>
-		/// A right click on a column's header, and a click on the entry of the menu that pops up.
-		/// The popup runs its own loop (Mono's menu tracker of the form), which runs what is
-		/// queued to the grid: the choice, then a message that lets the loop see the popup gone.
+		/// A right click on a column's header, and a click on that column's entry of the menu that
+		/// pops up; a hidden column is shown again from the header of a column that is shown.
 		/// </summary>
 		protected static void ChooseFromHeaderMenu(DataGridView grid, string column, bool bVisible)
 		{
-			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-			bool bChosen = false;
-			grid.BeginInvoke(new MethodInvoker(() =>
+			DataGridViewColumn at = grid.Columns[column].Visible ? grid.Columns[column] : grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).First();
+			ChooseFromMenu(grid, -1, at.Index, grid.Columns[column].HeaderText, item => Assert.NotEqual(bVisible, item.Checked));
+		}
+
+		/// <summary>A right click on a cell (row -1: a column's header), and a click on the entry of the menu that pops up.</summary>
+		protected static void ChooseFromMenu(DataGridView grid, int row, int column, string text, Action<MenuItem> check = null) =>
+			ChooseFromMenu(grid, () =>
 			{
-				object tracker = typeof(Control).GetProperty("ActiveTracker", flags).GetValue(grid.FindForm());
+				System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(column, row, false);
+				var args = new MouseEventArgs(MouseButtons.Right, 1, cell.X + 3, cell.Y + 3, 0);
+				Raise(grid, "OnMouseDown", args);
+				Raise(grid, "OnMouseUp", args);
+				Raise(grid, "OnMouseClick", args);
+			}, text, check);
+
+		/// <summary>
+		/// Opens a control's menu and clicks its entry whose text starts with the given one. The
+		/// popup runs its own loop (Mono's menu tracker of the form), which runs what is queued to
+		/// the control: the choice, then a message that lets the loop see the popup gone.
+		/// </summary>
+		protected static void ChooseFromMenu(Control control, System.Action open, string text, Action<MenuItem> check = null)
+		{
+			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			string failure = "The menu did not open.";
+			control.BeginInvoke(new MethodInvoker(() =>
+			{
+				object tracker = typeof(Control).GetProperty("ActiveTracker", flags).GetValue(control.FindForm());
 				if (tracker == null)
 					return;
-				bChosen = true;
 				var menu = (Menu)tracker.GetType().GetField("TopMenu").GetValue(tracker);
-				MenuItem item = menu.MenuItems.Cast<MenuItem>().First(m => m.Text.StartsWith(grid.Columns[column].HeaderText));
-				Assert.NotEqual(bVisible, item.Checked);
-				tracker.GetType().GetMethod("ExecFocusedItem", flags).Invoke(tracker, new object[] { menu, item });
-				grid.BeginInvoke(new MethodInvoker(() => { }));
+				MenuItem item = menu.MenuItems.Cast<MenuItem>().First(m => m.Text.StartsWith(text));
+				check?.Invoke(item);
+				failure = item.Enabled ? null : "The entry is disabled.";
+				if (item.Enabled)
+					tracker.GetType().GetMethod("ExecFocusedItem", flags).Invoke(tracker, new object[] { menu, item });
+				else
+					((Control)typeof(Menu).GetField("Wnd", flags).GetValue(menu)).Hide();
+				control.BeginInvoke(new MethodInvoker(() => { }));
 			}));
-			// a hidden column is shown again from the header of a column that is shown
-			DataGridViewColumn at = grid.Columns[column].Visible ? grid.Columns[column] : grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).First();
-			System.Drawing.Rectangle header = grid.GetCellDisplayRectangle(at.Index, -1, false);
-			var args = new MouseEventArgs(MouseButtons.Right, 1, header.X + 3, header.Y + 3, 0);
-			Raise(grid, "OnMouseDown", args);
-			Raise(grid, "OnMouseUp", args);
-			Raise(grid, "OnMouseClick", args);
-			Assert.True(bChosen, "The header's menu did not open.");
+			open();
+			Assert.True(failure == null, failure);
 		}
 
 		/// <summary>Keys pressed in a control, as its KeyDown sees them.</summary>

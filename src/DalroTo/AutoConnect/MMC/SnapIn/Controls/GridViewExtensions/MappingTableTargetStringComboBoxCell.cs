@@ -24,7 +24,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.GridViewExtensions
         public object Discriminator { get; set; }
 
         /// <summary>
-        /// Handlers are attached only once, to the first combo box this cell edits with.
+        /// Handlers are attached to the combo box while this cell edits with it; the grid shares
+        /// the box among its cells, so DetachEditingControl takes them off again.
         /// </summary>
         private bool bHasHandlersInstalled;
 
@@ -111,6 +112,19 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.GridViewExtensions
 
                 c.Text = s;
             }
+        }
+
+        public override void DetachEditingControl()
+        {
+            if(DataGridView?.EditingControl is ComboBox c)
+            {
+                c.SelectedIndexChanged -= HandleComboBoxItemChange;
+                c.DropDown -= HandleDropDownOpen;
+                c.TextUpdate -= HandleUserInput;
+            }
+            bHasHandlersInstalled = false;
+
+            base.DetachEditingControl();
         }
 
         void HandleDropDownOpen(object sender, EventArgs eventArgs)

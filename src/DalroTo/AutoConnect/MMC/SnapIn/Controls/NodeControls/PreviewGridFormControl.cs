@@ -202,7 +202,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                      {
                         // The click point is kept in Tag for the Popup handler and the click
                         // handler, which use it to find the cell under the click.
-                        menu.Tag = args.Location;
+                        menu.Tag = (sender as Control).PointToScreen(args.Location);
                         menu.Show(sender as Control, (sender as Control).PointToClient(new Point(MousePosition.X, MousePosition.Y)));
                      }
                  };

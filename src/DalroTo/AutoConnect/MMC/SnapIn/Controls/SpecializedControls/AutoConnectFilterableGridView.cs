@@ -166,6 +166,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
                                       BindingSourceList bsl = grid_.DataSource as BindingSourceList;
                                       if (bsl != null)
                                       {
+                                         // a list bound again keeps one handler
+                                         bsl.ListChanged -= OnGridControl_ListChanged;
                                          bsl.ListChanged += OnGridControl_ListChanged;
                                       }
                                    };
@@ -201,7 +203,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
                                  if (pnlFilter_ != null)
                                  {
                                     Point mouseLoc = pnlFilter_.PointToClient(MousePosition);
-                                    Rectangle rct = pnlFilter_.Bounds;
+                                    Rectangle rct = pnlFilter_.ClientRectangle;
 
                                     if (mouseLoc.X < rct.X || mouseLoc.Y < rct.Y || mouseLoc.X > rct.Right ||
                                         mouseLoc.Y > (rct.Bottom + 70))
@@ -311,6 +313,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
          txtSearch_?.Dispose();
 
          pnlFilter_?.Dispose();
+         pnlFilter_ = null;
 
          txtSearch_ = AutoConnectButtonTextBox.FromTemplate(AutoConnectButtonTextBoxTemplate.FilterButton, null);
          txtSearch_.Name = "{ACDCEDE4-5208-463F-BBCE-323B9EED6836}";
@@ -321,6 +324,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
          txtSearch_.SetCueBanner(FilterProperty.HintText);
 
          txtSearch_.TextChanged += OnFilterTextChanged;
+         // the new box gets the help text the old one had
+         searchTextToolTip_?.SetToolTip(txtSearch_, HelpText);
 
          lytRightFlow_.Controls.Add(txtSearch_);
 
@@ -628,8 +633,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
       }
       
       /// <summary>
-      /// A row above the view is scrolled to the top. A row below it moves the first row to index
-      /// minus the rows shown: index 15 with 10 rows shown sets the first row to 5.
+      /// A row above the view is scrolled to the top. A row below it becomes the last row shown:
+      /// index 15 with 10 rows shown sets the first row to 6.
       /// </summary>
       public void MakeRowVisible(int index, bool setFocus)
       {
@@ -648,7 +653,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
              int visibleRows = GridControl.DisplayedRowCount(false);
              if (index >= (firstVisibleRowIdx + visibleRows))
              {
-                 GridControl.FirstDisplayedScrollingRowIndex = index - visibleRows;
+                 GridControl.FirstDisplayedScrollingRowIndex = index - visibleRows + 1;
              }
          }
 
@@ -831,6 +836,12 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.SpecializedControls
          if (disposing && components != null)
          {
             components.Dispose();
+         }
+         if (disposing)
+         {
+            // the timers tick until they are disposed
+            filterTimer_.Dispose();
+            keyStrokeTimer_.Dispose();
          }
          base.Dispose(disposing);
       }

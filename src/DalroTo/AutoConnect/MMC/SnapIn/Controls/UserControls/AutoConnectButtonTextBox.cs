@@ -25,9 +25,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.UserControls
                 {
                     bool showClearButton = (sender as TextBox)?.Text.Length > 0;
 
+                    var previousImage = b.Button.Image;
                     b.Button.Image = showClearButton
                         ? Resources.clear_textbox.ToBitmap()
                         : Resources.dpm_search.ToBitmap();
+                    previousImage?.Dispose();
                     (b.Button.Tag as ToolTip)?.SetToolTip(b.Button,
                         showClearButton
                             ? Resources.TOOLTIP_Button_Reset

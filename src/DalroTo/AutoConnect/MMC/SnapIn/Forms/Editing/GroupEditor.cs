@@ -144,7 +144,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
     private void SetupToolTip(Control c, string toolTip)
     {
-      ToolTip tt = new ToolTip();
+      // the tooltips are disposed with the editor's components
+      ToolTip tt = new ToolTip(components ?? (components = new System.ComponentModel.Container()));
       tt.SetToolTip(c, toolTip);
     }
 
@@ -513,8 +514,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
     public static bool ShowModal(SnapInGlobals globals, EntityDataType type, RootEntity rootEntity, EditMode mode, DataEntity currentGroup, MappingEditor.WriteToDataSourceDelegate persistFunc)
     {
-      GroupEditor dlg = new GroupEditor(globals, type, rootEntity, mode, currentGroup, persistFunc);
-      return dlg.ShowModal();
+      using (GroupEditor dlg = new GroupEditor(globals, type, rootEntity, mode, currentGroup, persistFunc))
+        return dlg.ShowModal();
     }
 
     public bool ShowModal()
@@ -859,7 +860,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
         if(args.Button == MouseButtons.Right && args.Clicks == 1)
         {
-          menu.Tag = args.Location;
+          menu.Tag = (sender as Control).PointToScreen(args.Location);
           menu.Show(sender as Control, args.Location);
         }
       });

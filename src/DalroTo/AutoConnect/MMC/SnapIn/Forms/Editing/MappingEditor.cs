@@ -186,7 +186,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
         private void SetupToolTip(Control c, string toolTip)
         {
-            ToolTip tt = new ToolTip();
+            ToolTip tt = new ToolTip(this.components);
             tt.SetToolTip(c, toolTip);
         }
 
@@ -1352,6 +1352,12 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
         private void ValidateRow(DataGridViewRow r)
         {
+            // A new row that the filter hides has no grid row to validate.
+            if (r == null)
+            {
+                return;
+            }
+
             foreach (DataGridViewCell cell in r.Cells)
             {
                 // validate the cell and (maybe) force a PlausibilityCheck callback
@@ -1394,10 +1400,6 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                 return;
             }
 
-            // delete all rows; Mono's grid leaves the current cell of a cleared list and fails, so none is current
-            this.gridView.GridControl.CurrentCell = null;
-            (this.gridView.GridControl.DataSource as BindingSourceList)?.Clear();
-
             using (System.IO.StreamReader stream = System.IO.File.OpenText(ofd.FileName))
             {
                 IEnumerable<DataEntity> applyList = null;
@@ -1414,8 +1416,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                     applyList = (strictApplyList != null) ? strictApplyList.Cast<DataEntity>() : null;
                 }
 
-                if (applyList != null)
+                if (applyList != null && applyList.Any())
                 {
+                    // delete all rows, once the file gave rows to replace them; Mono's grid leaves the current cell of a cleared list and fails, so none is current
+                    this.gridView.GridControl.CurrentCell = null;
+                    (this.gridView.GridControl.DataSource as BindingSourceList)?.Clear();
                     this.ImportExternalEntities(applyList, this.gridView.GridControl);
                 }
 
@@ -1614,7 +1619,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
                                                     if (args.Button == MouseButtons.Right && args.Clicks == 1)
                                                     {
-                                                        contextMenu.Tag = args.Location;
+                                                        contextMenu.Tag = (sender as Control).PointToScreen(args.Location);
                                                         contextMenu.Show(sender as Control, (sender as Control).PointToClient(new Point(Cursor.Position.X, Cursor.Position.Y)));
                                                     }
                                                 };
