@@ -63,6 +63,24 @@ namespace QUAVINIX.Tests
 		}
 
 		[Fact]
+		public void KeepsTheDefaultPrinterRuleWhenDpmIsDisabledAndEnabledAgain()
+		{
+			using (var dialogs = new Dialogs())
+			using (var host = StartServerExtension("PRINTSRV01"))
+			{
+				Select(host, "AutoConnect");
+				host.RunAction("CONTEXT_Settings_Edit");
+				var sheet = Application.OpenForms.OfType<PropertySheet>().Last();
+				WaitFor(() => Control<RadioButton>(sheet, "rbRuleAdmin").Checked);
+				Click(Control<CheckBox>(sheet, "chkDisableDPM"));
+				Click(Control<CheckBox>(sheet, "chkDisableDPM"));
+				Assert.True(sheet.OK());
+				Pump(500);
+			}
+			Assert.Contains(Property("InstallOrder", 1u), File.ReadAllText(Settings));
+		}
+
+		[Fact]
 		public void ApplyWritesTheChangesOfTwoTabs()
 		{
 			using (var host = StartServerExtension("PRINTSRV01"))

@@ -80,8 +80,11 @@ namespace DalroTo.AutoConnect.MMC
 				MainNode.ImageIndex = 0;
 			}
 
-			// Reinitialize runs this method again, which subscribes these handlers again.
+			// Reinitialize runs this method again, so the handlers are taken off before they are
+			// subscribed: each is subscribed once.
+			System.Windows.Forms.Application.ThreadException -= ApplicationOnThreadException;
 			System.Windows.Forms.Application.ThreadException += ApplicationOnThreadException;
+			AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
 			AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
 		}
 

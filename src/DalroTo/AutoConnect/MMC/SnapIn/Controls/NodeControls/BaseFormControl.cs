@@ -57,14 +57,15 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
         public void UserInput_ExportConfig(object o)
         {
             var parent = ParentNode as MainNode;
-            var exportConfigDialog = new SaveFileDialog
+            using var exportConfigDialog = new SaveFileDialog
             {
                 DefaultExt = ".2",
                 Filter     = "GardeRel Settings|*",
                 Title      = string.Format("{0}", Resources.FILEDIALOG_ExportFile),
             };
 
-            if(exportConfigDialog.ShowDialog() == DialogResult.OK)
+            // Without the main node there is nothing to export, and no file is created.
+            if(parent != null && exportConfigDialog.ShowDialog() == DialogResult.OK)
             {
                 Cursor = System.Windows.Forms.Cursors.WaitCursor;
 

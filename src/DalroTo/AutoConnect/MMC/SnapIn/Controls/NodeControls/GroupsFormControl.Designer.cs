@@ -25,6 +25,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             {
                 components.Dispose();
             }
+            // the node outlives its view: the view stops listening to its refreshes
+            if (disposing && parentNode_ != null)
+            {
+                parentNode_.RefreshEvent -= refreshHandler_;
+            }
             base.Dispose(disposing);
         }
 

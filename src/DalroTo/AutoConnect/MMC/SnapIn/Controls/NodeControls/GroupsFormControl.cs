@@ -28,6 +28,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
     {
         private GroupsFormFormView parentView_;
         private GroupsNode parentNode_;
+        private EventHandler refreshHandler_;
         private AutoConnectFilterableGridView gridIp_;                      // contains ip-address-groups
         private AutoConnectFilterableGridView gridTargets_;              // contains target-groups
         private RootEntity rootData_ = null;
@@ -119,7 +120,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (parentNode_ != null)
             {
                 // Refresh on restore
-                parentNode_.RefreshEvent += (sender, args) => OnRefresh(args);
+                parentNode_.RefreshEvent += refreshHandler_ = (sender, args) => OnRefresh(args);
 
                 RetrieveDataSourceFromOwnerAndApply();
 
@@ -383,6 +384,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (firstChild == null)
             {
                 ShowUserMessageNoGroupSelected();
+                g.ReadOnly = false;
                 return;
             }
 
@@ -438,6 +440,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                     PersistToDataSource(EntityDataType.Generic, rootData_);
                 }
             }
+            // groups in use, or kept by No, leave the grid as it was
+            g.ReadOnly = false;
         }
 
         private void UserInput_EditGroup(object btn)
@@ -523,9 +527,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
                 grid.ReadOnly = true;
 
-                // use datagridview rows
+                // use datagridview rows, read here on the UI thread
                 var selectedGroups = grid.SelectedCells.Cast<DataGridViewCell>()
-                    .Select(x => x.OwningRow.DataBoundItem).Distinct();
+                    .Select(x => x.OwningRow.DataBoundItem).Distinct().ToList();
 
                 if(selectedGroups.Count() > 0)
                 {

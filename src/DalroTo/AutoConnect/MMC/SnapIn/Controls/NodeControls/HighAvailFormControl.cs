@@ -48,6 +48,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 		// refresh
 		private Timer m_RefreshTimer;
+		private EventHandler m_RefreshHandler;
 		private HashSet<Control> m_GridsToRefresh;
 
 		// gui + misc
@@ -159,7 +160,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 				m_Retriever = new ServerDataSource(m_ParentNode.SnapInGlobals.ServerName);
 				
-				m_ParentNode.RefreshEvent += (sender, args) => { OnRefresh(args); };
+				m_ParentNode.RefreshEvent += m_RefreshHandler = (sender, args) => { OnRefresh(args); };
 			}
 		}
 
@@ -1136,6 +1137,13 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			if (disposing && (components != null))
 			{
 				components.Dispose();
+			}
+			if (disposing)
+			{
+				// the node outlives its view: the view's refreshes and timer end with it
+				if (m_ParentNode != null)
+					m_ParentNode.RefreshEvent -= m_RefreshHandler;
+				m_RefreshTimer.Dispose();
 			}
 			base.Dispose(disposing);
 		}

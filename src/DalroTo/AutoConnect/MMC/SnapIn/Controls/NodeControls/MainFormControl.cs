@@ -31,6 +31,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
         private AutoConnectMappingGridView eventsGridView_;
         private AutoConnectMappingGridView templatesGridView_;
         private ListView settingsPreview_;
+        private EventHandler refreshHandler_;
 
         private MainNode Node => ParentNode as MainNode;
 
@@ -50,7 +51,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             bDescription.Text = ParentNode?.DisplayName;
             if (Node != null)
             {
-                Node.RefreshEvent += (sender, args) => RefreshComponents(MainFormComponentType.All);
+                Node.RefreshEvent += refreshHandler_ = (sender, args) => RefreshComponents(MainFormComponentType.All);
                 eventsGridView_ = AddGrid("Events", Resources.NONCOLLAPSECAP_Events);
                 eventsGridView_.OpenEditorFunc = () => ShowEvent(eventsGridView_.CurrentCell?.RowIndex ?? -1);
                 templatesGridView_ = AddGrid("Templates", Resources.NONCOLLAPSECAP_Templates);
@@ -190,6 +191,14 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                     MessageBox.Show(string.Format(Resources.MESSAGE_SentConfigFailed, target.Name), Resources.MESSAGE_Caption_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // the node outlives its view: the view stops listening to its refreshes
+            if (disposing && Node != null)
+                Node.RefreshEvent -= refreshHandler_;
+            base.Dispose(disposing);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
         FormView parentComponent_;
         AutoConnectMappingGridView gpoGridView_;
         IContainer components;
+        EventHandler refreshHandler_;
 
         MainNode ParentNode { get => base.ParentNode as MainNode; set => base.ParentNode = value; }
 
@@ -38,7 +39,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (null != ParentNode)
             {
                 Log.Info("ParentNode != null", "Initialize");
-                ParentNode.RefreshEvent += (sender, args) => { OnRefresh(args); };
+                ParentNode.RefreshEvent += refreshHandler_ = (sender, args) => { OnRefresh(args); };
 
                 this.bDescription.Text = Resources.NODECAPTION_GpoMainNode;
                 this.tableLayoutPanel.GrowStyle = TableLayoutPanelGrowStyle.AddRows;
@@ -157,6 +158,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            // the node outlives its view: the view stops listening to its refreshes
+            if (disposing && ParentNode != null)
+            {
+                ParentNode.RefreshEvent -= refreshHandler_;
             }
             base.Dispose(disposing);
         }

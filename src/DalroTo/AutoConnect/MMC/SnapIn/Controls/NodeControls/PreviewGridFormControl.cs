@@ -24,6 +24,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
     {
         private SubFormFormView parentView_;
         private SubNode parentNode_;
+        private EventHandler refreshHandler_;
         private AutoConnectFilterableGridView gridView_;
 		private FiltersRootEntity filters_;
 	    private bool bIgnoreColumnChanges_;
@@ -200,7 +201,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
                      if (args.Button == MouseButtons.Right && args.Clicks == 1)
                      {
-                        // The click point is kept in Tag for the Popup handler and the click
+                        // The click's screen point is kept in Tag for the Popup handler and the click
                         // handler, which use it to find the cell under the click.
                         menu.Tag = (sender as Control).PointToScreen(args.Location);
                         menu.Show(sender as Control, (sender as Control).PointToClient(new Point(MousePosition.X, MousePosition.Y)));
@@ -225,6 +226,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 			if (grid == null || holder == null)
 			{
+				// nothing is restored, so later changes are the user's again
+				bIgnoreColumnChanges_ = false;
 				return;
 			}
 			
@@ -520,7 +523,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             {
                 bDescription.Text = parentNode_.DisplayName;
 
-                parentNode_.RefreshEvent += (object sender, EventArgs args) =>
+                parentNode_.RefreshEvent += refreshHandler_ = (object sender, EventArgs args) =>
                 {
                     this.OnRefresh(args);
                 };
@@ -675,6 +678,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            // the node outlives its view: the view stops listening to its refreshes
+            if (disposing && parentNode_ != null)
+            {
+                parentNode_.RefreshEvent -= refreshHandler_;
             }
             base.Dispose(disposing);
         }

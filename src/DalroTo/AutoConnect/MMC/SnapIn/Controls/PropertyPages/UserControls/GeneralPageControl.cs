@@ -80,7 +80,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
         {
             // CheckFileExists is false, so the user may name a database file that does not exist
             // yet.
-            var dlg = new OpenFileDialog()
+            using var dlg = new OpenFileDialog()
             {
                 Multiselect = false,
                 CheckFileExists = false,
@@ -96,7 +96,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 
         private void btnUserSelect_Click(object sender, EventArgs e)
         {
-            var dlg = new OpenFileDialog()
+            using var dlg = new OpenFileDialog()
             {
                 Multiselect = false,
                 CheckFileExists = false,

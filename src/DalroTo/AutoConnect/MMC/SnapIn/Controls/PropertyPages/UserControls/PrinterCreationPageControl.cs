@@ -66,8 +66,12 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
             // Falls back to a two-element array of nulls. Element 0 then reads as 0, so both rule
             // bits are false.
             Func<object[]> defaultPrinterSetting = () => (dataSource_ as DataSource)?.GetValue(AutoConnectWmiPropertyType.DefaultPrinter) as object[] ?? new object[2];
-            Func<bool> rbAdminDpm = () => ((((defaultPrinterSetting.Invoke())[0] as uint?) ?? 0u) & 1u) != 0u;
-            Func<bool> rbAdminMap = () => ((((defaultPrinterSetting.Invoke())[0] as uint?) ?? 0u) & 2u) != 0u;
+            // Disabling DPM stores 4 in place of the rule, so the rule stored before is kept for
+            // enabling it again.
+            uint ruleBeforeDisabling = 0u;
+            Func<uint> rule = () => ((defaultPrinterSetting.Invoke())[0] as uint?) is uint stored && stored != 4u ? (ruleBeforeDisabling = stored) : ruleBeforeDisabling;
+            Func<bool> rbAdminDpm = () => (rule() & 1u) != 0u;
+            Func<bool> rbAdminMap = () => (rule() & 2u) != 0u;
 
             // The rule bits are read from the stored value when the event fires, so the stored
             // rule is taken into account when DPM is unchecked again.
