@@ -27,9 +27,9 @@ namespace DalroTo.MMC.CoreUI.UserControls
         /// </summary>
         public bool Collapsible
         {
-            // Reports true only while the collapse button is both enabled and visible; the setter
-            // always changes the two together.
-            get { return buttonCollapse.Enabled == buttonCollapse.Visible && buttonCollapse.Enabled; }
+            // The setter always changes the button's Enabled and Visible together; Enabled alone is
+            // read, since Visible is false while the view or its form is not shown.
+            get { return buttonCollapse.Enabled; }
             set { buttonCollapse.Enabled = buttonCollapse.Visible = value; }
         }
 
@@ -455,7 +455,7 @@ namespace DalroTo.MMC.CoreUI.UserControls
             {
                 // Direct children of MainControl are searched first, then each child's subtree in
                 // order.
-                mainControl = MainControl.Controls.GetControlOfType<DataGridView>();
+                mainControl = MainControl?.Controls.GetControlOfType<DataGridView>();
             }
 
             if (mainControl != null)

@@ -31,8 +31,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			        return false; // cannot invoke
 	        }
 
-	        // If the control is disposed or still has no handle, the action is not run, yet the
-	        // method returns true.
+	        // If the control is disposed or still has no handle, the action is not run, and the
+	        // method returns false.
 	        if (c.IsHandleCreated && !c.IsDisposed)
 	        {
 		        // forceInvoke queues the action through the control even on the owning thread.
@@ -49,6 +49,10 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			        // On the owning thread the action runs synchronously here.
 			        action();
 		        }
+	        }
+	        else
+	        {
+		        return false;
 	        }
             return true;
         }

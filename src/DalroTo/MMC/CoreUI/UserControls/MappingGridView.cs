@@ -99,7 +99,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			BorderStyle = BorderStyle.Fixed3D;
 
 			CellBeginEdit += (sender, args) => args.Cancel = !Editable;
-			EditingControlShowing += (sender, args) => args.Control.ContextMenu = new();
+			// the grid reuses its editing control, which keeps the empty menu it got first
+			EditingControlShowing += (sender, args) => args.Control.ContextMenu ??= new();
 			KeyDown += (sender, args) =>
 			{
 				if (args.Control && args.KeyCode == Keys.Add)
@@ -165,7 +166,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 
 				if (CellPositionToDataSource(sender, args.RowIndex, args.ColumnIndex, out TBindingSourceType? root, out TDataType? rowData, out string? propertyName))
 				{
-					args.Cancel = EditBeginFunc(root!, rowData!, propertyName!);
+					// the callback may cancel the edit too, but not allow one the handlers above cancelled
+					args.Cancel |= EditBeginFunc(root!, rowData!, propertyName!);
 				}
 			};
 
@@ -211,7 +213,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			{
 				DataGridViewCellMouseEventHandler showColumnMenu = (sender, args) =>
 				{
-					if (args.RowIndex == -1 && args.Button == MouseButtons.Right && args.Clicks == 1)
+					// the flag is read at the click, so a consumer may turn the menu off later
+					if (UserColumnManagement && args.RowIndex == -1 && args.Button == MouseButtons.Right && args.Clicks == 1)
 					{
 						var contextMenu = GenerateColumnContextMenu(sender as DataGridView);
 						contextMenu.Show(this, this.PointToClient(new Point(Control.MousePosition.X, Control.MousePosition.Y)));
@@ -522,7 +525,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 
 			if (Initialized)
 			{
-				e.Graphics.FillRectangle(new SolidBrush(e.CellStyle!.BackColor), cellRect);
+				using (var background = new SolidBrush(e.CellStyle!.BackColor))
+					e.Graphics.FillRectangle(background, cellRect);
 				var img = (e.RowIndex >= 0 && e.ColumnIndex >= 0 ? Rows[e.RowIndex]?.Cells[e.ColumnIndex]?.Value : null) as MappingGridViewImage;
 				if (img != null)
 				{
@@ -538,9 +542,9 @@ namespace DalroTo.MMC.CoreUI.UserControls
 				if ((sender as DataGridView)?.CellBorderStyle == DataGridViewCellBorderStyle.Single)
 				{
 					// light boders for square grids
-					e.Graphics.DrawLine(new Pen(new SolidBrush(Color.White)), cellRect.Left, cellRect.Top, cellRect.Right - 1, cellRect.Top);
-					e.Graphics.DrawLine(new Pen(new SolidBrush(Color.White)), cellRect.Left, cellRect.Bottom - 1, cellRect.Right - 1, cellRect.Bottom - 1);
-					e.Graphics.DrawLine(new Pen(new SolidBrush(Color.White)), cellRect.Right - 1, cellRect.Top, cellRect.Right - 1, cellRect.Bottom);
+					e.Graphics.DrawLine(Pens.White, cellRect.Left, cellRect.Top, cellRect.Right - 1, cellRect.Top);
+					e.Graphics.DrawLine(Pens.White, cellRect.Left, cellRect.Bottom - 1, cellRect.Right - 1, cellRect.Bottom - 1);
+					e.Graphics.DrawLine(Pens.White, cellRect.Right - 1, cellRect.Top, cellRect.Right - 1, cellRect.Bottom);
 				}
 
 				if (e.RowIndex == -1)
@@ -548,16 +552,18 @@ namespace DalroTo.MMC.CoreUI.UserControls
 					// The header divider gradient spans 23 px with TileFlipX, independent of the
 					// 30 px header height.
 					cellRect.Height = 23;
-					var vertGradient = new LinearGradientBrush(Point.Empty, new Point(0, cellRect.Height), MappingGridViewConstants.DefaultGridColor, Color.White)
+					using (var vertGradient = new LinearGradientBrush(Point.Empty, new Point(0, cellRect.Height), MappingGridViewConstants.DefaultGridColor, Color.White)
 					{
 						WrapMode = WrapMode.TileFlipX
-					};
-					e.Graphics.DrawLine(new Pen(vertGradient), new Point(cellRect.Right - 1, cellRect.Top), new Point(cellRect.Right - 1, cellRect.Bottom));
+					})
+					using (var divider = new Pen(vertGradient))
+						e.Graphics.DrawLine(divider, new Point(cellRect.Right - 1, cellRect.Top), new Point(cellRect.Right - 1, cellRect.Bottom));
 				}
 			}
 			else
 			{
-				e.Graphics.FillRectangle(new SolidBrush(MappingGridViewConstants.DefaultNoContentBackColor), cellRect);
+				using (var background = new SolidBrush(MappingGridViewConstants.DefaultNoContentBackColor))
+					e.Graphics.FillRectangle(background, cellRect);
 			}
 
 			// Marking the event handled stops the base from painting the cell again over this
@@ -580,7 +586,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			if (DrawOnlyTopBorderLine)
 			{
 				var topline = ClientRectangle;
-				e.Graphics.DrawLine(new Pen(MappingGridViewConstants.DefaultGridColor), topline.X, topline.Y, topline.Width, topline.Y);
+				using (var line = new Pen(MappingGridViewConstants.DefaultGridColor))
+					e.Graphics.DrawLine(line, topline.X, topline.Y, topline.Width, topline.Y);
 			}
 
 			base.OnPaint(e);
@@ -590,9 +597,9 @@ namespace DalroTo.MMC.CoreUI.UserControls
 				string txt = ResourceManager.GetString("MAPPINGGRIDVIEW_WaitingForData")!;
 				var font = MappingGridViewConstants.DefaultFont;
 				var textLen = e.Graphics.MeasureString(txt, font);
-				// The waiting text is centred within the clip width and placed one text height
+				// The waiting text is centred within the grid's width and placed one text height
 				// from the top.
-				e.Graphics.DrawString(txt, font, new SolidBrush(Color.Gray), (e.ClipRectangle.Width - textLen.Width) / 2, textLen.Height);
+				e.Graphics.DrawString(txt, font, Brushes.Gray, (ClientRectangle.Width - textLen.Width) / 2, textLen.Height);
 			}
 
 			if (DrawOwnModernBorder)
@@ -606,7 +613,8 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			if (DrawOnlyTopBorderLine)
 			{
 				var topline = ClientRectangle;
-				e.Graphics.DrawLine(new Pen(MappingGridViewConstants.DefaultGridColor), topline.X, topline.Y, topline.Width, topline.Y);
+				using (var line = new Pen(MappingGridViewConstants.DefaultGridColor))
+					e.Graphics.DrawLine(line, topline.X, topline.Y, topline.Width, topline.Y);
 			}
 		}
 
