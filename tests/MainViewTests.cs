@@ -38,12 +38,15 @@ namespace QUAVINIX.Tests
 		[Fact]
 		public void ShowsTheEventsTemplatesAndSettingsOfTheServer()
 		{
+			// a printer line whose quote is never closed costs only that line
+			WriteServiceEvent("0,CLIENT9,10.0.0.79\n0,1,PRINTSRV01,\"HP-Office,x,y,RDP,1\n");
 			using (var dialogs = new Dialogs())
 			using (var host = StartServerExtension("PRINTSRV01"))
 			{
 				Control view = Select(host, "AutoConnect");
 				var events = Rows(Grid(view, "Events")).Cast<DalroTo.AutoConnect.MMC.Data.EventLog>().ToList();
 				Assert.Contains(events, e => e.ClientName == "CLIENT7" && e.ClientIP == "10.0.0.77" && e.Printers.Count == 1);
+				Assert.Contains(events, e => e.ClientName == "CLIENT9" && e.Printers.Count == 0);
 				Assert.Equal(new[] { "Color", "Plain" }, Rows(Grid(view, "Templates")).Cast<PrinterTemplate>().Select(t => t.Name).OrderBy(n => n));
 				var settings = view.ControlsRecursive().OfType<ListView>().Single(l => l.Name == "SettingsPreview");
 				WaitFor(() => settings.Items.Count > 0);

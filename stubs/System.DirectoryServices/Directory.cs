@@ -94,18 +94,25 @@ namespace System.DirectoryServices
 		public int SizeLimit { get; set; }
 		public List<string> PropertiesToLoad { get; } = new List<string>();
 
-		public SearchResult FindOne() => FindAll().FirstOrDefault();
+		public SearchResult FindOne() => FindAll().Cast<SearchResult>().FirstOrDefault();
 
 		/// <summary>The objects that match the filter: (attr=value) terms, joined by (&amp;...); values escaped as \XX.</summary>
-		public IEnumerable<SearchResult> FindAll()
+		public SearchResultCollection FindAll()
 		{
 			var terms = System.Text.RegularExpressions.Regex.Matches(Filter ?? "", @"\(([^()&|!=]+)=([^()]*)\)").Cast<System.Text.RegularExpressions.Match>()
 				.Select(m => new { Attribute = m.Groups[1].Value, Value = System.Text.RegularExpressions.Regex.Replace(m.Groups[2].Value, @"\\([0-9a-fA-F]{2})", h => ((char)Convert.ToInt32(h.Groups[1].Value, 16)).ToString()) }).ToList();
-			return Directory.Objects()
+			return new SearchResultCollection(Directory.Objects()
 				.Where(o => terms.All(t => DirectoryEntries.Is(o, t.Attribute == "objectCategory" ? "objectclass" : t.Attribute, t.Value)))
-				.Select(o => new SearchResult(o)).ToList();
+				.Select(o => new SearchResult(o)));
 		}
 
+		public void Dispose() { }
+	}
+
+	/// <summary>The results of a search; the directory's own collection holds resources until disposed.</summary>
+	public class SearchResultCollection : ReadOnlyCollectionBase, IDisposable
+	{
+		internal SearchResultCollection(IEnumerable<SearchResult> results) { InnerList.AddRange(results.ToList()); }
 		public void Dispose() { }
 	}
 

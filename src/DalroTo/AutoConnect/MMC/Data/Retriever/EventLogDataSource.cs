@@ -26,7 +26,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                     serverName = IPAddress.Loopback.ToString();
                 }
 
-                EventLog el = new EventLog();
+                using EventLog el = new EventLog();
                 // When the direct existence check fails, the log is looked up by name in the
                 // server's full list; if it is not found the EventLog keeps no log name and
                 // reading its entries fails into the outer catch.
@@ -42,6 +42,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                             break;
                         }
                     }
+                    foreach (EventLog l in logArray)
+                        l.Dispose();
                 }
                 else
                 {
@@ -82,7 +84,17 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                             parser.HasFieldsEnclosedInQuotes = true;
 
 
-                            var fields = parser.ReadFields();
+                            string[] fields = null;
+                            try
+                            {
+                                fields = parser.ReadFields();
+                            }
+                            catch (MalformedLineException ex)
+                            {
+                                // A malformed first record is split on commas below, as one that
+                                // yields none.
+                                Log.Err(ex);
+                            }
 
                             // the event log entry seems not to
                             // be in csv format, but
@@ -130,7 +142,18 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                             // when the parser returns null at end of input.
                             while (true)
                             {
-                                if (null == (fields = parser.ReadFields())) break;
+                                try
+                                {
+                                    if (null == (fields = parser.ReadFields())) break;
+                                }
+                                catch (MalformedLineException)
+                                {
+                                    // A malformed record, such as one whose quote is never closed,
+                                    // is skipped like a record without a printer name.
+                                    Log.Err(String.Format("Event error: printer line (CSV) {0} is malformed in source: {1}",
+                                        log.Printers.Count + 1, source), "GetEventLogs");
+                                    continue;
+                                }
                                 for (int i = 0; i < fields.Length; i++)
                                 {
                                     fields[i] = fields[i].Replace('\a', '\r');
@@ -168,10 +191,9 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                                     }
                                     int defaultValue = 0;
                                     String defStrValue = "";
-                                    // Field 7 is read without a length check; a record with fewer
-                                    // than eight fields throws here and that printer is dropped by
-                                    // the catch below.
-                                    if (!Int32.TryParse(fields[7], out defaultValue))
+                                    // A record with fewer than eight fields has no default printer
+                                    // field and counts as 0, as an invalid one does.
+                                    if (fields.Length < 8 || !Int32.TryParse(fields[7], out defaultValue))
                                     {
                                         Log.Err(String.Format("Event error: printer line (CSV) {0} does not contain valid default printer field in source: {1}",
                                             log.Printers.Count + 1, source), "GetEventLogs");

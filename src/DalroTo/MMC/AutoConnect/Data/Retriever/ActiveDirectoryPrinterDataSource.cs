@@ -32,7 +32,10 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
                     Log.Trace($"DirectorySearcher: PageSize: {ds.PageSize}, SizeLimit: {ds.SizeLimit}");
                     ds.Filter = "(objectCategory=printQueue)";
 
-                    foreach (SearchResult results in ds.FindAll())
+                    // The results hold directory resources, released when the enumeration ends or
+                    // is stopped.
+                    using var found = ds.FindAll();
+                    foreach (SearchResult results in found)
                     {
                         var properties = results.Properties;
                         // Missing or non-boolean attributes become false rather than throwing.

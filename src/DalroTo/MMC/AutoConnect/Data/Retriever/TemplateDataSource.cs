@@ -138,8 +138,9 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
 
         public static PrinterInfo2[] RetrievePrinterListWmi(string serverName)
         {
-            // Takes the bare host name without backslashes, e.g. "\\srv" becomes "srv".
-            return TPSvc.GetPrintersInfo(serverName.Replace(@"\", ""));
+            // Takes the bare host name without backslashes, e.g. "\\srv" becomes "srv"; no name
+            // stands for the local machine.
+            return TPSvc.GetPrintersInfo(serverName?.Replace(@"\", ""));
         }
 
         /// <summary>
