@@ -31,7 +31,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
         private AutoConnectMappingGridView eventsGridView_;
         private AutoConnectMappingGridView templatesGridView_;
         private ListView settingsPreview_;
-        private EventHandler refreshHandler_;
+        /// <summary>The handler listening to the node's refreshes, taken off when the view is disposed.</summary>
+        protected EventHandler refreshHandler_;
 
         private MainNode Node => ParentNode as MainNode;
 

@@ -17,7 +17,6 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
         FormView parentComponent_;
         AutoConnectMappingGridView gpoGridView_;
         IContainer components;
-        EventHandler refreshHandler_;
 
         MainNode ParentNode { get => base.ParentNode as MainNode; set => base.ParentNode = value; }
 
@@ -158,11 +157,6 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (disposing && components != null)
             {
                 components.Dispose();
-            }
-            // the node outlives its view: the view stops listening to its refreshes
-            if (disposing && ParentNode != null)
-            {
-                ParentNode.RefreshEvent -= refreshHandler_;
             }
             base.Dispose(disposing);
         }

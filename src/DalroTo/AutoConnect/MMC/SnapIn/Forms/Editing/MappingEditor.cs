@@ -41,7 +41,6 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         public delegate void WriteToDataSourceDelegate(EntityDataType type, DataEntity data, DataEntity element = null, DataEntity uneditedElement = null, bool isNewElement = false);
 
         private const string ServerAddressStringPattern = @"\\\\{0}\\";
-        private const string ServerGroupStringPattern = @"\\\\([^\\]*)\\(.*)";
 
         public MappingEditor(SnapInGlobals globals, EntityDataType type, DataEntity dataSet, WriteToDataSourceDelegate dataSourcePersistFunc) : base(globals)
         {
@@ -850,7 +849,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                 string pathVal = string.Empty;
 
                 // found it !!!
-                Match m = new Regex(ServerGroupStringPattern).Match(refVal);
+                Match m = new Regex(DataEntityValidator.ServerGroupStringPattern).Match(refVal);
                 if (m.Success && (m.Groups.Count > 2))
                 {
                     pathVal = m.Groups[2].Value;
@@ -1416,6 +1415,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                     applyList = (strictApplyList != null) ? strictApplyList.Cast<DataEntity>() : null;
                 }
 
+                // read once: the import parses the file lazily
+                applyList = applyList?.ToList();
                 if (applyList != null && applyList.Any())
                 {
                     // delete all rows, once the file gave rows to replace them; Mono's grid leaves the current cell of a cleared list and fails, so none is current

@@ -69,7 +69,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
             // Disabling DPM stores 4 in place of the rule, so the rule stored before is kept for
             // enabling it again.
             uint ruleBeforeDisabling = 0u;
-            Func<uint> rule = () => ((defaultPrinterSetting.Invoke())[0] as uint?) is uint stored && stored != 4u ? (ruleBeforeDisabling = stored) : ruleBeforeDisabling;
+            Func<uint> rule = () => (defaultPrinterSetting.Invoke())[0] is uint stored && stored != 4u ? (ruleBeforeDisabling = stored) : ruleBeforeDisabling;
             Func<bool> rbAdminDpm = () => (rule() & 1u) != 0u;
             Func<bool> rbAdminMap = () => (rule() & 2u) != 0u;
 
