@@ -12,7 +12,9 @@ namespace DalroTo.MMC.CoreUI.Tools
 	{
 		/// <summary>
 		/// Runs work on a pool thread, then onUiThreadDone on the control's thread; either may be
-		/// null. An exception of work is logged and onUiThreadDone still runs.
+		/// null. An exception of work is logged and onUiThreadDone still runs. It is always queued:
+		/// Mono raises OnLoad before the new handle knows its thread, and until then InvokeRequired
+		/// says false on every thread.
 		/// </summary>
 		public static void DoAsync(this Control control, System.Action work, System.Action onUiThreadDone)
 		{
@@ -27,7 +29,7 @@ namespace DalroTo.MMC.CoreUI.Tools
 					Log.Err(e, "Background work failed", nameof(DoAsync));
 				}
 				if (onUiThreadDone != null)
-					control.SafeInvoke(new MethodInvoker(onUiThreadDone));
+					control.SafeInvoke(new MethodInvoker(onUiThreadDone), forceInvoke: true);
 			});
 		}
 

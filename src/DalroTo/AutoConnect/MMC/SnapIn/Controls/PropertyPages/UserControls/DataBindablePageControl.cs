@@ -34,7 +34,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 		protected override void OnLoad(System.EventArgs e)
 		{
 			base.OnLoad(e);
-			dataSource_?.ApplyDataToView(PropertyPageType, Handlers, () => this.SafeInvoke(OnDataBound));
+			dataSource_?.ApplyDataToView(PropertyPageType, Handlers, () => this.SafeInvoke(OnDataBound, forceInvoke: true));
 		}
 
 		/// <summary>

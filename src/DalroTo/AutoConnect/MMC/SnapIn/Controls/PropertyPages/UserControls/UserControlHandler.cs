@@ -66,7 +66,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.PropertyPages.UserControls
 					case NumericUpDown numeric: numeric.Value = Math.Max(numeric.Minimum, Math.Min(numeric.Maximum, Convert.ToDecimal(value))); break;
 					default: control_.Text = Convert.ToString(value); break;
 				}
-			});
+			}, forceInvoke: true);
 		}
 	}
 }
