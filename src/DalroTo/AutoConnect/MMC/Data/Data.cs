@@ -628,7 +628,7 @@ namespace DalroTo.AutoConnect.MMC.Data
   [InterpretAsType(typeof(ServerStatus))]
   [EditorBrowsable(EditorBrowsableState.Never)]
   [DefaultColumnWidth(50)]
-  [DefaultCellValue(255)]
+  [DefaultCellValue((int)ServerStatus.Pending)]
   public int Status { get; set; }
 
   [Browsable(false)]

@@ -49,11 +49,11 @@ namespace DalroTo.AutoConnect.MMC.Data
         {
             if (root == null)
                 return;
-            IList<object> allAdrGrps = new List<object>();
-            AllOfType(typeof(AddressRangeGroup), root, ref allAdrGrps);
-            AllOfType(typeof(ServerAddressGroup), root, ref allAdrGrps);
-            AllOfType(typeof(TargetGroup), root, ref allAdrGrps);
-            allAdrGrps
+            IList<object> allGroups = new List<object>();
+            AllOfType(typeof(AddressRangeGroup), root, ref allGroups);
+            AllOfType(typeof(ServerAddressGroup), root, ref allGroups);
+            AllOfType(typeof(TargetGroup), root, ref allGroups);
+            allGroups
                 .Cast<DataEntity>()
                 .ForEach(SetupSingleReference);
         }
@@ -66,25 +66,25 @@ namespace DalroTo.AutoConnect.MMC.Data
         {
             if (root == null)
                 return;
-            IList<object> allAdrGrps = new List<object>();
-            AllOfType(typeof(MatchingDynamicPrinterMatrix), root, ref allAdrGrps);
-            AllOfType(typeof(MatchingMapAdditionalPrinters), root, ref allAdrGrps);
-            AllOfType(typeof(AddressRangeGroup), root, ref allAdrGrps);
-            AllOfType(typeof(ServerAddressGroup), root, ref allAdrGrps);
-            AllOfType(typeof(TargetGroup), root, ref allAdrGrps);
-            foreach (var o in allAdrGrps.Cast<DataEntity>())
+            IList<object> allEntities = new List<object>();
+            AllOfType(typeof(MatchingDynamicPrinterMatrix), root, ref allEntities);
+            AllOfType(typeof(MatchingMapAdditionalPrinters), root, ref allEntities);
+            AllOfType(typeof(AddressRangeGroup), root, ref allEntities);
+            AllOfType(typeof(ServerAddressGroup), root, ref allEntities);
+            AllOfType(typeof(TargetGroup), root, ref allEntities);
+            foreach (var o in allEntities.Cast<DataEntity>())
             {
                 // A non-identity entity casts to null here and GenerateIdentifier will dereference
                 // it.
                 GenerateIdentifier(o as IIdentityEntity);
-                if (o is IGroup o1)
+                if (o is IGroup group)
                 {
-                    foreach (DataEntity o2 in o1.Items)
+                    foreach (DataEntity item in group.Items)
                     {
-                        GenerateIdentifier(o2 as IIdentityEntity);
+                        GenerateIdentifier(item as IIdentityEntity);
                         // Written after the parent's Id is regenerated, so members point at the
                         // new parent Id.
-                        o2.CustomProperties["_parentIdentifier"] = (o as IIdentityEntity)?.Id;
+                        item.CustomProperties["_parentIdentifier"] = (o as IIdentityEntity)?.Id;
                     }
                 }
             }
@@ -97,9 +97,9 @@ namespace DalroTo.AutoConnect.MMC.Data
         {
             if (group == null)
                 return;
-            foreach (var o1 in group.Items)
+            foreach (var item in group.Items)
             {
-                GenerateIdentifier((IIdentityEntity)o1);
+                GenerateIdentifier((IIdentityEntity)item);
             }
         }
 

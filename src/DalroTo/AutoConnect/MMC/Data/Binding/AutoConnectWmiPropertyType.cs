@@ -279,7 +279,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Binding
 		/// </summary>
 		[LocalizedDisplayName("SETTING_HighAvailFailThreshold")]
 		[WmiPropertyName("MaxAllowedFailedMappings")]
-		[WmiControlMapping(default(string), default(object), "MaxAllowedFailedMappings", ExpectedControlValue = (int)0)]
+		[WmiControlMapping(default(string), default(object), "MaxAllowedFailedMappings", ExpectedControlValue = 0)]
         [CopyableToRemote()]
 		HighAvailFailThreshold,
 
@@ -322,7 +322,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Binding
 		/// </summary>
 		[LocalizedDisplayName("SETTING_HighAvailFailDetectTimeOut")]
 		[WmiPropertyName("AddPrinterConnectionTimeout")]
-		[WmiControlMapping(default(string), default(object), "FailDetectTimeOut", ExpectedControlValue = (int)0)]
+		[WmiControlMapping(default(string), default(object), "FailDetectTimeOut", ExpectedControlValue = 0)]
         [CopyableToRemote()]
 		HighAvailFailDetectTimeOut,
     }

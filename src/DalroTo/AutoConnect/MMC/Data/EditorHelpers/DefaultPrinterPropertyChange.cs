@@ -11,9 +11,9 @@ namespace DalroTo.AutoConnect.MMC.Data.EditorHelpers
         public ValidationResult Validate(object dataentity, string propertyname, object futureValue, object dataSource, out string errorText)
         {
             errorText = null;
-            var mtch = dataentity as MatchingMapAdditionalPrinters;
+            var mapEntry = dataentity as MatchingMapAdditionalPrinters;
             var root = dataSource as RootEntity;
-            if (root == null || mtch == null)
+            if (root == null || mapEntry == null)
                 return ValidationResult.FieldInvalid;
 
             var newValue = futureValue as bool?;
@@ -26,19 +26,19 @@ namespace DalroTo.AutoConnect.MMC.Data.EditorHelpers
 
             // someone wants to be the default printer
             // check to ensure there is no-one else to be ...
-            if (string.IsNullOrEmpty(mtch.TargetGroupReference))
+            if (string.IsNullOrEmpty(mapEntry.TargetGroupReference))
                 return ValidationResult.Ok; // can't check, it's fine
 
 
 
             // Setting the flag is allowed when there is no group reference, or when the group has
             // no targets, since nothing can be checked then.
-            var tgtsOfGrp = Tools.GroupTools.TargetsOfTargetGroup(root?.TargetList, mtch.TargetGroupReference);
-            if (tgtsOfGrp == null || !tgtsOfGrp.Any())
+            var targetsOfGroup = Tools.GroupTools.TargetsOfTargetGroup(root?.TargetList, mapEntry.TargetGroupReference);
+            if (targetsOfGroup == null || !targetsOfGroup.Any())
                 return ValidationResult.Ok; // can't check, it's fine
 
 
-            foreach (var tgt in tgtsOfGrp)
+            foreach (var tgt in targetsOfGroup)
             {
                 // Any target with IsDefaultPrinter above zero counts as the default.
                 if (tgt.IsDefaultPrinter > 0)

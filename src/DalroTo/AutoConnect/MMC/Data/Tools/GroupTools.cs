@@ -80,13 +80,13 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
         /// </summary>
         public static TargetGroup CreateTargetGroupForPrinterTemplate(RootEntity root, PrinterTemplate templ)
         {
-            TargetGroup grp = new BindingSourceList(EntityDataType.TargetGroups, (DataEntity)root).AddNew() as TargetGroup;
+            TargetGroup grp = new BindingSourceList(EntityDataType.TargetGroups, root).AddNew() as TargetGroup;
             if (grp != null)
             {
                 grp.Name = templ.Name;
             }
 
-            Target elem = new BindingSourceList(EntityDataType.Targets, (DataEntity)grp).AddNew() as Target;
+            Target elem = new BindingSourceList(EntityDataType.Targets, grp).AddNew() as Target;
             if (elem != null)
             {
                 elem.TargetString = templ.Name;
@@ -102,13 +102,13 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
         /// </summary>
         private static AddressRangeGroup CreateAddressGroupForValue(RootEntity root, string ipValue)
         {
-            AddressRangeGroup grp = new BindingSourceList(EntityDataType.AddressGroups, (DataEntity)root).AddNew() as AddressRangeGroup;
+            AddressRangeGroup grp = new BindingSourceList(EntityDataType.AddressGroups, root).AddNew() as AddressRangeGroup;
             if (grp != null)
             {
                 grp.Name = ipValue;
             }
 
-            AddressRange elem = new BindingSourceList(EntityDataType.Addresses, (DataEntity)grp).AddNew() as AddressRange;
+            AddressRange elem = new BindingSourceList(EntityDataType.Addresses, grp).AddNew() as AddressRange;
             if (elem != null)
             {
                 elem.Value = ipValue;
@@ -159,39 +159,39 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
             {
                 foreach (MatchingMapAdditionalPrinters map in root.MapList)
                 {
-                    string ipgr = map.AddressRangeGroupReference;
-                    string trgr = map.TargetGroupReference;
+                    string addressGroupReference = map.AddressRangeGroupReference;
+                    string targetGroupReference = map.TargetGroupReference;
 
                     if (!map.Dirty)
                         continue;
 
-                    if (!IsKnownGroupNameCached(root.AddressRangeList.Cast<DataEntity>(), ipgr, lookAsideAddrs))
+                    if (!IsKnownGroupNameCached(root.AddressRangeList.Cast<DataEntity>(), addressGroupReference, lookAsideAddrs))
                     {
-                        var groups = AddressGroupsWithIpValue(SingleItemGroups<AddressRangeGroup, AddressRange>(root.AddressRangeList).ToList(), ipgr);
+                        var groups = AddressGroupsWithIpValue(SingleItemGroups<AddressRangeGroup, AddressRange>(root.AddressRangeList).ToList(), addressGroupReference);
                         // An empty result means no single-item group holds this value, so one is
                         // created with the value as both its name and its item.
                         if (groups != null && !groups.Any())
                         {
-                            CreateAddressGroupForValue(root, ipgr);
+                            CreateAddressGroupForValue(root, addressGroupReference);
                         }
-                        else if (groups != null && groups.Any(g => g.Name != ipgr))
+                        else if (groups != null && groups.Any(g => g.Name != addressGroupReference))
                         {
                             // Repoint the rule to the existing group instead of creating a
                             // duplicate group for the same value.
-                            map.AddressRangeGroupReference = groups.First()?.Name ?? ipgr;
+                            map.AddressRangeGroupReference = groups.First()?.Name ?? addressGroupReference;
                         }
                     }
 
-                    if (!IsKnownGroupNameCached(root.TargetList.Cast<DataEntity>(), trgr, lookAsideTargets))
+                    if (!IsKnownGroupNameCached(root.TargetList.Cast<DataEntity>(), targetGroupReference, lookAsideTargets))
                     {
-                        var groups = TargetGroupsWithTargetString(SingleItemGroups<TargetGroup, Target>(root.TargetList).ToList(), trgr);
+                        var groups = TargetGroupsWithTargetString(SingleItemGroups<TargetGroup, Target>(root.TargetList).ToList(), targetGroupReference);
                         if (groups != null && !groups.Any())
                         {
-                            CreateTargetGroupForPrinterTemplate(root, new PrinterTemplate() { Name = trgr });
+                            CreateTargetGroupForPrinterTemplate(root, new PrinterTemplate() { Name = targetGroupReference });
                         }
-                        else if (groups != null && groups.Any(g => g.Name != trgr))
+                        else if (groups != null && groups.Any(g => g.Name != targetGroupReference))
                         {
-                            map.TargetGroupReference = groups.First()?.Name ?? trgr;
+                            map.TargetGroupReference = groups.First()?.Name ?? targetGroupReference;
                         }
                     }
                 }
@@ -200,24 +200,24 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
             {
                 foreach (MatchingDynamicPrinterMatrix dpm in root.DpmList)
                 {
-                    string ipgr = dpm.AddressRangeGroupReference;
+                    string addressGroupReference = dpm.AddressRangeGroupReference;
 
                     if (!dpm.Dirty)
                         continue;
 
-                    if (IsKnownGroupNameCached(root.AddressRangeList.Cast<DataEntity>(), ipgr, lookAsideAddrs))
+                    if (IsKnownGroupNameCached(root.AddressRangeList.Cast<DataEntity>(), addressGroupReference, lookAsideAddrs))
                     {
                         continue;
                     }
 
-                    var groups = AddressGroupsWithIpValue(SingleItemGroups<AddressRangeGroup, AddressRange>(root.AddressRangeList).ToList(), ipgr);
+                    var groups = AddressGroupsWithIpValue(SingleItemGroups<AddressRangeGroup, AddressRange>(root.AddressRangeList).ToList(), addressGroupReference);
                     if (!groups.Any())
                     {
-                        CreateAddressGroupForValue(root, ipgr);
+                        CreateAddressGroupForValue(root, addressGroupReference);
                     }
-                    else if (groups != null && groups.Any(g => g.Name != ipgr))
+                    else if (groups != null && groups.Any(g => g.Name != addressGroupReference))
                     {
-                        dpm.AddressRangeGroupReference = groups.First()?.Name ?? ipgr;
+                        dpm.AddressRangeGroupReference = groups.First()?.Name ?? addressGroupReference;
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Tools
                 {
                     // Records the server on the group itself so GetServerName can still resolve it
                     // when the group has no targets.
-                    grp.CustomProperties["server"] = (object)newName;
+                    grp.CustomProperties["server"] = newName;
                     grp.Name = translator(grp.Name);
 
                     foreach (var p in grp.Items)

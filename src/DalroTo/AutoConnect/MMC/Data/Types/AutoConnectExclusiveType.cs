@@ -120,7 +120,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Types
         {
             if (o is int)
             {
-                return new ExclusiveValueType {Value = (int) (o as int?)};
+                return new ExclusiveValueType {Value = (int) o};
             }
             return null;
         }

@@ -27,7 +27,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Validators
             // the root entity.
             if (!IpRangeValidator.CheckIPMatch(newVal))
             {
-                bool oneValidationSuccessfull = false;
+                bool oneValidationSuccessful = false;
                 // An AddressRange entry cannot refer to a group, so for it only a literal range
                 // passes.
                 if (!(dataEntity is AddressRange))
@@ -43,23 +43,23 @@ namespace DalroTo.AutoConnect.MMC.Data.Validators
                                 // ones passed.
                                 if (!IpRangeValidator.CheckIPMatch(address.Value))
                                 {
-                                    oneValidationSuccessfull = false;
+                                    oneValidationSuccessful = false;
                                     break;
                                 }
                             }
                             catch (Exception)
                             {
                                 // An address that cannot be checked fails the group as well.
-                                oneValidationSuccessfull = false;
+                                oneValidationSuccessful = false;
                                 break;
                             }
                             // An empty or unknown group leaves this false, so the name is
                             // rejected.
-                            oneValidationSuccessfull = true;
+                            oneValidationSuccessful = true;
 
                         }
                 }
-                if (!oneValidationSuccessfull)
+                if (!oneValidationSuccessful)
                 {
                     errorText = Resources.MESSAGE_InvalidData;
                     return ValidationResult.FieldInvalid;
