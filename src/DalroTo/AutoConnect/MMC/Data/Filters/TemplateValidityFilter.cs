@@ -20,9 +20,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Filters {
             // Only a boxed bool is handled; any other value, including null, gives an empty
             // string.
             if (source is bool) {
-                // False means invalid and gets the warning icon. The nullable cast cannot yield
-                // null here because source is already known to be a bool.
-                if (!((bool?)source).GetValueOrDefault())
+                // False means invalid and gets the warning icon.
+                if (!(bool)source)
                     return new MappingGridViewImage() { Image = Resources.eventlogWarn.ToBitmap(), Text = "" };
                 else
                     return new MappingGridViewImage() { };

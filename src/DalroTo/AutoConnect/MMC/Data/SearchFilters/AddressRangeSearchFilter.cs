@@ -50,13 +50,13 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
                 };
             }
 
-            foreach (AddressRange pd in addresses ?? new AddressRange[] {})
+            foreach (AddressRange range in addresses ?? new AddressRange[] {})
             {
                 try
                 {
                     // A single range that contains the searched IP is enough; a null compareTo
                     // matches any range that parses.
-                    if (IpRangeValidator.CheckIPMatch(pd.Value, compareTo as string))
+                    if (IpRangeValidator.CheckIPMatch(range.Value, compareTo as string))
                     {
                         return true;
                     }

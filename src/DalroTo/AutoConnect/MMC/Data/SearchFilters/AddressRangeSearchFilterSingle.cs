@@ -54,11 +54,6 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
         /// <param name="value">The value.</param>
         /// <param name="ip">The ip.</param>
         /// <returns></returns>
-        /// <summary>
-        /// Whether the string is a valid address range.
-        /// </summary>
-        public static bool CheckIPMatch(string value) => CheckIPMatch(value, null);
-
         public static bool CheckIPMatch(string value, string ip)
         {
             try
@@ -75,6 +70,11 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
 
             return false;
         }
+
+        /// <summary>
+        /// Whether the string is a valid address range.
+        /// </summary>
+        public static bool CheckIPMatch(string value) => CheckIPMatch(value, null);
     }
 
 }

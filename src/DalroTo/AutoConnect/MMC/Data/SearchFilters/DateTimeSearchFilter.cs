@@ -17,8 +17,7 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
         {
             // A value that is not a DateTime counts as DateTime.MinValue, which lies beyond any
             // span.
-            var val = value as DateTime?;
-            var dt = val ?? DateTime.MinValue;
+            var dt = value as DateTime? ?? DateTime.MinValue;
 
             TimeSpan tspan;
             if (!TimeSpan.TryParse((compareTo as string)?.TrimStart('<', ' '), out tspan))

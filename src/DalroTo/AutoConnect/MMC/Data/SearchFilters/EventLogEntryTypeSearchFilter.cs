@@ -23,10 +23,10 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
             }
 
             // The names are compared without regard to case, so "Error" matches "error".
-            string val1 = value.ToString().ToLower();
-            string val2 = compareTo.ToString().ToLower();
+            string valueName = value.ToString().ToLower();
+            string compareToName = compareTo.ToString().ToLower();
 
-            if(val1 == val2)
+            if(valueName == compareToName)
             {
                 return true;
             }

@@ -28,7 +28,7 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
 
             // Falls back to a value that is already a Target sequence when no backing group is
             // found.
-            var targets = (backingData as TargetGroup)
+            var targets = backingData
                 ?.Targets.Cast<Target>();
 
             if(targets == null && value is IEnumerable<Target>)

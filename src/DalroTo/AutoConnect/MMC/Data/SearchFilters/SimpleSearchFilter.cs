@@ -79,15 +79,12 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
 			}
 
 			var dataStringValue = value.ToString().ToLower();
-			// This variable holds the data value as well, not compareTo, so both names refer to
-			// the same text.
-			var compareToStringValue = value.ToString().ToLower();
 			var userInput = compareTo.ToString().ToLower();
 
 			if (!bExactMatch)
 			{
 				// Substring search while typing; for example, "prn" matches "office-prn-01".
-				if (compareToStringValue.Contains(userInput) || dataStringValue.Contains(userInput))
+				if (dataStringValue.Contains(userInput))
 				{
 					return true;
 				}
@@ -96,9 +93,9 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
 			if (bAllowWildcardMatch)
 			{
 				if (
-					compareToStringValue.Contains('%') ||
-					compareToStringValue.Contains('*') ||
-					compareToStringValue.Contains('?') ||
+					dataStringValue.Contains('%') ||
+					dataStringValue.Contains('*') ||
+					dataStringValue.Contains('?') ||
 					userInput.Contains('%') ||
 					userInput.Contains('*') ||
 					userInput.Contains('?')
@@ -106,27 +103,27 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
 				{
 					// if either of them contains a wildcard, we'll have to check both (!) strings if the
 					// search parameter is matching
-					bool bMatch1 = false;
+					bool bInputPatternMatch = false;
 
 					// check if the searched value is matching (this may contain a wildcard)
 					if (userInput.Contains('%') || userInput.Contains('*') || userInput.Contains('?'))
 					{
 						// Wildcards are removed from the data side so that only the user's pattern
 						// is treated as a pattern.
-						Regex re2 = new Regex(RegexPrepare(userInput, bExactMatch));
-						bMatch1 = re2.IsMatch(RemoveWildcards(compareToStringValue));
+						Regex inputPattern = new Regex(RegexPrepare(userInput, bExactMatch));
+						bInputPatternMatch = inputPattern.IsMatch(RemoveWildcards(dataStringValue));
 					}
 
 					// if value contains a wildcard (could be accidentally) search this value as well...
-					Regex re1 = new Regex(RegexPrepare(compareToStringValue, bExactMatch));
+					Regex valuePattern = new Regex(RegexPrepare(dataStringValue, bExactMatch));
 					// The data value is also tried as a pattern against the input with its
 					// wildcards removed.
-					return (re1.IsMatch(RemoveWildcards(userInput)) || bMatch1);
+					return (valuePattern.IsMatch(RemoveWildcards(userInput)) || bInputPatternMatch);
 				}
 			}
 
 
-			if (bExactMatch && string.Compare(compareToStringValue, userInput, StringComparison.OrdinalIgnoreCase) == 0)
+			if (bExactMatch && string.Compare(dataStringValue, userInput, StringComparison.OrdinalIgnoreCase) == 0)
 			{
 				return true;
 			}

@@ -199,10 +199,10 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
             StringBuilder name = new StringBuilder();
             StringBuilder domain = new StringBuilder();
             uint cbName = 0;
-            uint cbdomain = 0;
+            uint cbDomain = 0;
             Advapi32.SID_NAME_USE use = Advapi32.SID_NAME_USE.SidTypeUnknown;
 
-            if (!Advapi32.LookupAccountSid(null, sid, name, ref cbName, domain, ref cbdomain, ref use)) {
+            if (!Advapi32.LookupAccountSid(null, sid, name, ref cbName, domain, ref cbDomain, ref use)) {
                 if (Marshal.GetLastWin32Error() != ERROR_INSUFFICIENT_BUFFER) {
                     Log.Err("LookupAccountSid failed with error code {0}.", Marshal.GetLastWin32Error().ToString());
                     return false;
@@ -212,9 +212,9 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
             // Capacities come from the lengths reported by the first call; the second call must
             // receive them unchanged.
             name.EnsureCapacity((int)cbName);
-            domain.EnsureCapacity((int)cbdomain);
+            domain.EnsureCapacity((int)cbDomain);
 
-            if (!Advapi32.LookupAccountSid(null, sid, name, ref cbName, domain, ref cbdomain, ref use)) {
+            if (!Advapi32.LookupAccountSid(null, sid, name, ref cbName, domain, ref cbDomain, ref use)) {
                 Log.Err("LookupAccountSid failed with error code {0}.", Marshal.GetLastWin32Error().ToString());
                 return false;
             }
