@@ -25,7 +25,7 @@ namespace QUAVINIX.Tests
 		[InlineData("10.0.0.1", "fe80::1", false)]
 		public void MatchesAddressesAgainstRanges(string range, string address, bool bInRange)
 		{
-			Assert.Equal(bInRange, new IpRangeValidator2(range).IsInRange(IPAddress.Parse(address)));
+			Assert.Equal(bInRange, new IpRange(range).IsInRange(IPAddress.Parse(address)));
 		}
 
 		[Theory]
@@ -34,7 +34,7 @@ namespace QUAVINIX.Tests
 		[InlineData("10.0.0.0/33")]
 		public void RejectsWhatIsNoRange(string range)
 		{
-			Assert.Throws<System.FormatException>(() => new IpRangeValidator2(range));
+			Assert.Throws<System.FormatException>(() => new IpRange(range));
 		}
 
 		[Fact]

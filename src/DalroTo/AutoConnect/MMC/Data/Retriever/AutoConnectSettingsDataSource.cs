@@ -154,16 +154,16 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 
 		public object GetDataSourceValueForControl(PropertyPageType pageType, UserControlHandler control)
 		{
-			bool bCs = false;
+			bool bDiscarded = false;
 			// Both ref parameters point at the same local; the constraint and visibility results
 			// are discarded.
-			return GetControlSpecificValue(control.Name, GetSetting(control.Name), ref bCs, ref bCs);
+			return GetControlSpecificValue(control.Name, GetSetting(control.Name), ref bDiscarded, ref bDiscarded);
 		}
 
 		public object GetToBeSetValueForControl(PropertyPageType pageType, UserControlHandler control)
 		{
-			bool bCs = false;
-			return GetControlSpecificValue(control.Name, GetSetting(control.Name), ref bCs, ref bCs);
+			bool bDiscarded = false;
+			return GetControlSpecificValue(control.Name, GetSetting(control.Name), ref bDiscarded, ref bDiscarded);
 		}
 
 		public bool IsAllDone { get { return tasks_.IsAllDone; } }
@@ -236,8 +236,8 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 				{
 					if (name is IEnumerable<string>)
 					{
-						var nn = name as IEnumerable<string>;
-						return valueColl.Where(e => nn.Contains(e.First)).Select(e => e.Second).ToArray();
+						var names = name as IEnumerable<string>;
+						return valueColl.Where(e => names.Contains(e.First)).Select(e => e.Second).ToArray();
 					}
 					else
 						return valueColl.Where(e => e.First == (name as string)).Select(e => e.Second).Single();
@@ -316,11 +316,11 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 		/// <returns>List of property names, string or string array</returns>
 		private IEnumerable<object> GetWmiPropertyNames(AutoConnectWmiPropertyType prop)
 		{
-			var cs = GetWmiPropertyAttribute(prop);
-			if (cs is WmiPropertyNameAttribute)
-				yield return (cs as WmiPropertyNameAttribute).Name;
-			else if (cs is WmiMultiplePropertyNamesAttribute)
-				yield return (cs as WmiMultiplePropertyNamesAttribute).Names;
+			var attribute = GetWmiPropertyAttribute(prop);
+			if (attribute is WmiPropertyNameAttribute)
+				yield return (attribute as WmiPropertyNameAttribute).Name;
+			else if (attribute is WmiMultiplePropertyNamesAttribute)
+				yield return (attribute as WmiMultiplePropertyNamesAttribute).Names;
 		}
 
 		/// <summary>
@@ -329,19 +329,19 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 		/// <param name="name">The name.</param>
 		private IEnumerable<string> GetAllWmiPropertyNamesForControl(string name)
 		{
-			var sett = GetWmiPropertyAttributesForControl(name);
+			var attributes = GetWmiPropertyAttributesForControl(name);
 			// The set collapses duplicate names, so a property shared by several mapped types is
 			// read only once.
-			HashSet<string> hh = new HashSet<string>();
-			foreach (var att in sett)
+			HashSet<string> propertyNames = new HashSet<string>();
+			foreach (var att in attributes)
 				if (att is WmiPropertyNameAttribute)
-					hh.Add((att as WmiPropertyNameAttribute).Name);
+					propertyNames.Add((att as WmiPropertyNameAttribute).Name);
 				else if (att is WmiMultiplePropertyNamesAttribute)
 				{
 					foreach (var v in (att as WmiMultiplePropertyNamesAttribute).Names)
-						hh.Add(v);
+						propertyNames.Add(v);
 				}
-			return hh;
+			return propertyNames;
 		}
 
 		/// <summary>
@@ -479,10 +479,10 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
 				if (values.Length == attMultiValue.Names.Length)
 				{
 					int i = 0;
-					bool t = true;
+					bool bAllWritten = true;
 					foreach (var v in attMultiValue.Names)
-						t &= DataSource.SetValue(v, values[i++], bAutoCommit, ClassType.Default);
-					return t;
+						bAllWritten &= DataSource.SetValue(v, values[i++], bAutoCommit, ClassType.Default);
+					return bAllWritten;
 				}
 			}
 

@@ -58,10 +58,10 @@ namespace DalroTo.AutoConnect.MMC.Data.SearchFilters
         {
             try
             {
-                IpRangeValidator2 rangeVal = new IpRangeValidator2(value);
+                IpRange range = new IpRange(value);
                 // A null ip counts as a match once the range string parses; an invalid range or IP
                 // is logged and gives false.
-                return ip == null || rangeVal.IsInRange(IPAddress.Parse(ip?.Trim()));
+                return ip == null || range.IsInRange(IPAddress.Parse(ip?.Trim()));
             }
             catch (Exception e)
             {

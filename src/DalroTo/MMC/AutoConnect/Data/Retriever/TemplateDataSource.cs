@@ -26,7 +26,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
         {
             var template = new PrinterTemplate
             {
-                Name = info.strPrinterName?.Substring((info.strPrinterName?.IndexOf(PrinterTemplateMarker)).Value + 2),
+                Name = info.strPrinterName?.Substring((info.strPrinterName?.IndexOf(PrinterTemplateMarker)).Value + PrinterTemplateMarker.Length),
                 Ports = info.strPortName
             };
 
@@ -38,7 +38,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
             var template = new PrinterTemplate
             {
                 Comment = info.pComment,
-                Name = info.pPrinterName?.Substring((info.pPrinterName?.IndexOf(PrinterTemplateMarker)).Value + 2),
+                Name = info.pPrinterName?.Substring((info.pPrinterName?.IndexOf(PrinterTemplateMarker)).Value + PrinterTemplateMarker.Length),
                 Driver = info.pDriverName,
                 Ports = info.pPortName
             };
@@ -80,9 +80,8 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
                         $"EnumPrinters returned: cbNeeded: {cbNeeded}, numReturned: {numReturned}, GLE: {Marshal.GetLastWin32Error()}");
                     return null;
                 }
-                // ERROR_INSUFFICIENT_BUFFER (122) and ERROR_MORE_DATA (234)
-                if (Marshal.GetLastWin32Error() != 122 &&
-                    Marshal.GetLastWin32Error() != 234)
+                if (Marshal.GetLastWin32Error() != ERROR_INSUFFICIENT_BUFFER &&
+                    Marshal.GetLastWin32Error() != ERROR_MORE_DATA)
                 {
                     Log.Err($"Could not load printer list (templates): Win32Err {Marshal.GetLastWin32Error()}");
                     return null;
@@ -114,13 +113,12 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
                     parseElement += Marshal.SizeOf(typeof(T));
                     if (element is PrinterInfo2)
                     {
-                        var info2 = element as PrinterInfo2;
-                        // PRINTER_ENUM_NAME
-                        if (flags == 8)
+                        var printerInfo = element as PrinterInfo2;
+                        if (flags == PRINTER_ENUM_NAME)
                         {
-                            var index = info2.pPrinterName.LastIndexOf(@"\");
+                            var index = printerInfo.pPrinterName.LastIndexOf(@"\");
                             if (index >= 0)
-                                info2.pPrinterName = info2.pPrinterName.Substring(index + 1);
+                                printerInfo.pPrinterName = printerInfo.pPrinterName.Substring(index + 1);
                         }
                     }
                     printers.Add(element);
@@ -149,13 +147,11 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
         /// </summary>
         public IEnumerable<PrinterTemplate> GetTemplates()
         {
-            // PRINTER_ENUM_LOCAL
-            uint flags = 2;
+            uint flags = PRINTER_ENUM_LOCAL;
 
             if (!string.IsNullOrEmpty(ServerName))
             {
-                // PRINTER_ENUM_NAME
-                flags = 8;
+                flags = PRINTER_ENUM_NAME;
                 // Normalizes ServerName in place, so the property keeps the UNC form after this
                 // call.
                 if (!ServerName.StartsWith(@"\\"))

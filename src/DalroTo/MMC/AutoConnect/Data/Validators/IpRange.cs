@@ -10,12 +10,12 @@ namespace DalroTo.MMC.AutoConnect.Data.Validators
 	/// (10.1.*.*), a network (10.1.0.0/16) or two such bounds joined by "-", also in brackets
 	/// ([10.0.0.1 - 10.0.0.99]). The constructor throws FormatException for anything else.
 	/// </summary>
-	public class IpRangeValidator2
+	public class IpRange
 	{
 		private readonly byte[] low_;
 		private readonly byte[] high_;
 
-		public IpRangeValidator2(string range)
+		public IpRange(string range)
 		{
 			string text = range?.Trim().TrimStart('[').TrimEnd(']').Trim() ?? throw new FormatException("No address range.");
 			if (text == "*")
