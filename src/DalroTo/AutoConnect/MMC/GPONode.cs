@@ -39,7 +39,7 @@ namespace DalroTo.AutoConnect.MMC
                         if (bytes.Length >= 8)      // X64
                             iGPEInformation = BitConverter.ToInt64(bytes, 0);
                         else if (bytes.Length == 4) // X86
-                            iGPEInformation = (long)BitConverter.ToInt32(bytes, 0);
+                            iGPEInformation = BitConverter.ToInt32(bytes, 0);
                     }
                 }
                 return iGPEInformation; 
@@ -166,7 +166,7 @@ namespace DalroTo.AutoConnect.MMC
                         string source = Encoding.Unicode.GetString(data);
                         // With no null character, IndexOf returns -1 and Substring throws, so the
                         // catch returns default.
-                        result = (T)Convert.ChangeType(Encoding.Unicode.GetString(data).Substring(0, source.IndexOf('\0')), typeof(T));
+                        result = (T)Convert.ChangeType(source.Substring(0, source.IndexOf('\0')), typeof(T));
                     }
                 }
                 Log.Info($"Return Type={typeof(T).ToString()} Value={result} for ClipboardFormat={clipBoardFormat} ", nameof(ReadSharedData));

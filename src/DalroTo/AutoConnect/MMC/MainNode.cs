@@ -141,9 +141,9 @@ namespace DalroTo.AutoConnect.MMC
             // Starts with all children, then the two optional ones are switched on or off from the
             // current settings.
             VisibleChildren = ChildViewType.All;
-            var setup_ = new DynamicPrinterMatrixSetup(SnapInGlobals);
+            var setup = new DynamicPrinterMatrixSetup(SnapInGlobals);
 
-            if (setup_.IsDynamicPrinterMatrixEnabled)
+            if (setup.IsDynamicPrinterMatrixEnabled)
             {
                 VisibleChildren |= ChildViewType.DynamicPrinterMatrix;
             }
@@ -270,14 +270,14 @@ namespace DalroTo.AutoConnect.MMC
             base.OnAddPropertyPages(pp);
 
             // All tabs share one settings object, so edits on one tab are seen by the others.
-            var settings_ = new AutoConnectSettingsDataSource(SnapInGlobals);
+            var settings = new AutoConnectSettingsDataSource(SnapInGlobals);
 
             // tabs
-            pp.Add(new GenericPropertyPage(this, new GeneralPropertyPageSetup(settings_)));
-            pp.Add(new GenericPropertyPage(this, new PrinterCreationPropertyPageSetup(settings_)));
-            pp.Add(new GenericPropertyPage(this, new DefaultPrinterPropertyPageSetup(settings_)));
-            pp.Add(new GenericPropertyPage(this, new PrinterNamingPropertyPageSetup(settings_)));
-            pp.Add(new GenericPropertyPage(this, new HighAvailabilityPropertyPageSetup(settings_)));
+            pp.Add(new GenericPropertyPage(this, new GeneralPropertyPageSetup(settings)));
+            pp.Add(new GenericPropertyPage(this, new PrinterCreationPropertyPageSetup(settings)));
+            pp.Add(new GenericPropertyPage(this, new DefaultPrinterPropertyPageSetup(settings)));
+            pp.Add(new GenericPropertyPage(this, new PrinterNamingPropertyPageSetup(settings)));
+            pp.Add(new GenericPropertyPage(this, new HighAvailabilityPropertyPageSetup(settings)));
         }
 
         public void Invalidate()

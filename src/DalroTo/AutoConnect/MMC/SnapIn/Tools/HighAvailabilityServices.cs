@@ -24,7 +24,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Tools
 
         #endregion
 
-        #region public propeties
+        #region public properties
 
         public ServerAddressGroup ServerAddressGroup { get; private set; }
         public Exception LastException { get; private set; }
