@@ -112,8 +112,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
             #region Event handling
 
-            gridIp_.GridControl.Click += (sender, args) => OngridIpClick(args);
-            gridTargets_.GridControl.Click += (sender, args) => OngridTargetClick(args);
+            gridIp_.GridControl.Click += (sender, args) => OnGridIpClick(args);
+            gridTargets_.GridControl.Click += (sender, args) => OnGridTargetClick(args);
 
             #endregion
 
@@ -619,11 +619,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             var c = new ContextMenu();
 
             // This control will not have any classbinding - no namechanges: its ok to hardcode names
-            var afghc = source.MainControl as AutoConnectFilterableGridView;
-            if (afghc != null)
+            var filterableGrid = source.MainControl as AutoConnectFilterableGridView;
+            if (filterableGrid != null)
             {
 
-                afghc.GridControl.ContextMenu = c;
+                filterableGrid.GridControl.ContextMenu = c;
 
                 if (bAllowModifications)
                 {
@@ -654,10 +654,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                             newCheckbox.Checked = true;
                             newCheckbox.Visible = true;
 
-                            newCheckbox.Click += (s, ea) => { OnsscheckboxClick((CheckBox)s, ea); };
+                            newCheckbox.Click += (s, ea) => { OnSelfServiceCheckboxClick((CheckBox)s, ea); };
                             // Run once at creation, without a click: the box shows the stored
                             // value, and a missing value is created as 1.
-                            OnsscheckboxClick(newCheckbox, null);
+                            OnSelfServiceCheckboxClick(newCheckbox, null);
                         }
                         else
                         {
@@ -673,28 +673,28 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             if (bAllowModifications)
             {
                 // Button order is Add, Edit, Copy, Remove, then Sync for targets only, then
-                // Refresh. OngridIpClick and OngridTargetClick switch indexes 0 to 2 by position.
+                // Refresh. OnGridIpClick and OnGridTargetClick switch indexes 0 to 2 by position.
                 // The context menu below must keep the same order.
-                HandleUserInput(source.AddButton(GenerateButtonName("{475CA8C5-23B0-4F88-84AC-1B513082D913}", afghc.Name), $"{Resources.CONTEXT_Group_Add}", Font, null),
+                HandleUserInput(source.AddButton(GenerateButtonName("{475CA8C5-23B0-4F88-84AC-1B513082D913}", filterableGrid.Name), $"{Resources.CONTEXT_Group_Add}", Font, null),
                     UserInput_AddNewGroup);
 
-                HandleUserInput(source.AddButton(GenerateButtonName("{493A2565-8617-4248-9AD7-18823E9CC194}", afghc.Name), $"{Resources.CONTEXT_Group_Edit}", Font, null),
+                HandleUserInput(source.AddButton(GenerateButtonName("{493A2565-8617-4248-9AD7-18823E9CC194}", filterableGrid.Name), $"{Resources.CONTEXT_Group_Edit}", Font, null),
                     UserInput_EditGroup);
 
-                HandleUserInput(source.AddButton(GenerateButtonName("{5095C6F1-5823-4BAD-AA70-2AE47A21A3D9}", afghc.Name), $"{Resources.CONTEXT_Group_Copy}", Font, null),
+                HandleUserInput(source.AddButton(GenerateButtonName("{5095C6F1-5823-4BAD-AA70-2AE47A21A3D9}", filterableGrid.Name), $"{Resources.CONTEXT_Group_Copy}", Font, null),
                     UserInput_CopyGroup);
 
-                HandleUserInput(source.AddButton(GenerateButtonName("{2F41D8E9-8BC1-41BF-8071-870165608827}", afghc.Name), $"{Resources.CONTEXT_Group_Remove}", Font, null),
+                HandleUserInput(source.AddButton(GenerateButtonName("{2F41D8E9-8BC1-41BF-8071-870165608827}", filterableGrid.Name), $"{Resources.CONTEXT_Group_Remove}", Font, null),
                     UserInput_RemoveGroup);
 
                 if (source.Name == "collapseTargets")
                 {
-                    HandleUserInput(source.AddButton(GenerateButtonName("{F63A7CB6-2EBA-47F9-831C-D66F17A39C02}", afghc.Name), $"{Resources.CONTEXT_Group_Sync}", Font, null),
+                    HandleUserInput(source.AddButton(GenerateButtonName("{F63A7CB6-2EBA-47F9-831C-D66F17A39C02}", filterableGrid.Name), $"{Resources.CONTEXT_Group_Sync}", Font, null),
                         UserInput_ResyncGroup);
                 }
             }
 
-            HandleUserInput(source.AddButton(GenerateButtonName("{0ABDC63C-1A72-48A7-BA8A-D01B7E48DB87}", afghc.Name), $"{Resources.CONTEXT_Edit_Refresh}", Font, null),
+            HandleUserInput(source.AddButton(GenerateButtonName("{0ABDC63C-1A72-48A7-BA8A-D01B7E48DB87}", filterableGrid.Name), $"{Resources.CONTEXT_Edit_Refresh}", Font, null),
                     UserInput_Refresh);
 
 
@@ -732,7 +732,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             ReadOnly = false;
         }
 
-        void OngridTargetClick(EventArgs args)
+        void OnGridTargetClick(EventArgs args)
         {
             // With more than one row selected, the first three buttons and menu items are
             // disabled, while Remove and Sync stay usable for multi-selection. When modifications
@@ -769,7 +769,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
             }
         }
 
-        void OngridIpClick(EventArgs args)
+        void OnGridIpClick(EventArgs args)
         {
             if (gridIp_.GridControl.SelectedRows.Count > 1)
             {
@@ -809,7 +809,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
         /// writes 0. Any other stored value is left as it is. Without a click (args null) the box
         /// takes the stored value instead.
         /// </summary>
-        void OnsscheckboxClick(CheckBox sender, EventArgs args)
+        void OnSelfServiceCheckboxClick(CheckBox sender, EventArgs args)
         {
             var kOp = new Dictionary<string, object>{
                 { "hDefKey", 0x80000002u }, // HKEY_LOCAL_MACHINE

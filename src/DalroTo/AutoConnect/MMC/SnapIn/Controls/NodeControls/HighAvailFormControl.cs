@@ -181,9 +181,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			};
 
 			Invalidate();
-			var _scrollPos = tableLayoutPanel.VerticalScroll.Value;
+			var scrollPosition = tableLayoutPanel.VerticalScroll.Value;
 			RetrieveDataSourceFromOwnerAndApply();
-			tableLayoutPanel.VerticalScroll.Value = _scrollPos;
+			tableLayoutPanel.VerticalScroll.Value = scrollPosition;
 		}
 
 		private void RetrieveDataSourceFromOwnerAndApply()
@@ -306,8 +306,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 				ctrl = context?.SourceControl as AutoConnectMappingGridView ?? (context?.SourceControl as CollapsibleDataView)?.MainControl;
 			}
 
-			var _grid1 = ctrl as AutoConnectMappingGridView;
-			var grid = _grid1 ?? (ctrl as AutoConnectFilterableGridView)?.GridControl;
+			var mappingGrid = ctrl as AutoConnectMappingGridView;
+			var grid = mappingGrid ?? (ctrl as AutoConnectFilterableGridView)?.GridControl;
 
 			if (!(ctrl is AutoConnectMappingGridView) && !(ctrl is AutoConnectFilterableGridView))
 				return null;
@@ -330,17 +330,17 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 			foreach (var g in m_RootData.ServerAddressList)
 			{
-				var _failedassigned = false;
-				var _suspassigned = false;
+				var bFailedGroupCounted = false;
+				var bSuspiciousGroupCounted = false;
 
 				foreach (var s in g.Items)
 				{
 					if (s.Status == (int) ServerStatus.Failed)
 					{
-						if (!_failedassigned)
+						if (!bFailedGroupCounted)
 						{
                             failedGroups++;
-							_failedassigned = true;
+							bFailedGroupCounted = true;
 						}
 
 						failedServers++;
@@ -348,10 +348,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 					if (s.Status == (int) ServerStatus.Suspicious)
 					{
-						if (!_suspassigned)
+						if (!bSuspiciousGroupCounted)
 						{
                             suspGroups++;
-							_suspassigned = true;
+							bSuspiciousGroupCounted = true;
 						}
 
 						suspServers++;
@@ -392,7 +392,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 				TriggerRefreshOfGroupInGrid(GetCorrespondingGrid(btn));
 		}
 
-		private void TriggerRefreshOfGroupInGrid(AutoConnectMappingGridView gridView, bool bResetServerStatisInGrid = true)
+		private void TriggerRefreshOfGroupInGrid(AutoConnectMappingGridView gridView, bool bResetServerStatusInGrid = true)
 		{
 			if (gridView != null)
 			{
@@ -400,7 +400,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 				// Statuses are reset and repainted first, so rows show as pending until live data
 				// returns.
-				if (bResetServerStatisInGrid)
+				if (bResetServerStatusInGrid)
 				{
 					ResetServerStatus((gridView.DataSource as BindingSourceList)?.SourceRoot as ServerAddressGroup);
 					gridView.Refresh();
@@ -424,33 +424,33 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 		/// </summary>
 		private static string GenerateHumanReadableList(IEnumerable<DataEntity> list)
 		{
-			var _amap = false;
-			var _adpm = false;
-			var _agroup = false;
+			var bMapListed = false;
+			var bDpmListed = false;
+			var bGroupsHeadingListed = false;
 			var sb = new StringBuilder();
 			
 			foreach (var entry in list)
 			{
-				if (typeof (MatchingMapAdditionalPrinters) == entry.GetType() && !_amap)
+				if (typeof (MatchingMapAdditionalPrinters) == entry.GetType() && !bMapListed)
 				{
 					sb.Append($"\n \u2022 {Resources.LINKTEXT_MAP}");
-					_amap = true;
+					bMapListed = true;
 					continue;
 				}
 
-				if (typeof(MatchingDynamicPrinterMatrix) == entry.GetType() && !_adpm)
+				if (typeof(MatchingDynamicPrinterMatrix) == entry.GetType() && !bDpmListed)
 				{
 					sb.Append($"\n \u2022 {Resources.LINKTEXT_DPM}");
-					_adpm = true;
+					bDpmListed = true;
 					continue;
 				}
 
 				if (typeof(TargetGroup) == entry.GetType())
 				{
-					if (!_agroup)
+					if (!bGroupsHeadingListed)
 					{
 						sb.Append($"\n \u2022 {Resources.EDITOR_PrinterGroups}:");
-						_agroup = true;
+						bGroupsHeadingListed = true;
 					}
 
                     sb.Append($"\n     \u2022 {(entry as TargetGroup)?.Name}");
@@ -464,11 +464,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 		private void UserInput_RemoveGroup(object btn)
 		{
-			var _grid = GetCorrespondingGrid(btn);
-			_grid.ReadOnly = true;
+			var grid = GetCorrespondingGrid(btn);
+			grid.ReadOnly = true;
 
 			// get server address group
-			var grp = (_grid.DataSource as BindingSourceList)?.SourceRoot as ServerAddressGroup;
+			var grp = (grid.DataSource as BindingSourceList)?.SourceRoot as ServerAddressGroup;
 			// A group still referenced elsewhere is not removed. The dialog lists the references
 			// and the method returns.
 			var refs = m_RootData.GetReferencesToServerAddressGroup(grp, true);
@@ -478,18 +478,18 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			{
 				// The resource holds literal backslash-n sequences, which are turned into line
 				// breaks here.
-				var numa = string.Format(Resources.MESSAGE_RemoveReferencedHAGroup.Replace("\\n", "\n"), grp?.Name, GenerateHumanReadableList(enumerable));
+				var message = string.Format(Resources.MESSAGE_RemoveReferencedHAGroup.Replace("\\n", "\n"), grp?.Name, GenerateHumanReadableList(enumerable));
 				m_ParentNode.SnapInGlobals.SnapIn.Console.ShowDialog(new MessageBoxParameters
 				{
 					Buttons = MessageBoxButtons.OK,
 					Caption = $"{Resources.MESSAGE_Caption_Info}",
-					Text = numa,
+					Text = message,
 					Icon = MessageBoxIcon.Asterisk
 				});
 				return;
 			}
 
-			if ((DialogResult) m_ParentNode.SnapInGlobals.SnapIn.Console.ShowDialog(new MessageBoxParameters {Buttons = MessageBoxButtons.YesNo, Caption = $"{Resources.MESSAGE_Caption_Question}", Text = string.Format(Resources.MESSAGE_ShouldEntityBeDeleted, grp?.Name), Icon = MessageBoxIcon.Question}) == DialogResult.Yes)
+			if (m_ParentNode.SnapInGlobals.SnapIn.Console.ShowDialog(new MessageBoxParameters {Buttons = MessageBoxButtons.YesNo, Caption = $"{Resources.MESSAGE_Caption_Question}", Text = string.Format(Resources.MESSAGE_ShouldEntityBeDeleted, grp?.Name), Icon = MessageBoxIcon.Question}) == DialogResult.Yes)
 			{
 				m_RootData.RemoveGroupFromRoot<ServerAddress>(grp);
 				PersistToDataSource(EntityDataType.ServerGroups, m_RootData);
@@ -503,8 +503,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 		private void UserInput_CopyGroup(object btn)
 		{
-			var _grid = GetCorrespondingGrid(btn);
-			var e = GetSelectedGroup(_grid);
+			var grid = GetCorrespondingGrid(btn);
+			var e = GetSelectedGroup(grid);
 
 			if (e != null)
 			{
@@ -517,23 +517,23 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 					c.GenerateIdentifier();
 					c.GenerateIdentifiers();
 
-					OpenEditor(c, m_RootData, true, _grid.GreyOutStartingLine >= 0);
+					OpenEditor(c, m_RootData, true, grid.GreyOutStartingLine >= 0);
 				}
 			}
 		}
 
 		private void UserInput_RemapPrinters(object btn)
 		{
-			var _grid = GetCorrespondingGrid(btn);
-			_grid.ReadOnly = true;
+			var grid = GetCorrespondingGrid(btn);
+			grid.ReadOnly = true;
 
-			var ha = new HighAvailabilityServices((_grid.DataSource as BindingSourceList)?.SourceRoot as ServerAddressGroup, this);
+			var ha = new HighAvailabilityServices((grid.DataSource as BindingSourceList)?.SourceRoot as ServerAddressGroup, this);
 			ha.StartPrinterRemapping();
 		}
 
 		private void UserInput_AddNewGroup(object btn)
 		{
-			OpenEditor((DataGridView) null, m_RootData);
+			OpenEditor(null, m_RootData);
 		}
 
 		private void HandleUserInput(Button btn, OneParamFunc<object> func)
@@ -556,9 +556,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			var context = new ContextMenu();
 
 			// make sure that right clicking on the view triggers context menu
-			var _lbGrid = (source.MainControl as AutoConnectMappingGridView);
-			if (_lbGrid != null)
-				_lbGrid.ContextMenu = context;
+			var groupGrid = (source.MainControl as AutoConnectMappingGridView);
+			if (groupGrid != null)
+				groupGrid.ContextMenu = context;
 
 			if (bAllowModifications)
 			{
@@ -595,30 +595,30 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 
 				HandleContextMenuInput(context.MenuItems.Add($"{Resources.CONTEXT_Group_Remove}"), UserInput_RemoveGroup);
 
-				var altmi = new MenuItem();
-				var _ssh = new ServerAddressGroupEditorHints();
+				var alternativeAddItem = new MenuItem();
+				var serverHints = new ServerAddressGroupEditorHints();
 
 				bool bShowSeperator;
 
-				if (_ssh.SetupAlternativeAddElementMenuItem(context, altmi, out bShowSeperator))
+				if (serverHints.SetupAlternativeAddElementMenuItem(context, alternativeAddItem, out bShowSeperator))
 				{
-					context.MenuItems.Add(altmi);
+					context.MenuItems.Add(alternativeAddItem);
 
 					// Enables or disables the primary entry each time the submenu opens, based on
 					// the selected server.
-					altmi.Popup += (sender, args) =>
+					alternativeAddItem.Popup += (sender, args) =>
 					{
 						HandleContextMenuItems(sender as MenuItem, source.MainControl as AutoConnectMappingGridView);
 					};
 
-					foreach (MenuItem item in altmi.MenuItems)
+					foreach (MenuItem item in alternativeAddItem.MenuItems)
 					{
 						// Choosing an alternative-add entry sends the group's status to the
 						// server. The grid is then reloaded without first resetting statuses to
 						// uninitialized.
 						item.Click += (sender, args) =>
 						{
-							ApplyServerStatus((_lbGrid?.DataSource as BindingSourceList)?.SourceRoot as ServerAddressGroup);
+							ApplyServerStatus((groupGrid?.DataSource as BindingSourceList)?.SourceRoot as ServerAddressGroup);
 							TriggerRefreshOfGroupInGrid(GetCorrespondingGrid(editButton), false);
 						};
 					}
@@ -679,10 +679,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 				// Order is rewritten from the current list position in every group, so moves made
 				// in the editor persist. For example, moving the third of three addresses to the
 				// top yields orders 0,1,2 for the new sequence.
-				int _pos = 0;
+				int order = 0;
 				foreach (var addr in group.Addresses)
 				{
-					addr.Order = _pos++;
+					addr.Order = order++;
 				}
 			}
 
@@ -775,22 +775,22 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			if (ReadOnly || !AllowModifications)
 				return false;
 
-			var _agrid = grid as AutoConnectMappingGridView;
+			var mappingGrid = grid as AutoConnectMappingGridView;
 
 			if (root == null)
-				root = (_agrid.DataSource as BindingSourceList)?.SourceRoot as RootEntity;
+				root = (mappingGrid.DataSource as BindingSourceList)?.SourceRoot as RootEntity;
 
 			DataEntity sourceData = null;
-			if (_agrid != null)
+			if (mappingGrid != null)
 			{
-				var s = (_agrid?.DataSource as BindingSourceList)?.SourceRoot;
+				var s = (mappingGrid?.DataSource as BindingSourceList)?.SourceRoot;
 
 				s.DeepOverwriteWith(s.Clone<ServerAddressGroup>());
 				sourceData = s;
 			}
 
 			// With no grid, there is no source data and the editor opens as a new group.
-			return OpenEditor(sourceData, root, sourceData == null, _agrid?.GreyOutStartingLine >= 0);
+			return OpenEditor(sourceData, root, sourceData == null, mappingGrid?.GreyOutStartingLine >= 0);
 		}
 
 		private DataEntity GetSelectedGroup(AutoConnectMappingGridView g)
@@ -807,7 +807,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 		{
 
 #pragma warning disable 618
-            var _type = Helpers.GetDisplayName((ServerAddressGroupMode) Enum.ToObject(typeof(ServerAddressGroupMode), grp.Mode));
+            var modeName = Helpers.GetDisplayName((ServerAddressGroupMode) Enum.ToObject(typeof(ServerAddressGroupMode), grp.Mode));
 #pragma warning restore 618
 			
 			var table = new TableLayoutPanel
@@ -839,7 +839,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 			// add high avail mode
 			flow.Controls.Add(new Label
 			{
-				Text = _type,
+				Text = modeName,
 				Font = new Font(Font, FontStyle.Bold),
 				ForeColor = Color.DimGray,
 				TextAlign = ContentAlignment.MiddleLeft,

@@ -74,9 +74,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
                     e = bs.DataSource as BindingSourceList;
                 }
                 
-                var sc = e?.TotalCount ?? 0;
+                var total = e?.TotalCount ?? 0;
                 
-                lSubDescription.Text = string.Format(description, sc, view.RowCount);
+                lSubDescription.Text = string.Format(description, total, view.RowCount);
                 return true;
 
             };
