@@ -385,10 +385,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
     {
       // SingleOrDefault throws if a type carries more than one GroupEditorHintAttribute. Each call
       // builds a new hints instance, so nothing a hint stores survives to the next call.
-      var ghintAttr = EnumToType(type).GetCustomAttributes(typeof(GroupEditorHintAttribute), true).Cast<GroupEditorHintAttribute>().SingleOrDefault();
-      if (ghintAttr != null)
+      var hintAttribute = EnumToType(type).GetCustomAttributes(typeof(GroupEditorHintAttribute), true).Cast<GroupEditorHintAttribute>().SingleOrDefault();
+      if (hintAttribute != null)
       {
-        return Activator.CreateInstance(ghintAttr.HintType) as IGroupEditorHints;
+        return Activator.CreateInstance(hintAttribute.HintType) as IGroupEditorHints;
       }
       return null;
     }
@@ -535,7 +535,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
     {
       // Returns the grid's SourceRoot with the form fields applied, or null when the grid is not
       // bound to a BindingSourceList.
-      var dataSource = (gridCtrl.GridControl.DataSource as BindingSourceList)?.SourceRoot as DataEntity;
+      var dataSource = (gridCtrl.GridControl.DataSource as BindingSourceList)?.SourceRoot;
       ApplyValuesToDataSource(EntityDataType, dataSource);
       return dataSource;
     }

@@ -95,10 +95,10 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                     {
                         string referenceName = null;
                         IDisplayableValueFilter filter = null;
-                        ISelectionHelper hlpr = null;
+                        ISelectionHelper helper = null;
 
                         // get "pristine" data set
-                        this.GatherPreviewObjects(root, row, propName, out referenceName, out filter, out hlpr);
+                        this.GatherPreviewObjects(root, row, propName, out referenceName, out filter, out helper);
 
                         args.Control.Tag = filter;
 
@@ -516,7 +516,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                     return;
                 }
 
-                int rdset = 0;
+                int pastedCellCount = 0;
 
                 do
                 {
@@ -525,7 +525,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                         if (m.Groups.Count >= 2)
                         {
                             // determine target cell ...
-                            var txt = copySet[(rdset++ % copySet.Length)];
+                            var txt = copySet[(pastedCellCount++ % copySet.Length)];
                             var col = cols.ContainsKey(txt) ? cols[txt] : null;
 
                             // apply value
@@ -548,7 +548,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                             cel.Value = (val == "\x01") ? cel.Value : val;
 
                             // advance to next row
-                            if ((rdset % copySet.Length) == 0)
+                            if ((pastedCellCount % copySet.Length) == 0)
                             {
                                 int nextRow = topRow.Index + 1;
 
@@ -881,34 +881,34 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
         private ISelectionHelper GetSelectionHelper(Type dataType, string propName)
         {
             // does the object we are fetching data for have the proper attribute?
-            var hlprAtt = Types.Helpers.AllOfType<EditorSelectionHelperAttribute>(dataType, propName)?.SingleOrDefault();
+            var helperAttribute = Types.Helpers.AllOfType<EditorSelectionHelperAttribute>(dataType, propName)?.SingleOrDefault();
 
             // instanciate the data fetcher & the filter
-            if (hlprAtt != null)
+            if (helperAttribute != null)
             {
-                var contentSource = Activator.CreateInstance(hlprAtt.SourceGenerator, new object[] { this.SnapInGlobals.ServerName, this.SnapInGlobals.DataSource }) as ISelectionHelperDataSource;
-                var contentHlpr = Activator.CreateInstance(hlprAtt.FilterGenerator) as ISelectionHelper;
+                var contentSource = Activator.CreateInstance(helperAttribute.SourceGenerator, new object[] { this.SnapInGlobals.ServerName, this.SnapInGlobals.DataSource }) as ISelectionHelperDataSource;
+                var contentHelper = Activator.CreateInstance(helperAttribute.FilterGenerator) as ISelectionHelper;
 
-                if (contentHlpr != null)
+                if (contentHelper != null)
                 {
-                    contentHlpr.BackingData = contentSource;
+                    contentHelper.BackingData = contentSource;
 
-                    return contentHlpr;
+                    return contentHelper;
                 }
             }
 
             return null;
         }
 
-        private void GatherPreviewObjects(BindingSourceList root, DataEntity row, string colPropName, out string referenceName, out IDisplayableValueFilter filter, out ISelectionHelper hlpr)
+        private void GatherPreviewObjects(BindingSourceList root, DataEntity row, string colPropName, out string referenceName, out IDisplayableValueFilter filter, out ISelectionHelper helper)
         {
             // does the object we are using in edit mode have an ISelectionHelper?
             // if yes, set it as cell content selector
-            hlpr = this.GetSelectionHelper(row.GetType(), colPropName);
+            helper = this.GetSelectionHelper(row.GetType(), colPropName);
 
             // referenceName is used to look up the preview
             referenceName = root.GetUnfilteredPropertyValue(row, colPropName) as string;
-            filter = hlpr?.Filter ?? root.GetValueFilter(row, colPropName);
+            filter = helper?.Filter ?? root.GetValueFilter(row, colPropName);
         }
 
         public bool CellEditBegin(BindingSourceList root, DataEntity row, string propertyName)
@@ -920,9 +920,9 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
             // get appropriate preview data
             string refName;
-            ISelectionHelper hlpr;
+            ISelectionHelper helper;
             IDisplayableValueFilter filter;
-            this.GatherPreviewObjects(root, row, propertyName, out refName, out filter, out hlpr);
+            this.GatherPreviewObjects(root, row, propertyName, out refName, out filter, out helper);
 
             var groupDataType = filter?.GetFiltersBackingDataType();
             string matchingPattern = "^{0}$";
@@ -950,7 +950,7 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
                 // load the templates asynchronously
                 this.DoAsync(() =>
                 {
-                    PrinterTemplateList newTemplateSet = new PrinterTemplateList(){ Templates = new List<PrinterTemplate>(hlpr?.BackingData?.GetSelectionHelperData()?.Cast<PrinterTemplate>()?.ToList() ?? new List<PrinterTemplate>())};
+                    PrinterTemplateList newTemplateSet = new PrinterTemplateList(){ Templates = new List<PrinterTemplate>(helper?.BackingData?.GetSelectionHelperData()?.Cast<PrinterTemplate>()?.ToList() ?? new List<PrinterTemplate>())};
 
                     templates = newTemplateSet;
                 },
@@ -1680,18 +1680,18 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
 
         private void groupPreview_AddNewGroup(object sender, EventArgs e)
         {
-            var gv = this.groupPreview.GridView.DataSource as BindingSourceList;
+            var groupList = this.groupPreview.GridView.DataSource as BindingSourceList;
 
-            if (gv == null)
+            if (groupList == null)
             {
                 return;
             }
 
-            BindingSourceList ngv = new BindingSourceList(groupPreview.EntityDataType, gv.SourceRoot);
+            BindingSourceList newGroupList = new BindingSourceList(groupPreview.EntityDataType, groupList.SourceRoot);
 
-            DataEntity newGroup = ngv.AddNew() as DataEntity;
+            DataEntity newGroup = newGroupList.AddNew() as DataEntity;
 
-            if (GroupEditor.ShowModal(this.SnapInGlobals, this.groupPreview.EntityDataType, gv.SourceRoot as RootEntity, EditMode.New, newGroup, null))
+            if (GroupEditor.ShowModal(this.SnapInGlobals, this.groupPreview.EntityDataType, groupList.SourceRoot as RootEntity, EditMode.New, newGroup, null))
             {
                 this.Refresh();
             }
@@ -1704,11 +1704,11 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Forms.Editing
             base.Refresh();
             this.gridView.GridControl.Invalidate();
 
-            var buf = this.groupPreview.Selected;
+            var selectedGroup = this.groupPreview.Selected;
 
             this.ApplyDataToGroupPreview(this.groupPreview.EntityDataType, this.groupPreview.DataSource);
 
-            this.groupPreview.Select(buf);
+            this.groupPreview.Select(selectedGroup);
         }
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
