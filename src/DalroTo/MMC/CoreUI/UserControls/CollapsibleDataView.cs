@@ -412,17 +412,17 @@ namespace DalroTo.MMC.CoreUI.UserControls
             // Creates one column per caption, all in row 0. Each label is at least 200x20, so four
             // captions need at least 800 px of width. Labels use the given font's family at 10 pt
             // bold, ignoring its size. With no captions the panel is empty.
-            var tableLayoutPanel1 = new TableLayoutPanel
+            var captionPanel = new TableLayoutPanel
             {
                 GrowStyle = TableLayoutPanelGrowStyle.AddColumns,
                 Dock = DockStyle.Fill
             };
-            tableLayoutPanel1.RowStyles.Clear();
-            tableLayoutPanel1.Controls.Clear();
+            captionPanel.RowStyles.Clear();
+            captionPanel.Controls.Clear();
 
             foreach (var caption in captions)
             {
-                var label1 = new Label
+                var captionLabel = new Label
                 {
                     Text = caption,
                     TextAlign = ContentAlignment.MiddleLeft,
@@ -431,11 +431,11 @@ namespace DalroTo.MMC.CoreUI.UserControls
                     Font = new Font(font.FontFamily, 10, FontStyle.Bold),
                     ForeColor = Color.DimGray
                 };
-                tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.AutoSize));
-                tableLayoutPanel1.Controls.Add(label1, tableLayoutPanel1.Controls.Count, 0);
+                captionPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+                captionPanel.Controls.Add(captionLabel, captionPanel.Controls.Count, 0);
             }
 
-            return tableLayoutPanel1;
+            return captionPanel;
         }
         #endregion
 

@@ -273,7 +273,7 @@ namespace DalroTo.MMC.CoreUI.UserControls
 
 		private ContextMenu GenerateColumnContextMenu(DataGridView grid)
 		{
-			int check = 0;
+			int visibleColumnCount = 0;
 			var ctxMenu = new ContextMenu();
 			foreach (DataGridViewColumn? col in grid.Columns)
 			{
@@ -297,11 +297,11 @@ namespace DalroTo.MMC.CoreUI.UserControls
 					if (!IsColumnHideable(col))
 						mi.Enabled = false;
 					if (col.Visible)
-						check++;
+						visibleColumnCount++;
 				}
 			}
 
-			if (check == 1)
+			if (visibleColumnCount == 1)
 			{
 				// With one visible column, that column's entry is disabled so the user cannot hide
 				// every column.
@@ -312,7 +312,7 @@ namespace DalroTo.MMC.CoreUI.UserControls
 
 			// Columns without a usable header or hint get no menu entry, so all listed ones may be
 			// hidden; the first column is then shown again as a fallback.
-			if (check == 0 && grid.Columns.Count > 0)
+			if (visibleColumnCount == 0 && grid.Columns.Count > 0)
 				grid.Columns[0]!.Visible = true;
 
 			return ctxMenu;
@@ -710,18 +710,18 @@ namespace DalroTo.MMC.CoreUI.UserControls
 			// EntityDataType still holds the previous type while columns are generated for a new
 			// source, because ApplyDataSource assigns it before binding.
 			var props = GetDefaultNewElementPropertyDescriptor(EntityDataType);
-			var ga = props?.FirstOrDefault(x => x.Name == e.Column!.DataPropertyName)
+			var cellTemplateAttribute = props?.FirstOrDefault(x => x.Name == e.Column!.DataPropertyName)
 				?.Attributes.OfType<MappingGridCellTemplate>().FirstOrDefault();
 
-			var type = ga?.Type;
+			var type = cellTemplateAttribute?.Type;
 			if (type != null)
 			{
 				// The attribute's type must be both a DataGridViewCell and an
 				// IDataGridViewCellTemplate, or the casts throw.
 				var template = (IDataGridViewCellTemplate)Activator.CreateInstance(type)!;
 				e.Column!.CellTemplate = (DataGridViewCell)template;
-				template.Parameter = ga?.Parameter;
-				template.Discriminator = ga?.Discriminator;
+				template.Parameter = cellTemplateAttribute?.Parameter;
+				template.Discriminator = cellTemplateAttribute?.Discriminator;
 			}
 			else if (e.Column!.CellTemplate is DataGridViewTextBoxCell)
 			{
