@@ -116,28 +116,28 @@ namespace DalroTo.AutoConnect.MMC.Data
                 }
 
 
-                var LSourceList = DirectSourceList;
+                var sourceList = DirectSourceList;
 
                 if (Filters != null)
                 {
                     // Each filter must be satisfied by at least one property of the entity; an
                     // empty result list leaves the grid empty, and a null direct list stays null.
-                    LSourceList = LSourceList?.Cast<DataEntity>().Where(FullFilterMatch).ToList();
+                    sourceList = sourceList?.Cast<DataEntity>().Where(FullFilterMatch).ToList();
                 }
 
                 if (SortProperty != null)
                 {
                     if (SortDirection == ListSortDirection.Ascending)
                     {
-                        LSourceList = LSourceList?.Cast<DataEntity>().OrderBy(PropertySort).ToList();
+                        sourceList = sourceList?.Cast<DataEntity>().OrderBy(PropertySort).ToList();
                     }
                     else
                     {
-                        LSourceList = LSourceList?.Cast<DataEntity>().OrderByDescending(PropertySort).ToList();
+                        sourceList = sourceList?.Cast<DataEntity>().OrderByDescending(PropertySort).ToList();
                     }
                 }
 
-                return cachedSourceList_ = LSourceList;
+                return cachedSourceList_ = sourceList;
             }
         }
         #endregion
