@@ -59,12 +59,12 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
         public static T[] RetrievePrinterList<T>(uint flags, string serverName)
         {
             IntPtr hMemory = IntPtr.Zero;
-            uint Level = 2;
+            uint level = 2;
             try
             {
                 if (typeof(T) == typeof(PrinterInfo5))
                 {
-                    Level = 5;
+                    level = 5;
                 }
                 else if (typeof(T) != typeof(PrinterInfo2))
                 {
@@ -74,7 +74,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
 
                 // With a null buffer a success means the required size was not reported, so there
                 // is nothing to read.
-                if (WinSpool.EnumPrinters(flags, serverName, Level, IntPtr.Zero, 0, out var cbNeeded, out var numReturned))
+                if (WinSpool.EnumPrinters(flags, serverName, level, IntPtr.Zero, 0, out var cbNeeded, out var numReturned))
                 {
                     Log.Warn(
                         $"EnumPrinters returned: cbNeeded: {cbNeeded}, numReturned: {numReturned}, GLE: {Marshal.GetLastWin32Error()}");
@@ -94,7 +94,7 @@ namespace DalroTo.MMC.AutoConnect.Data.Retriever
                     return null;
                 }
 
-                if (!WinSpool.EnumPrinters(flags, serverName, Level, hMemory, cbNeeded, out cbNeeded, out numReturned))
+                if (!WinSpool.EnumPrinters(flags, serverName, level, hMemory, cbNeeded, out cbNeeded, out numReturned))
                 {
                     Log.Err($"Could not load printer list (templates 2): Win32Err {Marshal.GetLastWin32Error()}");
                     return null;
