@@ -24,7 +24,7 @@ namespace QUAVINIX.Tests
 				var grid = Grids(Select(host, "High availability")).Single(g => g.Name == "PrintCluster");
 				WaitFor(() => Rows(grid).Cast<ServerAddress>().Select(s => (ServerStatus)s.Status).SequenceEqual(new[] { ServerStatus.Ok, ServerStatus.Failed }));
 				// the reason of the failure is the server's own, here its clients' vote
-				Assert.Equal(FailResaon.ClientVoting, (FailResaon)Rows(grid).Cast<ServerAddress>().Last().FailedStatusReason);
+				Assert.Equal(FailReason.ClientVoting, (FailReason)Rows(grid).Cast<ServerAddress>().Last().FailedStatusReason);
 			}
 		}
 

@@ -637,7 +637,7 @@ namespace DalroTo.AutoConnect.MMC.Data
   public string StatusComment { get; set; }
 
   [Browsable(false)]
-  [InterpretAsType(typeof(FailResaon))]
+  [InterpretAsType(typeof(FailReason))]
   [EditorBrowsable(EditorBrowsableState.Never)]
   public int FailedStatusReason { get; set; }
 

@@ -29,7 +29,7 @@ namespace DalroTo.AutoConnect.MMC.Types
    /// <summary>
    /// Stored or compared by numeric value, so keep the existing numbers when adding members.
    /// </summary>
-   public enum FailResaon
+   public enum FailReason
    {
       SpoolerCheck = 0,
       WMI = 1,

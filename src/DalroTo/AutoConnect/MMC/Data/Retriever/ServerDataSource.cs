@@ -66,7 +66,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
                     "Status", "StatusComment", "FailedStatusReason", "FqdnServerName", "IpAddress", "Ip6Address", "OperatingSystem", "OsArchitecture", "LastBootUpTime").First();
                 server.Status = Convert.ToInt32(live["Status"] ?? (int)ServerStatus.Unknown);
                 server.StatusComment = live["StatusComment"] as string;
-                server.FailedStatusReason = Convert.ToInt32(live["FailedStatusReason"] ?? (int)FailResaon.Unknown);
+                server.FailedStatusReason = Convert.ToInt32(live["FailedStatusReason"] ?? (int)FailReason.Unknown);
                 server.FqdnServerName = live["FqdnServerName"] as string;
                 server.IpAddress = live["IpAddress"] as string;
                 server.Ip6Address = live["Ip6Address"] as string;
@@ -79,7 +79,7 @@ namespace DalroTo.AutoConnect.MMC.Data.Retriever
             {
                 Log.Warn($"No live data from {server.ServerName}: {e.Message}", nameof(Collect));
                 server.Status = (int)ServerStatus.Failed;
-                server.FailedStatusReason = (int)FailResaon.ConnectionFailed;
+                server.FailedStatusReason = (int)FailReason.ConnectionFailed;
                 // what it had is another server's (or an older) state
                 server.StatusComment = server.FqdnServerName = server.IpAddress = server.Ip6Address = server.OperatingSystem = server.OsArchitecture = server.Uptime = null;
             }

@@ -1120,8 +1120,8 @@ namespace DalroTo.AutoConnect.MMC.SnapIn.Controls.NodeControls
 				{
 					// Ok stays available unless the server failed because it could not be reached
 					// by its name or its spooler check failed. Other failure reasons still allow it.
-					mi.Enabled = (item.Status != (int) ServerStatus.Failed) || (item.FailedStatusReason != (int) FailResaon.ConnectionFailed &&
-																				 item.FailedStatusReason != (int) FailResaon.SpoolerCheck);
+					mi.Enabled = (item.Status != (int) ServerStatus.Failed) || (item.FailedStatusReason != (int) FailReason.ConnectionFailed &&
+																				 item.FailedStatusReason != (int) FailReason.SpoolerCheck);
 				}
 			}
 		}
